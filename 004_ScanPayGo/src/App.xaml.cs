@@ -1,0 +1,48 @@
+using ScanPayGo.Routing;
+using ScanPayGo.Utils;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
+using XF.Material.Forms;
+
+namespace ScanPayGo
+{
+    public partial class App : Xamarin.Forms.Application
+    {
+        public App()
+        {
+            // Loads the XAML resources first so the shared colours and styles exist before
+            // anything else reads them.
+            InitializeComponent();
+            Material.Init(this);
+            // Resize shrinks the Android window when the keyboard opens, so focused fields stay
+            // visible instead of being covered.
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
+            // Runs before the login page is built, so that page starts with the service already
+            // configured.
+            InitCommerceService();
+            MainPage = new NavigationPage(PageGenerator.GetPage(PageType.LoginPage, null));
+        }
+
+        protected override void OnStart()
+        {
+        }
+
+        protected override void OnSleep()
+        {
+        }
+
+        protected override void OnResume()
+        {
+        }
+
+        public static void InitCommerceService()
+        {
+            var serverUrl = PreferenceUtils.GetString("ServerUrl", "http://demo.example/commerceservice/ucjson.svc");
+            var commerceServiceUrl = serverUrl;
+            // With no stored key, an empty key is passed.
+            var lsKey = PreferenceUtils.GetString("LsKey", string.Empty);
+            MelriVik.Omni.Infrastructure.Data.Omniservice.Utils.Utils.InitWebService("", MelriVik.Omni.Infrastructure.Data.Omniservice.Utils.Utils.AppType.ScanPayGo, commerceServiceUrl, lsKey, 0, "en");
+        }
+    }
+}

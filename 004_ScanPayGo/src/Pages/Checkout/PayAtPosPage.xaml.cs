@@ -1,0 +1,77 @@
+using System;
+using System.Timers;
+using MelriVik.Omni.Domain.DataModel.Base.SalesEntries;
+using ScanPayGo.Pages.Base;
+using ScanPayGo.Routing;
+using ScanPayGo.Utils.AppData;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ScanPayGo.Pages.Checkout
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PayAtPosPage : ContentPage
+    {
+        private Timer checkStatusTimer;
+
+        public PayAtPosPage(SalesEntry salesEntry)
+        {
+            // The XAML creates the PayAtPosModel binding context, so the cast is only valid after
+            // InitializeComponent.
+            InitializeComponent();
+            ((PayAtPosModel)BindingContext).SalesEntry = salesEntry;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // A new timer is built each time the page appears, because OnDisappearing stops the
+            // previous one.
+            checkStatusTimer = new Timer(ScanPayGoAppSetup.CheckStatusTimer);
+            checkStatusTimer.Elapsed += CheckStatusTimerOnElapsed;
+            checkStatusTimer.AutoReset = true;
+            checkStatusTimer.Enabled = true;
+        }
+
+        /// <summary>
+        /// The timer keeps ticking after DELIVERED. It stops only once the pushed page makes this
+        /// one disappear.
+        /// </summary>
+        private async void CheckStatusTimerOnElapsed(object sender, ElapsedEventArgs e)
+        {
+            var orderHasBeenScannedToPos = await ((PayAtPosModel)BindingContext).OrderHasBeenScannedToPos();
+            if (orderHasBeenScannedToPos.OrderStatus == "DELIVERED")
+            {
+                CheckOrder();
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            checkStatusTimer.Stop();
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            // Returning true swallows the hardware back button, matching the hidden navigation-bar
+            // back button.
+            return true;
+        }
+
+        private void CheckOrder()
+        {
+            // Elapsed fires on a thread-pool thread, so navigation has to be marshalled to the UI
+            // thread.
+            MainThread.BeginInvokeOnMainThread(async () =>
+            {
+                // A true result means the order was not paid.
+                if (await ((PayAtPosModel)BindingContext).CheckOrder())
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.POSOrderButNotPaid, ((PayAtPosModel)BindingContext).SalesEntry));
+                else
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutComplete, ((PayAtPosModel)BindingContext).SalesEntry, CheckoutCompletedPage.CheckoutPaymentStatus.PaymentAtPos));
+            });
+        }
+    }
+}

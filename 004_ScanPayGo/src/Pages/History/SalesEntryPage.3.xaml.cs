@@ -1,0 +1,60 @@
+using LSOmni.Common.Util;
+using MelriVik.Omni.Domain.DataModel.Base;
+using MelriVik.Omni.Domain.DataModel.Loyalty.POSEntries;
+using ScanPayGo.Controls;
+using ScanPayGo.Pages.Base;
+using ScanPayGo.Util;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ScanPayGo.Pages.History
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SalesEntryPage : ContentPage
+    {
+        /// <summary>
+        /// Builds the row template for the entry list; the factory runs once per row, so every row
+        /// gets its own grid, tap recognizer and label.
+        /// </summary>
+        private DataTemplate CreateSalesEntryTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid();
+                grid.SetValue(Xamarin.CommunityToolkit.Effects.TouchEffect.NativeAnimationProperty, true);
+                grid.SetValue(Xamarin.CommunityToolkit.Effects.TouchEffect.PressedBackgroundColorProperty, (Color)LookupResource("ClickEffectColor"));
+
+                var tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+                // Each row's tap carries that entry's Id as its command parameter, which
+                // ListTapped uses to open that entry.
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Id");
+                tap.Tapped += ListTapped;
+                grid.GestureRecognizers.Add(tap);
+
+                var description = new Label
+                {
+                    Style = (Style)LookupResource("Body1Style"),
+                    Margin = new Thickness(12),
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.Center,
+                    LineBreakMode = LineBreakMode.NoWrap
+                };
+                description.SetBinding(Label.TextProperty, "Description");
+                grid.Children.Add(description);
+
+                return new ViewCell { View = grid };
+            });
+        }
+
+        /// <summary>
+        /// Page resources win over application resources; a key found in neither makes the indexer
+        /// throw, so style keys must exist at one level.
+        /// </summary>
+        private object LookupResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+            return Application.Current.Resources[key];
+        }
+    }
+}

@@ -1,0 +1,152 @@
+using MelriVik.Omni.Domain.DataModel.Loyalty.Baskets;
+using MelriVik.Omni.Domain.DataModel.Loyalty.Items;
+using ScanPayGo.Strings;
+using ScanPayGo.Utils;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ScanPayGo.Pages.ItemDetail
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ItemDetailPage : ContentPage
+    {
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (BindingContext as ItemDetailModel).ListUpdated = false;
+            // Without a logged-on user there are no shopping lists, so the add-to-list option is
+            // hidden.
+            if (AppData.UserLoggedOn == null)
+            {
+                (BindingContext as ItemDetailModel).AddToShoppingListVisible = false;
+            }
+            ResetStoreBanner();
+            ResetUpdatingShoppingListBanner();
+        }
+
+        public ItemDetailPage(ItemDetailIdentifierType identifierType, string id, ItemDetailMode mode)
+        {
+            InitializeComponent();
+
+            // Any identifier type other than Barcode is treated as an item id.
+            if (identifierType == ItemDetailIdentifierType.Barcode)
+            {
+                (BindingContext as ItemDetailModel).LoadItemByBarcode(id);
+            }
+            else
+            {
+                (BindingContext as ItemDetailModel).LoadItemByItemId(id);
+            }
+            (BindingContext as ItemDetailModel).SetMode(mode);
+        }
+
+        public ItemDetailPage(LoyItem item, ItemDetailMode mode)
+        {
+            InitializeComponent();
+            (BindingContext as ItemDetailModel).Item = item;
+            (BindingContext as ItemDetailModel).SetMode(mode);
+        }
+
+
+        private void ResetStoreBanner()
+        {
+            // Lays out the list panel in the lower half and the tap-to-close area in the upper
+            // half; the drag handle sits at the panel's top edge, starting one seventh across.
+            AbsoluteLayout.SetLayoutBounds(ItemView, new Rectangle(0, Bounds.Height / 2, Bounds.Width, Bounds.Height / 2));
+            AbsoluteLayout.SetLayoutBounds(ItemCloseView, new Rectangle(0, 0, Bounds.Width, Bounds.Height / 2));
+            AbsoluteLayout.SetLayoutBounds(ItemGestureView, new Rectangle(Bounds.Width / 7, Bounds.Height / 2, Bounds.Width * 2 / 3.5, 48));
+        }
+
+        private void ResetUpdatingShoppingListBanner()
+        {
+            ItemAddedToShoppingListPupUp.IsVisible = false;
+            // Parks the banner just below the visible page so the next animation slides it up from
+            // off-screen.
+            ItemAddedToShoppingListPupUp.TranslateTo(0, Bounds.Height);
+        }
+
+        private async void AnimateUpdatingShoppingListBanner()
+        {
+            ItemAddedToShoppingListPupUp.IsVisible = true;
+            // Slides the banner up so its bottom sits at the page bottom, holds it 1.5 seconds,
+            // then slides it back off-screen and hides it.
+            await ItemAddedToShoppingListPupUp.TranslateTo(0, Bounds.Height - ItemAddedToShoppingListPupUp.Bounds.Height, 200);
+            await Task.Delay(1500);
+            await ItemAddedToShoppingListPupUp.TranslateTo(0, Bounds.Height, 200);
+            ItemAddedToShoppingListPupUp.IsVisible = false;
+        }
+
+        private void PanGestureRecognizer_OnPanUpdated(object sender, PanUpdatedEventArgs e)
+        {
+            if (e.StatusType == GestureStatus.Started)
+            {
+                // The detail view stays disabled for the whole drag and is re-enabled on
+                // Completed, so taps underneath are not triggered mid-gesture.
+                ItemDetailView.IsEnabled = false;
+            }
+            if (e.StatusType == GestureStatus.Running)
+            {
+                // Only downward drags move the panel; upward movement is ignored so it never rises
+                // above its resting half-height position.
+                if (e.TotalY >= 0)
+                {
+                    AbsoluteLayout.SetLayoutBounds(ItemView, new Rectangle(0, Bounds.Height / 2 + e.TotalY, Bounds.Width, Bounds.Height / 2));
+                }
+            }
+            if (e.StatusType == GestureStatus.Completed)
+            {
+                ItemDetailView.IsEnabled = true;
+                // The panel's top starts at half the page height, so this is how far it was
+                // dragged down; more than 60 units closes the list by clearing ShoppingLists,
+                // anything less springs back.
+                if (ItemView.Bounds.Y - Application.Current.MainPage.Height / 2 > 60)
+                {
+                    (BindingContext as ItemDetailModel).ShoppingLists = null;
+                }
+                AbsoluteLayout.SetLayoutBounds(ItemView, new Rectangle(0, Bounds.Height / 2, Bounds.Width, Bounds.Height / 2));
+            }
+        }
+
+        private void TapGestureRecognizer_OnTapped(object sender, EventArgs e)
+        {
+            (BindingContext as ItemDetailModel).ShoppingLists = null;
+        }
+
+        private async void ListView_OnItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            OneList item = e.Item as OneList;
+            (BindingContext as ItemDetailModel).AddItemToShoppingList(item.Id);
+            AnimateUpdatingShoppingListBanner();
+        }
+
+        private async void CreateShoppingList(object sender, EventArgs e)
+        {
+            if (AppData.UserLoggedOn != null)
+            {
+                string name = await DisplayPromptAsync(AppResources.ResourceManager.GetString("LoadShoppingList_AddShoppingList"),
+                                                       "", 
+                                                        AppResources.ResourceManager.GetString("App_Ok"), 
+                                                        AppResources.ResourceManager.GetString("App_Cancel"),
+                                                        null, -1, null, "");
+                // A cancelled or empty prompt creates no list.
+                if (!string.IsNullOrEmpty(name))
+                (BindingContext as ItemDetailModel).AddShoppingList(name);
+            }
+        }
+
+        private void TapToAddQtyOnItem(object sender, EventArgs e)
+        {
+            (BindingContext as ItemDetailModel).ItemQty++;
+        }
+
+        private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
+        {
+            // Quantity never drops below 1.
+            if ((BindingContext as ItemDetailModel).ItemQty == 1)
+                return;
+            (BindingContext as ItemDetailModel).ItemQty--;
+        }
+    }
+}

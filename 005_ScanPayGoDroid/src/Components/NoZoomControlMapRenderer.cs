@@ -1,0 +1,23 @@
+using Android.Content;
+using Android.Gms.Maps;
+using Xamarin.Forms.Maps.Android;
+
+namespace ScanPayGo.Droid.Components
+{
+    public class NoZoomControlMapRenderer : MapRenderer
+    {
+        public NoZoomControlMapRenderer()
+        { }
+
+        public NoZoomControlMapRenderer(Context context) : base(context)
+        { }
+
+        protected override void OnMapReady(GoogleMap map)
+        {
+            base.OnMapReady(map);
+            map.UiSettings.ZoomControlsEnabled = false;
+            map.UiSettings.MyLocationButtonEnabled = false;
+            map.UiSettings.MapToolbarEnabled = false;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ScanPayGo.Droid.Utils
+{
+    public class Utils
+    {
+        public Utils()
+        {
+        }
+    }
+}
