@@ -17,7 +17,7 @@ namespace ScanPayGo
             Material.Init(this);
             // Resize shrinks the Android window when the keyboard opens, so focused fields stay
             // visible instead of being covered.
-            On<Xamarin.Forms.PlatformConfiguration.Android>().SetWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
             // Runs before the login page is built, so that page starts with the service already
             // configured.
             InitCommerceService();

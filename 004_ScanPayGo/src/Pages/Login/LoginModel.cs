@@ -8,8 +8,6 @@ using MelriVik.Omni.Domain.Services.Base.Setting;
 using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
 using ScanPayGo.Pages.Base;
-using ScanPayGo.Pages.Cards;
-using ScanPayGo.Utils.fastJSON;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;

@@ -53,14 +53,14 @@ namespace ScanPayGo.Pages.Login
             {
                 Command = new Command(async () =>
                 {
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.ForgotPasswordPage));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.ForgotPassword));
                 })
             });
         }
 
         async void CreateAccountButtonClicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.RegistrationPage));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.CreateAccount));
         }
     }
 }
