@@ -75,7 +75,7 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Runs posted work until none has come for settleMs while no more pool threads are busy
-        /// than the baseline, or until maxMs have passed.
+        /// than the baseline and none wait, or until maxMs have passed.
         /// </summary>
         public void Pump(int settleMs, int maxMs, int baseline)
         {
@@ -84,7 +84,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (queue.TryTake(out var action, settleMs))
                     Run(action);
-                else if (BusyWorkers() <= baseline)
+                else if (BusyWorkers() <= baseline && ThreadPool.PendingWorkItemCount == 0)
                     return;
             }
         }
