@@ -1,6 +1,4 @@
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using ScanPayGo.Host;
 using Xunit;
 
@@ -17,19 +15,10 @@ namespace ScanPayGo.Tests
             return folder;
         }
 
-        private static int UnusedPort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void AppStartsOnItsFirstPageAndShowsAnErrorWhenNoServiceAnswers()
         {
-            var phone = Phone.Start("http://127.0.0.1:" + UnusedPort() + "/ucjson.svc", NewDataFolder());
+            var phone = Phone.Start(CommerceServiceFixture.DeadUrl(), NewDataFolder());
             var screen = phone.Show();
             Assert.Contains("entry UserField [Username]:", screen);
             Assert.Contains("button: Log-In", screen);
