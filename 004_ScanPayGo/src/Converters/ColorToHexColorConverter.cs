@@ -3,8 +3,6 @@ using System.Globalization;
 using MelriVik.Omni.Domain.DataModel.Base.Hierarchies;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Baskets;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Base;
-using ScanPayGo.Pages.ScannerPage;
-using ScanPayGo.Pages.Shopping;
 using ScanPayGo.Pages.ShoppingList;
 using Xamarin.Forms;
 

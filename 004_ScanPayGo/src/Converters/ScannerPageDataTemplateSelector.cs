@@ -1,5 +1,3 @@
-using ScanPayGo.Pages.ScannerPage;
-using ScanPayGo.Pages.Shopping;
 using ScanPayGo.Pages.ShoppingList;
 using Xamarin.Forms;
 
