@@ -18,10 +18,10 @@ namespace ScanPayGo
             // Resize shrinks the Android window when the keyboard opens, so focused fields stay
             // visible instead of being covered.
             On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
-            // Runs before the login page is built, so that page starts with the service already
-            // configured.
+            // Runs before the splash screen is built, so it loads the setup from the configured
+            // service.
             InitCommerceService();
-            MainPage = new NavigationPage(PageGenerator.GetPage(PageType.LoginPage, null));
+            MainPage = new NavigationPage(PageGenerator.GetPage(PageType.SplashScreen, null));
         }
 
         protected override void OnStart()

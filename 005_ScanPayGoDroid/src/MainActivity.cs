@@ -134,7 +134,7 @@ namespace ScanPayGo.Droid
                     // standard Result values, hence the cast.
                     case (Result)AutoResolveHelper.ResultError:
                         var status = AutoResolveHelper.GetStatusFromIntent(data);
-                        googlePayPaymentService.ProcessPaymentError((int)status);
+                        googlePayPaymentService.ProcessPaymentError(status.StatusCode);
                         break;
                 }
             }

@@ -52,6 +52,7 @@ namespace ScanPayGo.Routing
                         }
                         return Pages.HierarchyPage.ToPage(navigationParameter);
                     }
+                case PageType.ItemHierarchy: return Pages.HierarchyPage.ToPage(navigationParameter);
                 case PageType.ProductGroupPage: return Pages.ProductGroupPage.ToPage(navigationParameter);
                 case PageType.OfferDetailPage: return Pages.OfferDetailPage.ToPage(navigationParameter);
                 case PageType.HistoryPage: return Pages.HistoryPage.ToPage(navigationParameter);

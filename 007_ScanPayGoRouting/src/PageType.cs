@@ -53,6 +53,10 @@ namespace ScanPayGo.Routing
         OpenGatePage,
         OpenGateQrCode,
         ExperiencePage,
-        MelveDexAddCardPage
+        MelveDexAddCardPage,
+        /// <summary>
+        /// The hierarchy page whatever the catalogue type, unlike ItemCategoryPage.
+        /// </summary>
+        ItemHierarchy
     }
 }

@@ -357,7 +357,7 @@ namespace ScanPayGo.Routing
 		{
 			AssemblyName = "ScanPayGo",
 			NameSpace = "ScanPayGo.Pages.Payment",
-			PageName = "MelveDexAddCardPage"
+			PageName = "LsPayAddCardPage"
 		};
 	}
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Windows.Input;
 using Android.OS;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -21,34 +22,40 @@ namespace ScanPayGo.Host
 
         private static readonly FieldInfo namesField = typeof(NameScope).GetField("_names", BindingFlags.NonPublic | BindingFlags.Instance);
 
+        private string device;
+        private string model;
+
         private Phone()
         {
         }
 
         /// <summary>
-        /// Until the Android head compiles, the host runs the lines its MainActivity runs.
+        /// Boots the app as Android does: the application, then the main activity. Device and
+        /// model name the phone, e.g. a shop-owned scanner "TC70x".
         /// </summary>
-        private class HostActivity : FormsAppCompatActivity
+        public static Phone Start(string server, string dataDirectory = null, string location = null, string device = null, string model = null)
         {
-            protected override void OnCreate(Bundle savedInstanceState)
-            {
-                base.OnCreate(savedInstanceState);
-                Forms.Init(this, savedInstanceState);
-                LoadApplication(new App());
-            }
-        }
-
-        public static Phone Start(string server, string dataDirectory = null, string location = null)
-        {
+            // A new start is a new process: nothing is kept from an app started before.
+            if (HeadlessPlatform.Dispatcher != null)
+                PopupNavigation.Instance.PopAllAsync();
+            Android.OS.Build.Device = device;
+            Android.OS.Build.Model = model;
+            MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.DeviceType = default;
+            Utils.AppData.Clear();
+            Utils.AppData.ScanPayGoAppSetup = null;
+            Utils.AppData.ScanPayGoStore = null;
+            MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup = new MelriVik.Omni.Domain.DataModel.ScanPayGo.Setup.ScanPayGoSetup();
             if (dataDirectory != null)
                 AppContext.SetData("AppDataDirectory", dataDirectory);
             AppContext.SetData("Location", location);
             Utils.PreferenceUtils.SetString(Utils.PreferenceUtils.ServerUrl, server);
             var baseline = HeadlessDispatcher.BusyWorkers();
-            var activity = new HostActivity();
+            var application = new ScanPayGo.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
+            application.PerformCreate();
+            var activity = new ScanPayGo.Droid.MainActivity();
             activity.PerformCreate(null);
             activity.PerformStart();
-            var phone = new Phone();
+            var phone = new Phone { device = device, model = model };
             phone.Settle(baseline);
             return phone;
         }
@@ -83,16 +90,16 @@ namespace ScanPayGo.Host
                     return string.Empty;
                 case "type":
                     {
-                        var args = rest.Split(' ', 2);
-                        HeadlessPlatform.Dispatcher.Run(() => output = Type(args[0], args.Length > 1 ? args[1] : string.Empty));
+                        var args = SplitName(rest);
+                        HeadlessPlatform.Dispatcher.Run(() => output = Type(args[0], args[1]));
                         break;
                     }
                 case "tap":
-                    HeadlessPlatform.Dispatcher.Run(() => output = Tap(rest));
+                    HeadlessPlatform.Dispatcher.Run(() => output = Tap(rest.Trim('"')));
                     break;
                 case "select":
                     {
-                        var args = rest.Split(' ');
+                        var args = SplitName(rest);
                         HeadlessPlatform.Dispatcher.Run(() => output = Select(args[0], int.Parse(args[1])));
                         break;
                     }
@@ -102,11 +109,28 @@ namespace ScanPayGo.Host
                 case "back":
                     HeadlessPlatform.Dispatcher.Run(Back);
                     break;
+                case "scan":
+                    HeadlessPlatform.Dispatcher.Run(() => output = Scan(rest));
+                    break;
                 default:
                     return "unknown command: " + parts[0];
             }
             Settle(baseline);
             return output;
+        }
+
+        /// <summary>
+        /// Splits "NAME REST" where a name with spaces is written in quotes.
+        /// </summary>
+        private static string[] SplitName(string text)
+        {
+            if (text.StartsWith("\""))
+            {
+                var end = text.IndexOf('"', 1);
+                return new[] { text.Substring(1, end - 1), text.Substring(end + 1).TrimStart() };
+            }
+            var parts = text.Split(' ', 2);
+            return new[] { parts[0], parts.Length > 1 ? parts[1] : string.Empty };
         }
 
         private static Page TopPopup()
@@ -130,18 +154,24 @@ namespace ScanPayGo.Host
             if (page == null)
                 return "(no page)";
             text.AppendLine("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title));
+            foreach (var tabs in HeadlessPlatform.VisiblePages().OfType<TabbedPage>())
+                text.AppendLine("tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? "[" + c.Title + "]" : c.Title)));
             foreach (var item in page.ToolbarItems)
                 text.AppendLine("toolbar: " + item.Text);
-            Describe(page, page, text, "");
+            foreach (var line in Lines(page).Where(l => l.Text != null))
+                text.AppendLine(line.Text);
             var popup = TopPopup();
             if (popup != null)
             {
                 popup.IsPlatformEnabled = true;
                 text.AppendLine("popup:");
-                Describe(popup, popup, text, "  ");
+                foreach (var line in Lines(popup).Where(l => l.Text != null))
+                    text.AppendLine("  " + line.Text);
             }
             foreach (var dialog in HeadlessPlatform.Dialogs)
                 text.AppendLine(DescribeDialog(dialog));
+            foreach (var request in Android.App.UserRequests.Pending)
+                text.AppendLine("request: " + request.Title);
             return text.ToString().TrimEnd();
         }
 
@@ -189,9 +219,38 @@ namespace ScanPayGo.Host
             return text?.Replace("\r", "").Replace('\n', ' ');
         }
 
-        private static bool IsTappable(View view)
+        /// <summary>
+        /// The command a touch effect runs when the element is tapped, if it has one.
+        /// </summary>
+        private static ICommand TouchCommand(BindableObject element, out object parameter)
         {
-            return view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            parameter = Xamarin.CommunityToolkit.Effects.TouchEffect.GetCommandParameter(element);
+            return Xamarin.CommunityToolkit.Effects.TouchEffect.GetCommand(element) ?? TouchEffect.TouchEff.GetCommand(element);
+        }
+
+        private static bool IsTappable(Element element)
+        {
+            return element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || TouchCommand(view, out _) != null);
+        }
+
+        private static bool InTappable(Element element)
+        {
+            for (var parent = element.Parent; parent is View; parent = parent.Parent)
+            {
+                if (IsTappable(parent))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// An image's file name, e.g. "scanner.svg" for resource://ScanPayGo.Resources.scanner.svg.
+        /// </summary>
+        private static string ImageName(Element element)
+        {
+            var source = element is Image image ? image.Source : (element as FFImageLoading.Forms.CachedImage)?.Source;
+            var file = (source as FileImageSource)?.File ?? (source as FFImageLoading.Forms.EmbeddedResourceImageSource)?.Uri?.ToString();
+            return file?.Replace("resource://ScanPayGo.Resources.", "");
         }
 
         private static IEnumerable<Element> Children(Element element)
@@ -201,54 +260,85 @@ namespace ScanPayGo.Host
             return ((IElementController)element).LogicalChildren;
         }
 
-        private static void Describe(Page root, Element element, StringBuilder text, string indent)
+        /// <summary>
+        /// One line of the screen: what it shows, the key that commands name it by, and the element.
+        /// </summary>
+        private class Line
+        {
+            public string Text;
+            public string Key;
+            public Element Element;
+            public object Item;
+        }
+
+        private static IEnumerable<Line> Lines(Element element, string indent = "")
         {
             if (element is VisualElement visual && !visual.IsVisible)
-                return;
+                yield break;
             var name = NameOf(element);
+            Line line = null;
             switch (element)
             {
                 case Label label when !string.IsNullOrEmpty(LabelText(label)):
-                    text.AppendLine(indent + (IsTappable(label) || InTappable(label) ? "tap: " : "label: ") + LabelText(label));
+                    line = new Line { Key = LabelText(label), Text = (IsTappable(label) || InTappable(label) ? "tap: " : "label: ") + LabelText(label) };
                     break;
                 case Button button:
-                    text.AppendLine(indent + "button: " + (string.IsNullOrEmpty(button.Text) ? name : Flat(button.Text)));
+                    line = new Line { Key = string.IsNullOrEmpty(button.Text) ? name : Flat(button.Text) };
+                    line.Text = "button: " + line.Key;
                     break;
                 case InputView input:
                     var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? (input as SearchBar)?.Placeholder;
                     var value = input is Entry entry && entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : GetText(input);
-                    text.AppendLine(indent + "entry " + (name ?? NameOf(input.Parent) ?? "") + " [" + placeholder + "]: " + value);
+                    line = new Line { Key = name ?? NameOf(input.Parent) ?? placeholder ?? "entry" };
+                    line.Text = "entry " + line.Key + " [" + placeholder + "]: " + value;
                     break;
                 case CheckBox checkBox:
-                    text.AppendLine(indent + "check " + name + ": " + (checkBox.IsChecked ? "on" : "off"));
+                    line = new Line { Key = name ?? "check", Text = "check " + (name ?? "check") + ": " + (checkBox.IsChecked ? "on" : "off") };
                     break;
                 case Switch toggle:
-                    text.AppendLine(indent + "switch " + name + ": " + (toggle.IsToggled ? "on" : "off"));
+                    line = new Line { Key = name ?? "switch", Text = "switch " + (name ?? "switch") + ": " + (toggle.IsToggled ? "on" : "off") };
                     break;
-                case ListView list:
-                    text.AppendLine(indent + "list " + name + ":");
-                    DescribeItems(ItemsOf(list).Select((item, i) => (Element)((ITemplatedItemsView<Cell>)list).TemplatedItems[i]), text, indent);
-                    return;
-                case ItemsView items:
-                    text.AppendLine(indent + "list " + name + ":");
-                    DescribeItems(ItemsOf(items).Select(item => Realize(items, item)), text, indent);
-                    return;
-                case View view when IsTappable(view) && name != null && !view.LogicalChildrenContainText():
-                    text.AppendLine(indent + "tap: " + name);
+                case View view when IsTappable(view) && !view.LogicalChildrenContainText():
+                    line = new Line { Key = name ?? ImageName(view) ?? "tap" };
+                    line.Text = "tap: " + line.Key;
                     break;
+            }
+            if (line != null)
+            {
+                line.Element = element;
+                line.Text = indent + line.Text;
+                yield return line;
+            }
+            if (element is SwipeView swipe)
+            {
+                foreach (var item in swipe.LeftItems.Concat(swipe.RightItems).OfType<Element>())
+                    yield return new Line { Key = (item as SwipeItem)?.Text ?? NameOf(item), Text = indent + "swipe: " + ((item as SwipeItem)?.Text ?? NameOf(item)), Element = item };
+            }
+            if (element is ListView || element is ItemsView)
+            {
+                yield return new Line { Key = name ?? "list", Text = indent + "list " + (name ?? "list") + ":", Element = element };
+                var index = 0;
+                foreach (var (item, row) in Rows(element))
+                {
+                    var inner = Lines(row).ToList();
+                    var parts = inner.Select(l => l.Text.Substring(l.Text.IndexOf(": ") + 2));
+                    if (row is TextCell textCell)
+                        parts = new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t));
+                    var current = (element as CarouselView)?.CurrentItem == item ? "> " : "  ";
+                    yield return new Line { Key = null, Text = indent + current + "[" + index++ + "] " + string.Join(" | ", parts), Element = row, Item = item };
+                    foreach (var found in inner)
+                    {
+                        found.Text = null;
+                        yield return found;
+                    }
+                }
+                yield break;
             }
             foreach (var child in Children(element))
-                Describe(root, child, text, indent);
-        }
-
-        private static bool InTappable(Element element)
-        {
-            for (var parent = element.Parent; parent is View view; parent = parent.Parent)
             {
-                if (IsTappable(view))
-                    return true;
+                foreach (var found in Lines(child, indent))
+                    yield return found;
             }
-            return false;
         }
 
         private static string GetText(InputView input)
@@ -256,79 +346,81 @@ namespace ScanPayGo.Host
             return (input as Entry)?.Text ?? (input as Editor)?.Text ?? (input as SearchBar)?.Text;
         }
 
-        private static void DescribeItems(IEnumerable<Element> cells, StringBuilder text, string indent)
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Element, Dictionary<object, Element>> realized = new System.Runtime.CompilerServices.ConditionalWeakTable<Element, Dictionary<object, Element>>();
+
+        /// <summary>
+        /// The rows of a list, groups flattened, each with the element that shows it. A row is
+        /// made from the list's template once per item, so commands act on what was shown.
+        /// </summary>
+        private static IEnumerable<(object, Element)> Rows(Element list)
         {
-            var index = 0;
-            foreach (var cell in cells)
+            var grouped = list is ListView listView ? listView.IsGroupingEnabled : (list as GroupableItemsView)?.IsGrouped == true;
+            var items = ItemsOf(list);
+            if (grouped)
+                items = items.SelectMany(group => ((IEnumerable)group).Cast<object>()).ToList();
+            if (list is ListView plain && !grouped)
             {
-                var row = new StringBuilder();
-                Describe(null, cell is ViewCell viewCell ? viewCell.View : cell, row, "");
-                var parts = row.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Select(l => l.Substring(l.IndexOf(": ") + 2));
-                if (cell is TextCell textCell)
-                    parts = new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t));
-                text.AppendLine(indent + "  [" + index++ + "] " + string.Join(" | ", parts));
+                for (var i = 0; i < items.Count; i++)
+                    yield return (items[i], ((ITemplatedItemsView<Cell>)plain).TemplatedItems[i]);
+                yield break;
+            }
+            var rows = realized.GetOrCreateValue(list);
+            foreach (var item in items)
+            {
+                if (item == null)
+                    continue;
+                if (!rows.TryGetValue(item, out var row))
+                {
+                    row = Realize(list, item);
+                    rows[item] = row;
+                }
+                yield return (item, row);
             }
         }
 
-        private static List<object> ItemsOf(object view)
+        private static List<object> ItemsOf(Element view)
         {
             var source = view is ListView list ? list.ItemsSource : ((ItemsView)view).ItemsSource;
             return source == null ? new List<object>() : source.Cast<object>().ToList();
         }
 
-        private static Element Realize(ItemsView items, object item)
+        private static Element Realize(Element list, object item)
         {
-            var template = items.ItemTemplate;
+            var template = list is ListView listView ? listView.ItemTemplate : ((ItemsView)list).ItemTemplate;
             if (template is DataTemplateSelector selector)
-                template = selector.SelectTemplate(item, items);
+                template = selector.SelectTemplate(item, list);
             if (template == null)
-                return new Label { Text = item?.ToString() };
+                return new Label { Text = item?.ToString(), BindingContext = item, Parent = list };
             var content = template.CreateContent();
             var element = content is ViewCell cell ? cell.View : (Element)content;
             element.BindingContext = item;
-            element.Parent = items;
+            element.Parent = list;
             return element;
         }
 
         /// <summary>
-        /// Every visible element under the front page, popup first.
+        /// The line that a command names: "KEY" is the first line with that key, "KEY #N" the N-th
+        /// (counting from 0), on the popup if one is open, else on the page.
         /// </summary>
-        private static IEnumerable<Element> Visible(Element element)
-        {
-            if (element is VisualElement visual && !visual.IsVisible)
-                yield break;
-            yield return element;
-            foreach (var child in Children(element))
-            {
-                foreach (var found in Visible(child))
-                    yield return found;
-            }
-        }
-
-        private static bool Matches(Element element, string key)
-        {
-            if (NameOf(element) == key)
-                return true;
-            switch (element)
-            {
-                case Button button: return Flat(button.Text) == key;
-                case Label label: return LabelText(label) == key;
-                case Entry entry: return entry.Placeholder == key;
-                case SearchBar searchBar: return searchBar.Placeholder == key;
-            }
-            return false;
-        }
-
-        private static Element Find(string key)
+        private static Line Find(string key)
         {
             var front = Front();
-            return front == null ? null : Visible(front).FirstOrDefault(e => Matches(e, key));
+            if (front == null)
+                return null;
+            var nth = 0;
+            var hash = key.LastIndexOf(" #");
+            if (hash > 0 && int.TryParse(key.Substring(hash + 2), out var n))
+            {
+                nth = n;
+                key = key.Substring(0, hash);
+            }
+            return Lines(front).Where(l => l.Key == key || (l.Element != null && NameOf(l.Element) == key) || (l.Element is Entry e && e.Placeholder == key)).Skip(nth).FirstOrDefault();
         }
 
         private string Type(string key, string value)
         {
-            var element = Find(key);
-            var input = element as InputView ?? (element == null ? null : Visible(element).OfType<InputView>().FirstOrDefault());
+            var line = Find(key);
+            var input = line?.Element as InputView ?? (line == null ? null : Lines(line.Element).Select(l => l.Element).OfType<InputView>().FirstOrDefault());
             switch (input)
             {
                 case Entry entry:
@@ -353,7 +445,15 @@ namespace ScanPayGo.Host
                 ((IMenuItemController)item).Activate();
                 return string.Empty;
             }
-            var element = Find(key);
+            var tab = HeadlessPlatform.VisiblePages().OfType<TabbedPage>().SelectMany(t => t.Children).FirstOrDefault(c => c.Title == key);
+            if (tab != null && TopPopup() == null)
+            {
+                ((TabbedPage)tab.Parent).CurrentPage = tab;
+                return string.Empty;
+            }
+            var element = Find(key)?.Element;
+            if (element is VisualElement visual && HeadlessPlatform.Click(visual))
+                return string.Empty;
             switch (element)
             {
                 case null:
@@ -369,6 +469,9 @@ namespace ScanPayGo.Host
                 case Switch toggle:
                     toggle.IsToggled = !toggle.IsToggled;
                     return string.Empty;
+                case ISwipeItem swipeItem:
+                    swipeItem.OnInvoked();
+                    return string.Empty;
             }
             for (var target = element; target is View view; target = target.Parent)
             {
@@ -378,23 +481,93 @@ namespace ScanPayGo.Host
                     tap.SendTapped(view);
                     return string.Empty;
                 }
+                var command = TouchCommand(view, out var parameter);
+                if (command != null)
+                {
+                    if (command.CanExecute(parameter))
+                        command.Execute(parameter);
+                    return string.Empty;
+                }
             }
             return "not tappable: " + key;
         }
 
         private string Select(string key, int index)
         {
-            var element = Find(key);
-            switch (element)
+            var line = Find(key);
+            var rows = line == null ? new List<(object, Element)>() : Rows(line.Element).ToList();
+            if (index >= rows.Count)
+                return "no row " + index + " in " + key;
+            var item = rows[index].Item1;
+            switch (line.Element)
             {
+                case ListView list when list.IsGroupingEnabled:
+                    var groups = ItemsOf(list);
+                    var group = groups.FindIndex(g => ((IEnumerable)g).Cast<object>().Contains(item));
+                    list.NotifyRowTapped(group, ((IEnumerable)groups[group]).Cast<object>().ToList().IndexOf(item), null);
+                    return string.Empty;
                 case ListView list:
                     list.NotifyRowTapped(index, null);
                     return string.Empty;
+                case SelectableItemsView items when items.SelectionMode == SelectionMode.Multiple:
+                    if (items.SelectedItems.Contains(item))
+                        items.SelectedItems.Remove(item);
+                    else
+                        items.SelectedItems.Add(item);
+                    return string.Empty;
                 case SelectableItemsView items:
-                    items.SelectedItem = ItemsOf(items)[index];
+                    items.SelectedItem = item;
                     return string.Empty;
             }
             return "no list: " + key;
+        }
+
+        /// <summary>
+        /// The camera reads a code: a full-screen scan waiting for one takes it, else the scanner
+        /// views on the front page.
+        /// </summary>
+        private string Scan(string code)
+        {
+            if (ScanPayGo.Extensions.Rod.RodDeviceHelper.IsRodDevice(device, model))
+            {
+                // The device's own scanner: DataWedge sends the code as a broadcast.
+                var intent = new Android.Content.Intent("MelriVik.Moto.TC55");
+                intent.PutExtra("com.motorolasolutions.emdk.datawedge.data_string", code);
+                intent.PutExtra("com.motorolasolutions.emdk.datawedge.label_type", code.Length == 13 ? "LABEL-TYPE-EAN13" : "LABEL-TYPE-QRCODE");
+                Android.App.Application.Context.SendBroadcast(intent);
+                return string.Empty;
+            }
+            var waiting = ZXing.Mobile.MobileBarcodeScanner.OpenScanners;
+            if (waiting.Count > 0)
+                return waiting[0].SendScan(code) ? string.Empty : "not read";
+            var front = Front();
+            var read = false;
+            foreach (var view in ZXing.Net.Mobile.Forms.ZXingScannerView.ScanningViews.ToList())
+            {
+                if (Lines(front).Any(l => l.Element == view) || Visible(front).Contains(view))
+                    read |= view.SendScan(code);
+            }
+            return read ? string.Empty : "no scanner on screen";
+        }
+
+        private static IEnumerable<Element> Visible(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                yield break;
+            yield return element;
+            foreach (var child in Children(element))
+            {
+                foreach (var found in Visible(child))
+                    yield return found;
+            }
+            if (element is ListView || element is ItemsView)
+            {
+                foreach (var (item, row) in Rows(element))
+                {
+                    foreach (var found in Visible(row))
+                        yield return found;
+                }
+            }
         }
 
         private string Answer(string text)
@@ -417,6 +590,11 @@ namespace ScanPayGo.Host
                 }
                 return string.Empty;
             }
+            if (Android.App.UserRequests.Pending.Count > 0)
+            {
+                Android.App.UserRequests.Pending[0].Answer(text);
+                return string.Empty;
+            }
             if (TopPopup() != null)
                 return Tap(text);
             return "nothing to answer";
@@ -429,11 +607,16 @@ namespace ScanPayGo.Host
                 Answer(null);
                 return;
             }
+            if (ZXing.Mobile.MobileBarcodeScanner.OpenScanners.Count > 0)
+            {
+                ZXing.Mobile.MobileBarcodeScanner.OpenScanners[0].Cancel();
+                return;
+            }
             var popup = TopPopup();
             if (popup != null)
             {
                 if (!popup.SendBackButtonPressed())
-                    PopupNavigation.Instance.PopAsync();
+                    PopupNavigation.Instance.RemovePageAsync((PopupPage)popup);
                 return;
             }
             var main = Application.Current.MainPage;

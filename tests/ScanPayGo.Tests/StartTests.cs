@@ -6,8 +6,18 @@ using Xunit;
 
 namespace ScanPayGo.Tests
 {
-    public class StartTests
+    /// <summary>
+    /// The app started in the headless host against the commerce service, as a user works it.
+    /// </summary>
+    public class StartTests : IClassFixture<CommerceServiceFixture>
     {
+        protected readonly CommerceServiceFixture service;
+
+        public StartTests(CommerceServiceFixture service)
+        {
+            this.service = service;
+        }
+
         public static string NewDataFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "spg-" + Path.GetRandomFileName());
@@ -15,25 +25,65 @@ namespace ScanPayGo.Tests
             return folder;
         }
 
+        /// <summary>
+        /// Starts the app with the walkthrough and the terms already done, on its home page.
+        /// </summary>
+        protected Phone StartAtHome(string data = null)
+        {
+            var phone = Phone.Start(service.Url, data ?? NewDataFolder(), "64.13,-21.90");
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            for (var i = 0; i < 2; i++)
+            {
+                phone.Do("tap CheckBoxChecked");
+                phone.Do("tap continue");
+            }
+            return phone;
+        }
+
+        protected static Phone LogIn(Phone phone, string user, string password)
+        {
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap \"Log In\"");
+            phone.Do("tap \"Sign in\"");
+            phone.Do("type UserField " + user);
+            phone.Do("type PasswordField " + password);
+            phone.Do("tap Log-In");
+            return phone;
+        }
+
         [Fact]
-        public void AppStartsOnItsFirstPageAndShowsAnErrorWhenNoServiceAnswers()
+        public void AppStartsOnItsFirstPageWhenNoServiceAnswers()
         {
             var phone = Phone.Start(CommerceServiceFixture.DeadUrl(), NewDataFolder());
             var screen = phone.Show();
-            Assert.Contains("entry UserField [Username]:", screen);
-            Assert.Contains("button: Log-In", screen);
-            Assert.Contains("tap: Continue as guest", screen);
+            Assert.StartsWith("== WelcomePage", screen);
+            Assert.Contains("button: Next", screen);
+            Assert.Empty(phone.Errors);
+        }
 
-            phone.Do("type UserField tom");
-            phone.Do("type PasswordField secret");
-            Assert.Contains("entry PasswordField [Password]: ******", phone.Show());
-            phone.Do("tap Log-In");
-            screen = phone.Show();
-            Assert.Contains("popup:", screen);
-            Assert.Contains("label: Logging in", screen);
+        [Fact]
+        public void FirstRunGoesThroughWalkthroughAndTermsToHomeAndLaterStraightHome()
+        {
+            var data = NewDataFolder();
+            var phone = Phone.Start(service.Url, data, "64.13,-21.90");
+            Assert.Contains("Introducing ScanPayGo", phone.Show());
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            Assert.Contains("label: Terms and Conditions", phone.Show());
+            phone.Do("tap continue");
+            Assert.Contains("label: Terms and Conditions", phone.Show());
+            phone.Do("tap CheckBoxChecked");
+            phone.Do("tap continue");
+            Assert.Contains("label: Privacy policy", phone.Show());
+            phone.Do("tap CheckBoxChecked");
+            phone.Do("tap continue");
+            Assert.Contains("tabs: [Shop] | Items | More Info On Item", phone.Show());
 
-            phone.Do("answer Ok");
-            Assert.DoesNotContain("popup:", phone.Show());
+            phone = Phone.Start(service.Url, data, "64.13,-21.90");
+            Assert.Contains("tabs: [Shop] | Items | More Info On Item", phone.Show());
             Assert.Empty(phone.Errors);
         }
     }

@@ -36,7 +36,7 @@ namespace ScanPayGo.Utils
             CrossSettings.Current.AddOrUpdateValue(key, value);
         }
 
-        public static bool GetBool(string key, bool defaultValue)
+        public static bool GetBool(string key, bool defaultValue = false)
         {
             return CrossSettings.Current.GetValueOrDefault(key, defaultValue);
         }

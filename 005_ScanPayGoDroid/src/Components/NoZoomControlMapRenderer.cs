@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Gms.Maps;
 using Xamarin.Forms.Maps.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(MelriVik.Omni.Domain.DataModel.ScanPayGo.Components.NoZoomControlMap), typeof(ScanPayGo.Droid.Components.NoZoomControlMapRenderer))]
 namespace ScanPayGo.Droid.Components
 {
     public class NoZoomControlMapRenderer : MapRenderer

@@ -11,6 +11,10 @@ using Xamarin.Facebook.Login;
 using static Xamarin.Facebook.GraphRequest;
 using static Xamarin.Forms.Button;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScanPayGo.Droid.Login.AndroidFacebookLoginService))]
+[assembly: Xamarin.Forms.Dependency(typeof(ScanPayGo.Droid.Login.AndroidGoogleLoginService))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ScanPayGo.Views.FacebookLoginButton), typeof(ScanPayGo.Droid.Login.AndroidFacebookLoginButton))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ScanPayGo.Views.GoogleLoginButton), typeof(ScanPayGo.Droid.Login.AndroidGoogleLoginButton))]
 namespace ScanPayGo.Droid.Login
 {
     public class AndroidFacebookLoginService : Java.Lang.Object, IFacebookLoginService, IFacebookCallback, IGraphJSONObjectCallback
@@ -94,7 +98,7 @@ namespace ScanPayGo.Droid.Login
         {
             try
             {
-                Android.Gms.Auth.Api.SignIn.GoogleSignInAccount account = (Android.Gms.Auth.Api.SignIn.GoogleSignInAccount)Android.Gms.Auth.Api.SignIn.GoogleSignIn.GetSignedInAccountFromIntent(data).GetResult(Class);
+                Android.Gms.Auth.Api.SignIn.GoogleSignInAccount account = (Android.Gms.Auth.Api.SignIn.GoogleSignInAccount)Android.Gms.Auth.Api.SignIn.GoogleSignIn.GetSignedInAccountFromIntent(data).GetResult(Java.Lang.Class.FromType(typeof(Android.Gms.Common.Apis.ApiException)));
 
                 //returns the account stuff
                 if (account != null)

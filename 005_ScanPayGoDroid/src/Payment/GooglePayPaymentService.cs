@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScanPayGo.Droid.Payment.GooglePayPaymentService))]
 namespace ScanPayGo.Droid.Payment
 {
     public class GooglePayPaymentService : Java.Lang.Object, IPlatformPayment

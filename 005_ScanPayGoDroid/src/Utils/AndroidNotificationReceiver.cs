@@ -4,6 +4,7 @@ using Android.Content;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using static MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.BarcodeScannedEventArgs;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScanPayGo.Droid.Utils.AndroidNotificationReceiver))]
 namespace ScanPayGo.Droid.Utils
 {
     public class AndroidNotificationReceiver : INotificationReceiver

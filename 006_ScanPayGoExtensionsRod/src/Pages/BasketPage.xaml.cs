@@ -56,7 +56,7 @@ namespace ScanPayGo.Extensions.Rod.Pages
             // A null order means the basket could not be calculated, so the page stays put.
             if (order != null)
             {
-                await Navigation.PushAsync(PageGenerator.GetPage(PageType.Checkout, order));
+                await Navigation.PushAsync(PageGenerator.GetPage(PageType.PaymentPage, new object[] { order }));
             }
         }
     }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -287,6 +288,7 @@ namespace Xamarin.Forms.Platform.Android
     public static class HeadlessPlatform
     {
         private static List<Page> visible = new List<Page>();
+        private static ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
 
         public static HeadlessDispatcher Dispatcher { get; private set; }
 
@@ -297,6 +299,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Install()
         {
+            ForgetPlatformServices();
+            global::Android.App.UserRequests.Pending.Clear();
+            renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
             Dispatcher = new HeadlessDispatcher();
             SynchronizationContext.SetSynchronizationContext(Dispatcher);
             Device.PlatformServices = new HeadlessPlatformServices(Dispatcher);
@@ -309,6 +314,59 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Subscribe<Page, AlertArguments>(Dispatcher, Page.AlertSignalName, (page, args) => Dialogs.Add(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(Dispatcher, Page.ActionSheetSignalName, (page, args) => Dialogs.Add(args));
             MessagingCenter.Subscribe<Page, PromptArguments>(Dispatcher, Page.PromptSignalName, (page, args) => Dialogs.Add(args));
+        }
+
+        /// <summary>
+        /// A new boot starts as a new process does: the platform services that DependencyService
+        /// built for an earlier boot are dropped, so they are built again for the new activity.
+        /// </summary>
+        private static void ForgetPlatformServices()
+        {
+            var field = typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.NonPublic | BindingFlags.Static);
+            if (field?.GetValue(null) is System.Collections.IDictionary implementations)
+            {
+                foreach (var data in implementations.Values.Cast<object>().Where(d => d != null))
+                {
+                    var flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+                    var type = (Type)data.GetType().GetProperty("ImplementorType", flags).GetValue(data);
+                    if (type != null && !type.IsAbstract)
+                        data.GetType().GetProperty("GlobalInstance", flags).SetValue(data, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The renderers an assembly exports with [assembly: ExportRenderer].
+        /// </summary>
+        internal static IEnumerable<HandlerAttribute> ExportedRenderers(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetCustomAttributes<ExportRendererAttribute>().ToList();
+            }
+            catch (Exception)
+            {
+                return Enumerable.Empty<HandlerAttribute>();
+            }
+        }
+
+        /// <summary>
+        /// Clicks the native view of the renderer that the app exports for the element's type, as
+        /// a finger on the screen does; the renderer is made on the first click. False when the
+        /// app exports no renderer for the element.
+        /// </summary>
+        public static bool Click(VisualElement element)
+        {
+            if (!renderers.TryGetValue(element, out var renderer))
+            {
+                var type = Registrar.Registered.GetHandlerTypeForObject(element);
+                if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type))
+                    return false;
+                renderer = (IVisualElementRenderer)Activator.CreateInstance(type, Forms.Context);
+                renderer.SetElement(element);
+                renderers.Add(element, renderer);
+            }
+            return renderer.View?.PerformClick() ?? false;
         }
 
         /// <summary>

@@ -139,7 +139,11 @@ namespace XF.Material.Forms.UI
                 field.entry.Text = (string)newValue;
             }
 
-            field.TextChanged?.Invoke(field, new TextChangedEventArgs((string)oldValue, (string)newValue));
+            // An empty field that gets an empty text shows no change, so no event is raised.
+            if (!string.IsNullOrEmpty((string)oldValue) || !string.IsNullOrEmpty((string)newValue))
+            {
+                field.TextChanged?.Invoke(field, new TextChangedEventArgs((string)oldValue, (string)newValue));
+            }
         }
 
         private void ApplyInputType()

@@ -78,7 +78,7 @@ namespace ScanPayGo.Extensions.OpenGate
 
                     if (AppData.ScanPayGoAppSetup.CustomerSurveyEnabled)
                     {
-                        await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AnonymousLoyaltyCustomerSurvey));
+                        await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ExperiencePage));
                     }
                     else
                     {
@@ -114,7 +114,7 @@ namespace ScanPayGo.Extensions.OpenGate
                 PreferenceUtils.SetBool("StartScanning", false);
                 // Replaces the whole navigation stack, so the gate page cannot be returned to with
                 // Back.
-                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoTabPage));
+                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoScanner));
                 (this.BindingContext as OpenGateQrCodeModel).StopTimer();
             }
         }

@@ -48,7 +48,7 @@ namespace ScanPayGo.Pages.Base
         public async void HandleUiException(Exception ex, string title = "", string message = "", string buttonMessage = "", Action onButtonClicked = null)
         {
             if (ex == null)
-                await LogContext.Log(new Log { LogLevel = LogLevel.Error, Message = message });
+                await LogContext.Log(new MelriVik.Omni.Domain.DataModel.Base.Log.Log { LogLevel = LogLevel.Error, Message = message });
             else
                 await LogContext.Log(ex);
 

@@ -55,12 +55,12 @@ namespace ScanPayGo.Pages.Checkout
 
             if (AppData.ScanPayGoAppSetup.CustomerSurveyEnabled)
             {
-                await Navigation.PushAsync(PageGenerator.GetPage(PageType.CustomerSurvey));
+                await Navigation.PushAsync(PageGenerator.GetPage(PageType.ExperiencePage));
             }
             else
             {
                 // Replacing MainPage discards the checkout navigation stack.
-                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Start));    
+                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));    
             }      
         }
     }

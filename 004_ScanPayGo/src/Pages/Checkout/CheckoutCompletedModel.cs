@@ -82,14 +82,14 @@ namespace ScanPayGo.Pages.Checkout
             // navigation starts before the transactions page is pushed. When Done has already
             // replaced MainPage, the push lands on the new home stack.
             Done();
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.Transaction));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.HistoryPage));
 
         }
 
         public void LoadConfirmationText(CheckoutPaymentStatus paymentStatus)
         {
-            // Every status other than PAID counts as an order to be finished at a till.
-            if (paymentStatus == CheckoutPaymentStatus.PAID)
+            // Every status other than PaymentComplete counts as an order to be finished at a till.
+            if (paymentStatus == CheckoutPaymentStatus.PaymentComplete)
             {
                 ConfirmationTitle = AppResources.CheckoutCompletedPage_Confirmed;
                 ConfirmationText = AppResources.CheckoutCompletedPage_ReceiptSent;
@@ -110,13 +110,13 @@ namespace ScanPayGo.Pages.Checkout
             AppData.Basket.Clear();
             if (AppData.ScanPayGoAppSetup.CustomerSurveyEnabled)
             {
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.CustomerSurvey));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ExperiencePage));
             }
             else
             {
                 // Replacing MainPage with a new NavigationPage drops the whole navigation stack,
                 // so Back cannot return to the checkout pages.
-                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Home));
+                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
             }
         }
 

@@ -1,4 +1,3 @@
-using ScanPayGo.Controls;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

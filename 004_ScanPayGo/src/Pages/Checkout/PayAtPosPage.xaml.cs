@@ -3,7 +3,7 @@ using System.Timers;
 using MelriVik.Omni.Domain.DataModel.Base.SalesEntries;
 using ScanPayGo.Pages.Base;
 using ScanPayGo.Routing;
-using ScanPayGo.Utils.AppData;
+using static ScanPayGo.Utils.AppData;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -68,9 +68,9 @@ namespace ScanPayGo.Pages.Checkout
             {
                 // A true result means the order was not paid.
                 if (await ((PayAtPosModel)BindingContext).CheckOrder())
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.POSOrderButNotPaid, ((PayAtPosModel)BindingContext).SalesEntry));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckBasketPage, new object[] { ((PayAtPosModel)BindingContext).SalesEntry }));
                 else
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutComplete, ((PayAtPosModel)BindingContext).SalesEntry, CheckoutCompletedPage.CheckoutPaymentStatus.PaymentAtPos));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { ((PayAtPosModel)BindingContext).SalesEntry, CheckoutCompletedPage.CheckoutPaymentStatus.PaymentAtPos }));
             });
         }
     }

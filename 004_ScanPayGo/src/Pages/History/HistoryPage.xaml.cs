@@ -1,8 +1,6 @@
 using ScanPayGo.Converters;
-using ScanPayGo.Pages.ProductCatalog;
 using ScanPayGo.Routing;
 using ScanPayGo.Strings;
-using ScanPayGo.Styles;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -33,7 +31,7 @@ namespace ScanPayGo.Pages.History
             // SelectedSalesEntry is cleared before navigating so the same purchase can be tapped
             // again on return; clearing it raises SelectionChanged once more, which the null check
             // stops.
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.TransactionDetail, navigateEntry.Id));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.SalesEntryPage, new object[] { navigateEntry.Id }));
         }
     }
 }

@@ -14,7 +14,6 @@ using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
 using Rg.Plugins.Popup.Services;
 using ScanPayGo.Extensions;
 using ScanPayGo.Pages.Base;
-using ScanPayGo.Pages.ShoppingLists;
 using ScanPayGo.Strings;
 using ScanPayGo.Utils;
 using ScanPayGo.Views;

@@ -1,15 +1,11 @@
-using LSOmni.Common.Util;
 using MelriVik.Omni.Domain.DataModel.Base;
 using MelriVik.Omni.Domain.DataModel.Loyalty.POSEntries;
-using ScanPayGo.Controls;
 using ScanPayGo.Pages.Base;
-using ScanPayGo.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ScanPayGo.Pages.History
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesEntryPage : ContentPage
     {
         /// <summary>

@@ -8,15 +8,8 @@ using ScanPayGo.Strings;
 
 namespace ScanPayGo.Pages.History
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesEntryPage : ContentPage
     {
-
-        public SalesEntryPage ()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Looks up a resource on this page first, then on the application; a key found in neither
         /// gives null, so the casts of value-type resources such as colors throw on a missing key.
@@ -43,8 +36,8 @@ namespace ScanPayGo.Pages.History
             };
             // Cast to Color because the resource comes back as object; a missing
             // "ClickEffectColor" fails here when the cell is built.
-            grid.SetValue(TouchEffect.PressedBackgroundColorProperty, (Color)FindResource("ClickEffectColor"));
-            grid.SetValue(TouchEffect.NativeAnimationProperty, true);
+            grid.SetValue(Xamarin.CommunityToolkit.Effects.TouchEffect.PressedBackgroundColorProperty, (Color)FindResource("ClickEffectColor"));
+            grid.SetValue(Xamarin.CommunityToolkit.Effects.TouchEffect.NativeAnimationProperty, true);
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(48) });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });

@@ -20,6 +20,8 @@ namespace ScanPayGo.Pages.History
             // returns null and DocumentRegTime is then read.
             Title = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == salesEntryID).DocumentRegTime.ToShortDateString();
             InitializeComponent();
+            SalesEntryDetailView.ItemTemplate = new DataTemplate(CreateSalesEntryCell);
+            ShoppingListsView.ItemTemplate = CreateSalesEntryTemplate();
 
             ((SalesEntryModel)BindingContext).LoadSalesEntry(salesEntryID);
         }
@@ -131,8 +133,7 @@ namespace ScanPayGo.Pages.History
         }
         void ItemTapped(object sender, EventArgs e)
         {
-            var myEvent = ((TappedEventArgs)e);
-            String listId = (myEvent.Parameter).ToString();
+            String listId = e is ItemTappedEventArgs itemTapped ? ((SalesEntryLine)itemTapped.Item).Id : ((TappedEventArgs)e).Parameter.ToString();
 
             var sel = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId);
             if (sel.IsChecked)

@@ -14,6 +14,7 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 using TabbedPage = Xamarin.Forms.TabbedPage;
+using Application = Xamarin.Forms.Application;
 
 namespace ScanPayGo.Pages.Home
 {
@@ -109,15 +110,15 @@ namespace ScanPayGo.Pages.Home
                 return;
             }
 
-            var pageS = PageGenerator.GetPage(PageType.ScanPage);
+            var pageS = PageGenerator.GetPage(PageType.ScanPayGoSelectStorePage);
             pageS.IconImageSource = "scanner.png";
             pageS.Title = AppResources.App_Shop;
 
-            var pageH = PageGenerator.GetPage(PageType.ItemHierarchyPage);
+            var pageH = PageGenerator.GetPage(PageType.ShoppingListPage);
             pageH.IconImageSource = "shopping_list.png";
             pageH.Title = "Lists";
 
-            var pageI = PageGenerator.GetPage(PageType.ShoppingListPage);
+            var pageI = PageGenerator.GetPage(PageType.ItemCategoryPage);
             pageI.IconImageSource = "products.png";
             pageI.Title = "Items";
 

@@ -44,9 +44,9 @@ namespace ScanPayGo.Pages.ItemCategories
             var itemcategory = ((ItemCategoryModel)BindingContext).SelectedItemCategory;
 
             // The SelectedItem binding is two-way, so the model already holds the tapped category
-            // when this handler runs; the pushed page is another ItemCategoryPage for that
+            // when this handler runs; the pushed page is the product group page for that
             // category.
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemCategoryPage ,itemcategory));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.ProductGroupPage, new object[] { itemcategory }));
 
         }
 
@@ -55,7 +55,7 @@ namespace ScanPayGo.Pages.ItemCategories
             var searchResult = ((ItemCategoryModel) BindingContext).SelectedSearchResult;
 
             // Results open in AddToShoppingList mode, looked up by item id.
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage, ItemDetailPage.ItemDetailIdentifierType.ItemId, searchResult.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage, new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, searchResult.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
         }
     }
 }

@@ -42,8 +42,8 @@ namespace ScanPayGo.Pages.ItemCategories
 
 			// SelectedSearchResult is read from the model through the TwoWay binding, not from the
 			// event arguments.
-			await Navigation.PushAsync(PageGenerator.GetPage(PageType.ITEM_DETAIL,
-				ItemDetailPage.ItemDetailIdentifierType.ItemId, page.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList));
+			await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
+				new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, page.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
 		}
 
 		private async void
@@ -51,8 +51,8 @@ namespace ScanPayGo.Pages.ItemCategories
 		{
 			var page = ((ProductGroupModel) BindingContext).SelectedItem;
 
-			await Navigation.PushAsync(PageGenerator.GetPage(PageType.ITEM_DETAIL,
-				ItemDetailPage.ItemDetailIdentifierType.ItemId, page.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList));
+			await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
+				new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, page.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
 		}
 	}
 }

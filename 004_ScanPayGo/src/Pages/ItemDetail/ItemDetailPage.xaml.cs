@@ -12,6 +12,25 @@ namespace ScanPayGo.Pages.ItemDetail
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItemDetailPage : ContentPage
     {
+        /// <summary>
+        /// Selects how the identifier passed to the constructor is read.
+        /// </summary>
+        public enum ItemDetailIdentifierType
+        {
+            ItemId,
+            Barcode
+        }
+
+        /// <summary>
+        /// Flags enum, so one mode can show both the add-to-list and the add-to-basket button.
+        /// </summary>
+        [Flags]
+        public enum ItemDetailMode
+        {
+            AddToShoppingList = 1 << 0,
+            AddToBasket = 1 << 1
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();

@@ -4,8 +4,6 @@ using MelriVik.Omni.Domain.Services.Loyalty.Items;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
 using ScanPayGo.Pages.Base;
-using ScanPayGo.Pages.ItemList;
-using ScanPayGo.Services;
 using ScanPayGo.Strings;
 using ScanPayGo.Utils;
 using Xamarin.Forms;

@@ -84,7 +84,7 @@ namespace ScanPayGo.Pages.ItemHierarchy
                 }
                 else
                 {
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetail,
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
                         new object[]
                         {
                             ItemDetailPage.ItemDetailIdentifierType.ItemId, selection.Id,
@@ -148,7 +148,7 @@ namespace ScanPayGo.Pages.ItemHierarchy
             }
             else
             {
-                await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetail,
+                await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
                     new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, selection.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
             }
         }
@@ -258,7 +258,7 @@ namespace ScanPayGo.Pages.ItemHierarchy
                 }
                 else
                 {
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetail,
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
                         new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, selection[0].Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
                 }
             }

@@ -1,5 +1,4 @@
 using ScanPayGo.Pages.Base;
-using ScanPayGo.Pages.Menu;
 using ScanPayGo.Utils;
 using System;
 using System.Collections.ObjectModel;

@@ -1,7 +1,4 @@
-using ScanPayGo.Pages.Menu;
 using ScanPayGo.Pages.Offers;
-using ScanPayGo.R;
-using ScanPayGo.Services;
 using ScanPayGo.Strings;
 using ScanPayGo.Views;
 using System;

@@ -131,7 +131,7 @@ namespace ScanPayGo.Pages.Login
                        bool answer = await App.Current.MainPage.DisplayAlert(Strings.AppResources.LoginPage_AccountNotFound, Strings.AppResources.LoginPage_CreateAccountQuestion, Strings.AppResources.App_Yes, Strings.AppResources.App_No);
                        if (answer)
                        {
-                           await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.Account, new string[] { authenticator, userId, email, name }));
+                           await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.SocialLoginInfoPage, new string[] { authenticator, userId, email, name, "" }));
                        }
                    });
                 }

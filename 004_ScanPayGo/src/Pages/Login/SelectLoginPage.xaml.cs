@@ -86,12 +86,12 @@ namespace ScanPayGo.Pages.Login
 
         async void NormalLoginButtonClicked(object sender, System.EventArgs e)
         {
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.Login));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.LoginPage));
         }
 
         async void RafraenSkilriki_OnClicked(object sender, System.EventArgs e)
         {
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.RafraenSkilriki));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.RafraenSkilrikiLogin));
         }
 
         void GoogleLoginButtonClicked(object sender, System.EventArgs e)

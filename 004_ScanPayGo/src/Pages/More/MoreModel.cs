@@ -90,7 +90,7 @@ namespace ScanPayGo.Pages.More
 
         private async void OpenUserPage()
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddUserPage));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ProfilePage));
         }
 
         private async void LoadHistoryScreen(object obj)
@@ -102,22 +102,22 @@ namespace ScanPayGo.Pages.More
                     AppResources.ResourceManager.GetString("MorePage_UserNotLoggedInDetail"),
                     AppResources.ResourceManager.GetString("App_Ok"));
             else
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.TransactionHistoryView));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.HistoryPage));
         }
 
         private async void LoadStores(object obj)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.StoresView));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.StoreMapPage));
         }
 
         private async void LoadOffersScreen(object obj)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OfferView));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OfferPage));
         }
 
         private async void LoadSettings()
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.SettingsView));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.SettingsPage));
         }
 
         /// <summary>

@@ -25,15 +25,15 @@ namespace ScanPayGo.Pages.More
                 // method; otherwise Audkenni is used if enabled, else the plain login page.
                 if (MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup.GoogleLoginEnabled || MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup.FacebookLoginEnabled || MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup.AppleLoginEnabled)
                 {
-                    Navigation.PushAsync(PageGenerator.GetPage(PageType.ChooseLoginMethod));
+                    Navigation.PushAsync(PageGenerator.GetPage(PageType.SelectLoginPage));
                 }
                 else if (MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup.AudkenniLoginEnabled)
                 {
-                    Navigation.PushAsync(PageGenerator.GetPage(PageType.AudkenniLogin));
+                    Navigation.PushAsync(PageGenerator.GetPage(PageType.RafraenSkilrikiLogin));
                 }
                 else
                 {
-                    Navigation.PushAsync(PageGenerator.GetPage(PageType.Login));
+                    Navigation.PushAsync(PageGenerator.GetPage(PageType.LoginPage));
                 }
             }
             else

@@ -40,7 +40,7 @@ namespace ScanPayGo.Pages.Offers
         /// </summary>
         private async void DisplayOffer(object OfferId)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.Offer, OfferId.ToString()));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OfferDetailPage, new object[] { OfferId.ToString() }));
         }
 
         #region Model

@@ -26,22 +26,5 @@ namespace ScanPayGo.Pages.Offers
             ((OfferModel)BindingContext).LoadOffersAsync();
             #pragma warning restore CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
         }
-
-        #region EventHandlers
-
-        /// <summary>
-        /// Row taps also run OfferPressed through the TouchEffect command; this handler pushes the
-        /// detail page itself.
-        /// </summary>
-        private async void OffersItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            var offer = e.Item as PublishedOffer;
-
-            // Assumes every tapped item is a PublishedOffer; any other item type makes offer null
-            // here.
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.OfferDetails, new[] { offer.Id }));
-        }
-
-        #endregion
     }
 }

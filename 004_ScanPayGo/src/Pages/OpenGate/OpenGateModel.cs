@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using MelriVik.Omni.Domain.DataModel.Base.Setup;
+using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using MelriVik.Omni.Domain.Services.Loyalty.Stores;
 using MelriVik.Omni.Domain.Services.ScanPayGo.Setup;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
@@ -138,6 +139,7 @@ namespace ScanPayGo.Pages.OpenGate
                 // AppData is written only after a non-null setup arrives, so a failure leaves the
                 // previous setup and store in place.
                 AppData.ScanPayGoAppSetup = scanPayGoSetup;
+                ScanPayGoAppData.AppSetup = scanPayGoSetup;
                 AppData.ScanPayGoStore = selectedStore;
             }
             catch (Exception e)

@@ -97,7 +97,7 @@ namespace ScanPayGo.Pages.OpenGate
             // shopper stays on this page.
             if (await ((OpenGateModel)BindingContext).LoadScanPayGoAppData())
             {
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ScannedOnScreen, false, false), true);
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { false, false }), true);
             }
         }
 
@@ -118,14 +118,14 @@ namespace ScanPayGo.Pages.OpenGate
         {
             if (await ((OpenGateModel)BindingContext).LoadScanPayGoAppData())
             { 
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ScannedOnScreen, false, false), true);
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { false, false }), true);
             }
         }
         async void LeaveStore(object sender, EventArgs e)
         {
             // The second argument is true here and false when entering, and it is the only
             // difference from the enter path.
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ScannedOnScreen, true, false), true);
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, false }), true);
         }
         void SelectDifferentStore(object sender, EventArgs e)
         {
@@ -136,7 +136,7 @@ namespace ScanPayGo.Pages.OpenGate
 
         async void AddCreditCard(object sender, EventArgs e)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddCreditCard));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage));
         }
     }
 }

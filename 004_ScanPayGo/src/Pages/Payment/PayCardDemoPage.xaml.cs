@@ -30,11 +30,11 @@ namespace ScanPayGo.Pages.Payment
                 SaveCardInformation();
                 if (await ((PayCardDemoModel)BindingContext).CheckOrder())
                 {
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.OrderConfirmation, ((PayCardDemoModel)BindingContext).SalesEntry));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckBasketPage, new object[] { ((PayCardDemoModel)BindingContext).SalesEntry }));
                 }
                 else
                 {
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.OrderPending, ((PayCardDemoModel)BindingContext).SalesEntry));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { ((PayCardDemoModel)BindingContext).SalesEntry }));
                 }
             }
         }

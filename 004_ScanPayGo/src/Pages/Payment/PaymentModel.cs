@@ -489,7 +489,7 @@ namespace ScanPayGo.Pages.Payment
             }
             else
             {
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddCardPage));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage));
             }
         }
 
@@ -824,7 +824,7 @@ namespace ScanPayGo.Pages.Payment
                 order.OrderPayments = orderPayments;
                 salesEntry = await basketService.OrderCreateAsync(order);
 
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OrderCreated, salesEntry));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { salesEntry }));
             }
             catch (Exception x)
             {
@@ -884,7 +884,7 @@ namespace ScanPayGo.Pages.Payment
 
                 salesEntry = await basketService.OrderCreateAsync(order);
 
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OrderCreated, salesEntry));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { salesEntry }));
             }
             catch (Exception x)
             {

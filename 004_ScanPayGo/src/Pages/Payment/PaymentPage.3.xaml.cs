@@ -9,6 +9,8 @@ namespace ScanPayGo.Pages.Payment
     {
         private sealed partial class PaymentLineTemplate
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one row as a single-row grid: the badge sits in column 0, the picture in
             /// column 1, the text stack in column 2 and the amount in column 3. The second row is

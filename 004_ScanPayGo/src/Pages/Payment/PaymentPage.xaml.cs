@@ -3,7 +3,6 @@ using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using Rg.Plugins.Popup.Services;
 using ScanPayGo.Converters;
 using ScanPayGo.Extensions;
-using ScanPayGo.Pages.Shopping;
 using ScanPayGo.Routing;
 using ScanPayGo.Strings;
 using ScanPayGo.Utils;
@@ -21,6 +20,7 @@ namespace ScanPayGo.Pages.Payment
         public PaymentPage(MelriVik.Omni.Domain.DataModel.Loyalty.Orders.Order order)
         {
             InitializeComponent();
+            BasketCollectionView.ItemTemplate = new DataTemplate(new PaymentLineTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             (BindingContext as PaymentModel).Order = order;
             (BindingContext as PaymentModel).PayWithLoyaltyPointsAvailability();
         }
@@ -58,7 +58,7 @@ namespace ScanPayGo.Pages.Payment
         {
             if (await (BindingContext as PaymentModel).PostOrderWithoutPayment())
             {
-                await Navigation.PushAsync(PageType.Receipt.GetPage((BindingContext as PaymentModel).SalesEntry));
+                await Navigation.PushAsync(PageGenerator.GetPage(PageType.PayAtPosPage, new object[] { (BindingContext as PaymentModel).SalesEntry }));
             }
         }
 
@@ -68,9 +68,9 @@ namespace ScanPayGo.Pages.Payment
             {
                 if (ScanPayGoAppData.AppSetup.CloseGateEnabled)
                     await Application.Current.MainPage.Navigation.PushAsync(
-                        PageType.ThankYouWithCloseExit.GetPage(true, true));
+                        PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, true }));
                 else
-                    await Navigation.PushAsync(PageType.ThankYou.GetPage((BindingContext as PaymentModel).SalesEntry));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { (BindingContext as PaymentModel).SalesEntry }));
             }
         }
 
@@ -118,12 +118,12 @@ namespace ScanPayGo.Pages.Payment
                         }
 
                         if (await (BindingContext as PaymentModel).CheckOrder())
-                            await Navigation.PushAsync(PageType.ConfirmOrderForDiscount.GetPage((BindingContext as PaymentModel).SalesEntry));
+                            await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckBasketPage, new object[] { (BindingContext as PaymentModel).SalesEntry }));
                         else if (ScanPayGoAppData.AppSetup.CloseGateEnabled)
                             await Application.Current.MainPage.Navigation.PushAsync(
-                                PageType.ThankYouWithCloseExit.GetPage(true, true));
+                                PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, true }));
                         else
-                            await Navigation.PushAsync(PageType.ThankYou.GetPage((BindingContext as PaymentModel).SalesEntry));
+                            await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { (BindingContext as PaymentModel).SalesEntry }));
                     }
                 }
             }
@@ -242,12 +242,12 @@ namespace ScanPayGo.Pages.Payment
                     if (await (BindingContext as PaymentModel).PostOrderWithCard(orderPayment))
                     {
                         if (await (BindingContext as PaymentModel).CheckOrder())
-                            await Navigation.PushAsync(PageType.ConfirmOrderForDiscount.GetPage((BindingContext as PaymentModel).SalesEntry));
+                            await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckBasketPage, new object[] { (BindingContext as PaymentModel).SalesEntry }));
                         else if (ScanPayGoAppData.AppSetup.CloseGateEnabled)
                             await Application.Current.MainPage.Navigation.PushAsync(
-                                PageType.ThankYouWithCloseExit.GetPage(true, true));
+                                PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, true }));
                         else
-                            await Navigation.PushAsync(PageType.ThankYou.GetPage((BindingContext as PaymentModel).SalesEntry));
+                            await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutCompletedPage, new object[] { (BindingContext as PaymentModel).SalesEntry }));
                     }
                 }
             }

@@ -1,6 +1,5 @@
 using System;
 
-using ScanPayGo.Interfaces.PublishSubscribe;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,6 @@
 using MelriVik.Omni.Domain.DataModel.Loyalty.Baskets;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Items;
 using ScanPayGo.Pages.Base;
-using ScanPayGo.Resources;
 using ScanPayGo.Utils;
 
 namespace ScanPayGo.Pages.ScanPayGoScanner

@@ -1,10 +1,6 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using FFImageLoading.Transformations;
-using MelriVik.Omni.Domain.DataModel.ScanPayGo.Baskets;
-using ScanPayGo.Interfaces;
-using ScanPayGo.Services;
-using ScanPayGo.Statics;
 using ScanPayGo.Strings;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -29,6 +29,8 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             // Reads the BindingContext straight after InitializeComponent, so the XAML must assign
             // a ScanPayGoScannerModel or the cast throws.
             ShowShoppingListButton();
+            BasketCollectionView.ItemTemplate = CreateCartItemTemplate();
+            ShoppingListTemplateSelector.OneListItemTemplate = CreateScannedItemTemplate();
         }
 
         private void ShowShoppingListButton()
@@ -308,11 +310,11 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             // With no store id the search page opens without a store filter.
             if (string.IsNullOrEmpty(AppData.ScanPayGoStore.Id))
             {
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemSearch));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemHierarchy));
             }
             else
             {
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemSearch, AppData.ScanPayGoStore.Id));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemHierarchy, new object[] { AppData.ScanPayGoStore.Id }));
             }
 
             // Stops the camera after the search page has been pushed.
@@ -331,7 +333,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             {
                 if (await DisplayAlert(AppResources.ResourceManager.GetString("BasketPage_NotLoggedInMessage"), "", AppResources.ResourceManager.GetString("BasketPage_NotLoggedInLoggin"), AppResources.ResourceManager.GetString("App_Cancel")))
                 {
-                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.Login));
+                    await Navigation.PushAsync(PageGenerator.GetPage(PageType.LoginPage));
                 }
                 return;
             }
@@ -345,7 +347,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 // The basket is recalculated before checkout, and the checkout page receives that
                 // result rather than AppData.Basket.
                 var basket = await ((ScanPayGoScannerModel) BindingContext).CalculateBasket();
-                await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckoutBasket, basket));
+                await Navigation.PushAsync(PageGenerator.GetPage(PageType.PaymentPage, new object[] { basket }));
             }
         }
 
@@ -408,12 +410,12 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 if (MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup.OpenGateEnabled)
                 {
                     AppData.Basket = null;
-                    Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Scan));
+                    Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
                 }
                 else
                 {
                     AppData.Basket = null;
-                    Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Scan));
+                    Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
                 }
             }
         }

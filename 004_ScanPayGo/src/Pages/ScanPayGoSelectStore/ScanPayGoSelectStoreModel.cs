@@ -1,5 +1,6 @@
 using MelriVik.Omni.Domain.DataModel.Base.Setup;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Setup;
+using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using MelriVik.Omni.Domain.Services.Loyalty.Stores;
 using MelriVik.Omni.Domain.Services.ScanPayGo.Setup;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
@@ -174,6 +175,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
 
                 // The setup and the store are stored only together, after both are known.
                 AppData.ScanPayGoAppSetup = setup;
+                ScanPayGoAppData.AppSetup = setup;
                 AppData.ScanPayGoStore = SelectedStore;
             }
             catch (Exception ex)

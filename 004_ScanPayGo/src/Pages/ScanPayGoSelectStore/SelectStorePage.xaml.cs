@@ -76,7 +76,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
                 PreferenceUtils.SetBool("StartScanning", false);
                 // Replaces the main page instead of pushing, so back navigation cannot return to
                 // store selection.
-                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoConfirmPage, null));
+                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoScanner, null));
             }
         }
 
@@ -85,7 +85,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
             if (await (BindingContext as ScanPayGoSelectStoreModel).LoadScanPayGoAppData())
             {
                 PreferenceUtils.SetBool("StartScanning", false);
-                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoConfirmPage, null));
+                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoScanner, null));
             }
         }
 
@@ -114,7 +114,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
         {
             // Pushes onto the current navigation stack, so OnAppearing runs again when the user
             // returns.
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddCardPage, new object[0]));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage, new object[0]));
         }
     }
 }

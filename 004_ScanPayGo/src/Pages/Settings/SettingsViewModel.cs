@@ -72,8 +72,8 @@ namespace ScanPayGo.Pages.Settings
             await System.Threading.Tasks.Task.Delay(1000);
             // Falls back to the built-in service address when nothing has been saved yet; the
             // access key falls back to an empty string.
-            ServerUrl = Preferences.Get("ServerUrl", "http://mobiledemo.example/commerceservice/ucjson.svc");
-            LsKey = Preferences.Get("LsKey", string.Empty);
+            ServerUrl = Utils.PreferenceUtils.GetString("ServerUrl", "http://mobiledemo.example/commerceservice/ucjson.svc");
+            LsKey = Utils.PreferenceUtils.GetString("LsKey", string.Empty);
             IsLoading = false;
         }
 
@@ -83,8 +83,8 @@ namespace ScanPayGo.Pages.Settings
             // null key is still written when the address is set.
             if (serverUrl != null)
             {
-                Preferences.Set("ServerUrl", serverUrl);
-                Preferences.Set("LsKey", lsKey);
+                Utils.PreferenceUtils.SetString("ServerUrl", serverUrl);
+                Utils.PreferenceUtils.SetString("LsKey", lsKey);
             }
         }
 

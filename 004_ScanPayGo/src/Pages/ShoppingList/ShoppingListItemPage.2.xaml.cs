@@ -1,21 +1,18 @@
-using ScanPayGo.Resources;
 using ScanPayGo.Strings;
 using ScanPayGo.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ScanPayGo.Services;
-using ScanPayGo.UIModels;
-using ScanPayGo.UIModels.ShoppingList;
-using ScanPayGo.ViewModels.ShoppingList;
 using XF.Material.Forms.UI.Dialogs;
 using ZXing.Mobile;
 using System.Collections.Generic;
-using ScanPayGo.Interfaces;
 
 namespace ScanPayGo.Pages.ShoppingList
 {
     public partial class ShoppingListItemPage : ContentPage
     {
+        private Grid ContentGrid;
+        private LSScanner LSScannerView;
+
         /// <summary>
         /// Builds the page in code; the item template selector depends on both templates already
         /// being in Resources, so they are added first.
@@ -29,8 +26,8 @@ namespace ScanPayGo.Pages.ShoppingList
                 { "CurrencyConverter", new Converters.CurrencyConverter() },
                 { "OneListItemWeightConverter", new Converters.OneListItemWeightConverter() }
             };
-            Resources.Add("OneListItemTemplate", new DataTemplate(LoadDataTemplate));
-            Resources.Add("CreatedOneListItemTemplate", new DataTemplate(CreatedLoadDataTemplate));
+            Resources.Add("OneListItemTemplate", new DataTemplate(CreateItemTemplateView));
+            Resources.Add("CreatedOneListItemTemplate", new DataTemplate(CreateShoppingListItemView));
 
             var shoppingListDataTemplateSelector = new Converters.ShoppingListPageDataTemplateSelector
             {

@@ -1,9 +1,6 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using FFImageLoading.Transformations;
-using Rg.Plugins.Popup.Extensions;
-using ScanPayGo.Services;
-using ScanPayGo.UI.TouchEffects;
 using System;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;

@@ -7,7 +7,6 @@ using Xamarin.Essentials;
 using ScanPayGo.Pages.ScanPayGoScanner;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Items;
 using System.Linq;
-using ScanPayGo.Pages.LSPayView;
 using ScanPayGo.Views;
 
 namespace ScanPayGo.Pages.ShoppingList
@@ -28,7 +27,7 @@ namespace ScanPayGo.Pages.ShoppingList
 
         private async void AddPersonToList(object sender, EventArgs e)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ScanPayGoAddPersonToOneList, new OneList[] { list }));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddingPersonToShoppingListPage, new OneList[] { list }));
         }
 
         private async void ScanItemToList(object sender, EventArgs e)
@@ -111,7 +110,7 @@ namespace ScanPayGo.Pages.ShoppingList
 
         private async void AddItemToList(object sender, EventArgs e)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ScanPayGoSearch, new string[] { list.Id }));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.ShoppingListItemSearchPage, new string[] { list.Id }));
         }
 
         private void ExitScanner(object sender, EventArgs e)

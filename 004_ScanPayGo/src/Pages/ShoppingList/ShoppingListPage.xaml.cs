@@ -53,7 +53,7 @@ namespace ScanPayGo.Pages.ShoppingList
             // match OneLists order one for one; the grouped view shown in the XAML does not raise
             // ItemTapped.
             await (BindingContext as ShoppingListModel).CheckInviteStatus(AppData.UserLoggedOn.OneLists[e.ItemIndex]);
-            await Application.Current.MainPage.Navigation.PushAsync(Routing.PageGenerator.GetPage(Routing.PageType.ShoppingDetail, AppData.UserLoggedOn.OneLists[e.ItemIndex]));
+            await Application.Current.MainPage.Navigation.PushAsync(Routing.PageGenerator.GetPage(Routing.PageType.ShoppingListItemPage, new object[] { AppData.UserLoggedOn.OneLists[e.ItemIndex] }));
         }
 
         private void DeleteItem(object sender, EventArgs e)
@@ -96,7 +96,7 @@ namespace ScanPayGo.Pages.ShoppingList
             // Looks the list up again by Id rather than using the selected object, so navigation
             // works on the stored instance; a cleared selection gives a null Id and finds nothing.
             await (BindingContext as ShoppingListModel).CheckInviteStatus(AppData.UserLoggedOn.OneLists.Find(x => x.Id == selectionId));
-            await Application.Current.MainPage.Navigation.PushAsync(Routing.PageGenerator.GetPage(Routing.PageType.ShoppingDetail, AppData.UserLoggedOn.OneLists.Find(x => x.Id == selectionId)));
+            await Application.Current.MainPage.Navigation.PushAsync(Routing.PageGenerator.GetPage(Routing.PageType.ShoppingListItemPage, new object[] { AppData.UserLoggedOn.OneLists.Find(x => x.Id == selectionId) }));
         }
     }
 }

@@ -2,7 +2,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Svg.Forms;
-using ScanPayGo.Styles;
 
 namespace ScanPayGo.Pages.SplashScreen
 {

@@ -54,7 +54,7 @@ namespace ScanPayGo.Pages.SplashScreen
             // scanning.
             if (ScanPayGoAppData.DeviceType == ScanPayGoDeviceType.POS)
             {
-                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Scan));
+                Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
                 isLoadingSetup = false;
                 return;
             }
@@ -65,7 +65,7 @@ namespace ScanPayGo.Pages.SplashScreen
                 // member; the terms checks and scan screen are not reached on this run.
                 if (!PreferenceUtils.GetBool("WelcomeScreenShown", false))
                 {
-                    await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.Walkthrough));
+                    await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.WelcomePage));
                     isLoadingSetup = false;
                     return;
                 }
@@ -140,21 +140,21 @@ namespace ScanPayGo.Pages.SplashScreen
                     // pushed per launch.
                     if (TermsAndConditionVersionChanged())
                     {
-                        await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.TermsAndCondition, new object[]
+                        await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.TermsAndConditionPage, new object[]
                         {
                             TermsAndConditionPage.UserConditionPageMode.TermsAndConditions
                         }));
                     }
                     else if (PrivacyPolicyChanged())
                     {
-                        await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.TermsAndCondition, new object[]
+                        await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.TermsAndConditionPage, new object[]
                         {
                             TermsAndConditionPage.UserConditionPageMode.PrivacyPolicy
                         }));
                     }
                     else
                     {
-                        Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Scan));
+                        Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
                     }
             }
                 catch (Exception ex)
@@ -162,7 +162,7 @@ namespace ScanPayGo.Pages.SplashScreen
                     HandleUiException(ex,
                         Strings.AppResources.ResourceManager.GetString("Error_Title"),
                         Strings.AppResources.ResourceManager.GetString("Error_SplashScreenLoggingInMessage"));
-                    Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.Scan));
+                    Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
             }
             }
 

@@ -67,7 +67,7 @@ namespace ScanPayGo.Pages.StoresMap
 
         private async void FindStoresButton_OnClicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(PageGenerator.GetPage(PageType.StoreList));
+            await Navigation.PushAsync(PageGenerator.GetPage(PageType.StorePage));
         }
 
         private void ResetStoreBanner()
