@@ -1,3 +1,7 @@
+using CommerceService;
+using MelriVik.Omni.Domain.DataModel.Loyalty.Members;
+using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
+using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
 using ScanPayGo.Host;
 using Xunit;
 
@@ -40,6 +44,104 @@ namespace ScanPayGo.Tests
             phone.Do("tap \"Sign in\"");
             phone.Do("tap \"Continue as guest\"");
             Assert.Contains("tabs: Shop | Items | [More Info On Item]", phone.Show());
+        }
+    
+        [Fact]
+        public void CreateAnAccountAndLogInWithIt()
+        {
+            var phone = StartAtHome();
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap \"Log In\"");
+            phone.Do("tap \"Sign in\"");
+            phone.Do("tap \"Create account and Continue\"");
+            phone.Do("type CreateAccountUsername maria");
+            phone.Do("type CreateAccountEmail maria@example.com");
+            phone.Do("type CreateAccountNewPassword pw123");
+            phone.Do("type CreateAccountNewPasswordConfirmation pw123");
+            phone.Do("tap \"Create me an account\"");
+            Assert.StartsWith("== LoginPage", phone.Show());
+
+            phone.Do("type UserField maria");
+            phone.Do("type PasswordField pw123");
+            phone.Do("tap Log-In");
+            phone.Do("tap \"More Info On Item\"");
+            Assert.Contains("tap: maria", phone.Show());
+        }
+
+        [Fact]
+        public void ForgottenPasswordIsResetWithTheCodeSent()
+        {
+            service.UseService();
+            new MemberContactService().CreateMemberContactAsync(new MemberRepository(), new MemberContact { UserName = "olafur", Email = "olafur@example.com", Password = "old", Name = "Olafur" }).Wait();
+            var phone = StartAtHome();
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap \"Log In\"");
+            phone.Do("tap \"Sign in\"");
+            phone.Do("tap \"Reset password\"");
+            phone.Do("type ForgottPasswordUsername olafur");
+            phone.Do("tap \"Send Code\"");
+            Assert.StartsWith("== RESET PASSWORD", phone.Show());
+
+            phone.Do("type ResetPasswordUsername olafur");
+            phone.Do("type ResetPasswordCode " + CommerceServer.Data(service.App).ResetCodeOf("olafur"));
+            phone.Do("type ResetPasswordNewPassword new1");
+            phone.Do("type ResetPasswordConfirmation new1");
+            phone.Do("tap \"RESET PASSWORD\"");
+            Assert.StartsWith("== LoginPage", phone.Show());
+
+            phone.Do("type UserField olafur");
+            phone.Do("type PasswordField new1");
+            phone.Do("tap Log-In");
+            phone.Do("tap \"More Info On Item\"");
+            Assert.Contains("tap: Olafur", phone.Show());
+        }
+
+        [Fact]
+        public void ElectronicIdLogsInByPhoneNumber()
+        {
+            var phone = StartAtHome();
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap \"Log In\"");
+            phone.Do("tap \"User Phone Number\"");
+            phone.Do("type PhoneNumber 6601234");
+            phone.Do("tap Log-In");
+            phone.Do("wait 4000");
+            phone.Do("back");
+            phone.Do("tap \"More Info On Item\"");
+            Assert.Contains("tap: Anna Sigurdardottir", phone.Show());
+        }
+
+        [Fact]
+        public void ProfileShowsTheMemberAndLogsOut()
+        {
+            var phone = LogIn(StartAtHome(), "tom", "secret");
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap \"Tom Jonsson\"");
+            var screen = phone.Show();
+            Assert.StartsWith("== ProfilePage", screen);
+            Assert.Contains("label: tom@example.com", screen);
+
+            phone.Do("tap \"Log Out\"");
+            Assert.Contains("button: Log In", phone.Show());
+        }
+
+        [Fact]
+        public void SettingsPingTheServiceAndTheLogListsItsErrors()
+        {
+            var phone = StartAtHome();
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap Settings");
+            phone.Do("wait 1500");
+            Assert.Contains("[Server Url:]: " + service.Url, phone.Show());
+            phone.Do("tap Ping");
+            Assert.Contains("alert:  / PONG", phone.Show());
+            phone.Do("answer Ok");
+
+            phone.Do("type \"Server Url:\" " + CommerceServiceFixture.DeadUrl());
+            phone.Do("tap Ping");
+            phone.Do("answer Ok");
+            phone.Do("tap Logs");
+            Assert.Contains("could not be reached", phone.Show());
         }
     }
 }
