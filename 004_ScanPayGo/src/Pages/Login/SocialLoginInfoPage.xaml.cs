@@ -8,13 +8,13 @@ namespace ScanPayGo.Pages.Login
         public SocialLoginInfoPage(string authenticator, string userId, string email = "", string name = "", string phoneNumber = "")
         {
             // InitializeComponent must run first: the XAML creates the SocialLoginInfoModel
-            // BindingContext, so casting before it would fail. phoneNumber is accepted but never
-            // passed to the model.
+            // BindingContext, so casting before it would fail.
             InitializeComponent();
             ((SocialLoginInfoModel)BindingContext).Authenticator = authenticator;
             ((SocialLoginInfoModel)BindingContext).UserId = userId;
             ((SocialLoginInfoModel)BindingContext).Email = email;
             ((SocialLoginInfoModel)BindingContext).Name = name;
+            ((SocialLoginInfoModel)BindingContext).PhoneNumber = phoneNumber;
         }
 
         async void CreateAccount(object sender, System.EventArgs e)
