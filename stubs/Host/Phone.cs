@@ -17,7 +17,7 @@ namespace ScanPayGo.Host
 {
     public class Phone
     {
-        private const int SettleMs = 100;
+        private const int SettleMs = 200;
         private const int MaxMs = 15000;
 
         private static readonly FieldInfo namesField = typeof(NameScope).GetField("_names", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -37,7 +37,11 @@ namespace ScanPayGo.Host
         {
             // A new start is a new process: nothing is kept from an app started before.
             if (HeadlessPlatform.Dispatcher != null)
+            {
                 PopupNavigation.Instance.PopAllAsync();
+                foreach (var page in HeadlessPlatform.VisiblePages().AsEnumerable().Reverse())
+                    page.SendDisappearing();
+            }
             Android.OS.Build.Device = device;
             Android.OS.Build.Model = model;
             MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.DeviceType = default;
@@ -49,14 +53,13 @@ namespace ScanPayGo.Host
                 AppContext.SetData("AppDataDirectory", dataDirectory);
             AppContext.SetData("Location", location);
             Utils.PreferenceUtils.SetString(Utils.PreferenceUtils.ServerUrl, server);
-            var baseline = HeadlessDispatcher.BusyWorkers();
             var application = new ScanPayGo.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
             application.PerformCreate();
             var activity = new ScanPayGo.Droid.MainActivity();
             activity.PerformCreate(null);
             activity.PerformStart();
             var phone = new Phone { device = device, model = model };
-            phone.Settle(baseline);
+            phone.Settle();
             return phone;
         }
 
@@ -65,9 +68,9 @@ namespace ScanPayGo.Host
         /// <summary>
         /// Lets the work that a command started run, until the app is idle.
         /// </summary>
-        private void Settle(int baseline)
+        private void Settle()
         {
-            HeadlessPlatform.Dispatcher.Pump(SettleMs, MaxMs, baseline);
+            HeadlessPlatform.Dispatcher.Pump(SettleMs, MaxMs);
         }
 
         /// <summary>
@@ -79,7 +82,6 @@ namespace ScanPayGo.Host
             if (parts.Length == 0)
                 return string.Empty;
             var rest = parts.Length > 1 ? parts[1] : string.Empty;
-            var baseline = HeadlessDispatcher.BusyWorkers();
             string output = string.Empty;
             switch (parts[0])
             {
@@ -115,7 +117,7 @@ namespace ScanPayGo.Host
                 default:
                     return "unknown command: " + parts[0];
             }
-            Settle(baseline);
+            Settle();
             return output;
         }
 

@@ -139,6 +139,7 @@ namespace ScanPayGo.Tests
 
             phone.Do("type \"Server Url:\" " + CommerceServiceFixture.DeadUrl());
             phone.Do("tap Ping");
+            phone.Do("wait 1000");
             phone.Do("answer Ok");
             phone.Do("tap Logs");
             Assert.Contains("could not be reached", phone.Show());

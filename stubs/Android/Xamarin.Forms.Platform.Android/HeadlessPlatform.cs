@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -75,17 +76,57 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// Runs posted work until none has come for settleMs while no more pool threads are busy
-        /// than the baseline and none wait, or until maxMs have passed.
+        /// The fewest pool threads seen busy: the host's own, never the app's.
         /// </summary>
-        public void Pump(int settleMs, int maxMs, int baseline)
+        private static int floor = int.MaxValue;
+
+        private static int httpRequests;
+
+        static HeadlessDispatcher()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new HttpRequestCounter());
+        }
+
+        /// <summary>
+        /// Counts the HTTP requests under way, so the host knows the app still waits for an answer.
+        /// </summary>
+        private class HttpRequestCounter : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    listener.Subscribe(this);
+            }
+
+            public void OnNext(KeyValuePair<string, object> value)
+            {
+                if (value.Key == "System.Net.Http.HttpRequestOut.Start")
+                    Interlocked.Increment(ref httpRequests);
+                else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
+                    Interlocked.Decrement(ref httpRequests);
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs posted work until none has come for settleMs while no request is under way and no
+        /// more pool threads work than the host's own and none wait, or until maxMs have passed.
+        /// </summary>
+        public void Pump(int settleMs, int maxMs)
         {
             var end = DateTime.UtcNow.AddMilliseconds(maxMs);
             while (DateTime.UtcNow < end)
             {
                 if (queue.TryTake(out var action, settleMs))
                     Run(action);
-                else if (BusyWorkers() <= baseline && ThreadPool.PendingWorkItemCount == 0)
+                else if (httpRequests == 0 && BusyWorkers() <= floor && ThreadPool.PendingWorkItemCount == 0)
                     return;
             }
         }
@@ -103,11 +144,24 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        public static int BusyWorkers()
+        private static int BusyWorkers()
         {
             ThreadPool.GetMaxThreads(out var max, out _);
             ThreadPool.GetAvailableThreads(out var available, out _);
+            floor = Math.Min(floor, max - available);
             return max - available;
+        }
+
+        /// <summary>
+        /// Looks at the pool for a while before the app starts, to learn the host's own threads.
+        /// </summary>
+        public static void LearnFloor()
+        {
+            for (var i = 0; i < 10; i++)
+            {
+                BusyWorkers();
+                Thread.Sleep(10);
+            }
         }
     }
 
@@ -299,6 +353,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Install()
         {
+            HeadlessDispatcher.LearnFloor();
             ForgetPlatformServices();
             global::Android.App.UserRequests.Pending.Clear();
             renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();

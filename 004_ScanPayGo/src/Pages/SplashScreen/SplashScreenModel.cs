@@ -224,6 +224,7 @@ namespace ScanPayGo.Pages.SplashScreen
                 }
 
                 ScanPayGoAppData.AppSetup = setup;
+                AppData.ScanPayGoAppSetup = setup;
                 // Set only after AppSetup is assigned, so LoadAppData never calls LoadUser with a
                 // missing setup.
                 setupLoaded = true;

@@ -1,0 +1,102 @@
+using System.Linq;
+using ScanPayGo.Extensions.Rod;
+using ScanPayGo.Host;
+using ScanPayGo.Pages.Home;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace ScanPayGo.Tests
+{
+    /// <summary>
+    /// A shop-owned scanner: its home is the basket page, fed by the device's own scanner.
+    /// </summary>
+    public class RodDeviceTests : StartTests
+    {
+        public RodDeviceTests(CommerceServiceFixture service) : base(service)
+        {
+        }
+
+        /// <summary>
+        /// Starts the app on a TC70x scanner with the walkthrough and the terms done.
+        /// </summary>
+        private Phone StartOnScanner()
+        {
+            var phone = Phone.Start(service.Url, NewDataFolder(), "64.13,-21.90", "TC70x");
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            for (var i = 0; i < 2; i++)
+            {
+                phone.Do("tap CheckBoxChecked");
+                phone.Do("tap continue");
+            }
+            return phone;
+        }
+
+        [Fact]
+        public void ScannedBarcodesFillTheBasketAndCheckoutPaysByCard()
+        {
+            var phone = StartOnScanner();
+            Assert.StartsWith("== Basket", phone.Show());
+            phone.Do("scan 5690000010014");
+            phone.Do("scan 1234567890128");
+            Assert.Contains("label: Item not found", phone.Show());
+            phone.Do("answer Ok");
+            phone.Do("scan 5690000010076");
+            var screen = phone.Show();
+            Assert.Contains("[0] 1 | Whole milk 1 l | 229 kr.", screen);
+            Assert.Contains("[1] 1 | Bananas | 398 kr.", screen);
+            Assert.DoesNotContain("popup:", screen);
+
+            phone.Do("tap Checkout");
+            Assert.Contains("label: 627 kr.", phone.Show());
+            phone.Do("tap \"Pay With Card\"");
+            phone.Do("tap \"Add Card\"");
+            phone.Do("type MyCardNumber 4111111111111111");
+            phone.Do("type MyCardNumberExpirationDate 1230");
+            phone.Do("type MyCardNumberCvv 123");
+            phone.Do("tap Ok");
+            phone.Do("wait 3500");
+            screen = phone.Show();
+            Assert.StartsWith("== Confirmation", screen);
+            Assert.Contains("label: confirmed", screen);
+            Assert.Empty(phone.Errors);
+        }
+
+        [Fact]
+        public void ScansReachTheBasketOnlyWhileItIsOnScreen()
+        {
+            var phone = StartOnScanner();
+            phone.Do("scan 5690000010014");
+            phone.Do("tap Checkout");
+            phone.Do("scan 5690000010076");
+            phone.Do("back");
+            Assert.DoesNotContain("Bananas", phone.Show());
+
+            phone.Do("scan 5690000010076");
+            Assert.Contains("[1] 1 | Bananas | 398 kr.", phone.Show());
+        }
+
+        [Fact]
+        public void UndoTakesTheLastScannedItemOutOfTheBasket()
+        {
+            var phone = StartOnScanner();
+            phone.Do("scan 5690000010014");
+            phone.Do("scan 5690000010076");
+            HeadlessPlatform.Dispatcher.Run(() => ((HomeModel)HeadlessPlatform.VisiblePages().Last().BindingContext).RemoveItemToBasket());
+            var screen = phone.Show();
+            Assert.Contains("[0] 1 | Whole milk 1 l | 229 kr.", screen);
+            Assert.DoesNotContain("Bananas", screen);
+        }
+
+        [Fact]
+        public void ShopOwnedDevicesAreKnownByExactDeviceOrModelName()
+        {
+            Assert.True(RodDeviceHelper.IsRodDevice("TC70x", null));
+            Assert.True(RodDeviceHelper.IsRodDevice("PS20JP", "other"));
+            Assert.True(RodDeviceHelper.IsRodDevice("other", "PS20J"));
+            Assert.False(RodDeviceHelper.IsRodDevice("tc70x", "ps20j"));
+            Assert.False(RodDeviceHelper.IsRodDevice(null, null));
+        }
+    }
+}
