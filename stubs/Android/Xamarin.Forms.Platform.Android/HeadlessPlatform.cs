@@ -357,6 +357,12 @@ namespace Xamarin.Forms.Platform.Android
             ForgetPlatformServices();
             global::Android.App.UserRequests.Pending.Clear();
             renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
+            if (Dispatcher != null)
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(Dispatcher, Page.AlertSignalName);
+                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(Dispatcher, Page.ActionSheetSignalName);
+                MessagingCenter.Unsubscribe<Page, PromptArguments>(Dispatcher, Page.PromptSignalName);
+            }
             Dispatcher = new HeadlessDispatcher();
             SynchronizationContext.SetSynchronizationContext(Dispatcher);
             Device.PlatformServices = new HeadlessPlatformServices(Dispatcher);

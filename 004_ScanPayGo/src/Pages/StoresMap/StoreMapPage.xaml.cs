@@ -23,6 +23,7 @@ namespace ScanPayGo.Pages.StoresMap
 
             await ((StoreMapModel)BindingContext).LoadData();
 
+            Map.Pins.Clear();
             foreach (var pin in ((StoreMapModel)BindingContext).Pins)
             {
                 Map.Pins.Add(pin);
