@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ScanPayGo.Tests
 {
-    public class AccountTests : StartTests
+    public class AccountTests : AppTests
     {
         public AccountTests(CommerceServiceFixture service) : base(service)
         {

@@ -19,7 +19,7 @@ namespace ScanPayGo.Tests
     /// The Android head: the boot through MainApplication and MainActivity, the platform
     /// services it gives the shared code, Google and Facebook sign-in, and Google Pay.
     /// </summary>
-    public class AndroidTests : StartTests
+    public class AndroidTests : AppTests
     {
         public AndroidTests(CommerceServiceFixture service) : base(service)
         {

@@ -23,7 +23,7 @@ namespace ScanPayGo.Tests
     /// <summary>
     /// The catalogue, an item's detail, offers and stores.
     /// </summary>
-    public class CatalogueTests : StartTests
+    public class CatalogueTests : AppTests
     {
         private const string Hafnarfjordur = "64.0671,-21.958";
 

@@ -10,7 +10,7 @@ namespace ScanPayGo.Tests
     /// <summary>
     /// A shop-owned scanner: its home is the basket page, fed by the device's own scanner.
     /// </summary>
-    public class RodDeviceTests : StartTests
+    public class RodDeviceTests : AppTests
     {
         public RodDeviceTests(CommerceServiceFixture service) : base(service)
         {

@@ -9,11 +9,11 @@ namespace ScanPayGo.Tests
     /// <summary>
     /// The app started in the headless host against the commerce service, as a user works it.
     /// </summary>
-    public class StartTests : IClassFixture<CommerceServiceFixture>
+    public abstract class AppTests : IClassFixture<CommerceServiceFixture>
     {
         protected readonly CommerceServiceFixture service;
 
-        public StartTests(CommerceServiceFixture service)
+        protected AppTests(CommerceServiceFixture service)
         {
             this.service = service;
         }
@@ -51,6 +51,14 @@ namespace ScanPayGo.Tests
             phone.Do("type PasswordField " + password);
             phone.Do("tap Log-In");
             return phone;
+        }
+
+    }
+
+    public class StartTests : AppTests
+    {
+        public StartTests(CommerceServiceFixture service) : base(service)
+        {
         }
 
         [Fact]
