@@ -546,7 +546,7 @@ namespace ScanPayGo.Host
             var read = false;
             foreach (var view in ZXing.Net.Mobile.Forms.ZXingScannerView.ScanningViews.ToList())
             {
-                if (Lines(front).Any(l => l.Element == view) || Visible(front).Contains(view))
+                if (Visible(front).Contains(view))
                     read |= view.SendScan(code);
             }
             return read ? string.Empty : "no scanner on screen";

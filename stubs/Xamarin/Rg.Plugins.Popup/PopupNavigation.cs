@@ -9,10 +9,6 @@ namespace Rg.Plugins.Popup.Services
 {
     public interface IPopupNavigation
     {
-        event EventHandler<PopupNavigationEventArgs> Pushed;
-
-        event EventHandler<PopupNavigationEventArgs> Popped;
-
         IReadOnlyList<PopupPage> PopupStack { get; }
 
         Task PushAsync(PopupPage page, bool animate = true);
@@ -22,16 +18,6 @@ namespace Rg.Plugins.Popup.Services
         Task PopAllAsync(bool animate = true);
 
         Task RemovePageAsync(PopupPage page, bool animate = true);
-    }
-
-    public class PopupNavigationEventArgs : EventArgs
-    {
-        public PopupNavigationEventArgs(PopupPage page)
-        {
-            Page = page;
-        }
-
-        public PopupPage Page { get; }
     }
 
     public static class PopupNavigation
@@ -47,10 +33,6 @@ namespace Rg.Plugins.Popup.Services
     internal class PopupNavigationImpl : IPopupNavigation
     {
         private readonly List<PopupPage> popupStack = new List<PopupPage>();
-
-        public event EventHandler<PopupNavigationEventArgs> Pushed;
-
-        public event EventHandler<PopupNavigationEventArgs> Popped;
 
         public IReadOnlyList<PopupPage> PopupStack => popupStack.ToArray();
 
@@ -70,7 +52,6 @@ namespace Rg.Plugins.Popup.Services
 
                 page.Parent = Application.Current;
                 popupStack.Add(page);
-                Pushed?.Invoke(this, new PopupNavigationEventArgs(page));
                 ((IPageController)page).SendAppearing();
             });
         }
@@ -144,7 +125,6 @@ namespace Rg.Plugins.Popup.Services
             popupStack.Remove(page);
             ((IPageController)page).SendDisappearing();
             page.Parent = null;
-            Popped?.Invoke(this, new PopupNavigationEventArgs(page));
         }
     }
 }
