@@ -246,13 +246,17 @@ namespace ScanPayGo.Host
         }
 
         /// <summary>
-        /// An image's file name, e.g. "scanner.svg" for resource://ScanPayGo.Resources.scanner.svg.
+        /// The file name of an image, or of the first image inside an element, e.g. "scanner.svg"
+        /// for resource://ScanPayGo.Resources.scanner.svg.
         /// </summary>
         private static string ImageName(Element element)
         {
             var source = element is Image image ? image.Source : (element as FFImageLoading.Forms.CachedImage)?.Source;
-            var file = (source as FileImageSource)?.File ?? (source as FFImageLoading.Forms.EmbeddedResourceImageSource)?.Uri?.ToString();
-            return file?.Replace("resource://ScanPayGo.Resources.", "");
+            if (source == null)
+                return ((IElementController)element).LogicalChildren.Select(ImageName).FirstOrDefault(x => x != null);
+            var file = (source as FileImageSource)?.File ?? (source as FFImageLoading.Forms.EmbeddedResourceImageSource)?.Uri?.OriginalString
+                ?? (source as FFImageLoading.Svg.Forms.SvgImageSource)?.Resource;
+            return file?.Replace("resource://", "").Replace("ScanPayGo.Resources.", "");
         }
 
         private static IEnumerable<Element> Children(Element element)
@@ -300,6 +304,9 @@ namespace ScanPayGo.Host
                 case Switch toggle:
                     line = new Line { Key = name ?? "switch", Text = "switch " + (name ?? "switch") + ": " + (toggle.IsToggled ? "on" : "off") };
                     break;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code:
+                    line = new Line { Key = name ?? "qr", Text = "qr: " + code.BarcodeValue };
+                    break;
                 case View view when IsTappable(view) && !view.LogicalChildrenContainText():
                     line = new Line { Key = name ?? ImageName(view) ?? "tap" };
                     line.Text = "tap: " + line.Key;
@@ -311,10 +318,13 @@ namespace ScanPayGo.Host
                 line.Text = indent + line.Text;
                 yield return line;
             }
-            if (element is SwipeView swipe)
+            if (element is SwipeView swipe && swipe.IsEnabled)
             {
                 foreach (var item in swipe.LeftItems.Concat(swipe.RightItems).OfType<Element>())
-                    yield return new Line { Key = (item as SwipeItem)?.Text ?? NameOf(item), Text = indent + "swipe: " + ((item as SwipeItem)?.Text ?? NameOf(item)), Element = item };
+                {
+                    var key = (item as SwipeItem)?.Text ?? NameOf(item) ?? ImageName(item);
+                    yield return new Line { Key = key, Text = indent + "swipe: " + key, Element = item };
+                }
             }
             if (element is ListView || element is ItemsView)
             {

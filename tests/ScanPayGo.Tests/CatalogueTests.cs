@@ -126,7 +126,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap AddToBasketButton");
             screen = phone.Show();
             Assert.StartsWith("== ScanPayGoScannerPage", screen);
-            Assert.Contains("[0]  | 2 | Whole milk 1 l | PCS | 458 kr.", screen);
+            Assert.Contains("[0] delete.svg | 2 | Whole milk 1 l | PCS | 458 kr.", screen);
             Assert.Empty(phone.Errors);
         }
 
@@ -140,8 +140,8 @@ namespace ScanPayGo.Tests
             phone.Do("tap \"Add to List\"");
             Assert.Contains("label: Select Shopping Lists", phone.Show());
             // The quantity does not go below one.
-            phone.Do("tap \"resource://scanpaygo.resources.remove.svg/\"");
-            phone.Do("tap \"resource://scanpaygo.resources.add.svg/\"");
+            phone.Do("tap remove.svg");
+            phone.Do("tap add.svg");
             Assert.Contains("label: 2", phone.Show());
 
             phone.Do("tap \"Create a list\"");

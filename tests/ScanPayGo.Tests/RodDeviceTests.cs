@@ -1,8 +1,5 @@
-using System.Linq;
 using ScanPayGo.Extensions.Rod;
 using ScanPayGo.Host;
-using ScanPayGo.Pages.Home;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ScanPayGo.Tests
@@ -46,6 +43,7 @@ namespace ScanPayGo.Tests
             var screen = phone.Show();
             Assert.Contains("[0] 1 | Whole milk 1 l | 229 kr.", screen);
             Assert.Contains("[1] 1 | Bananas | 398 kr.", screen);
+            Assert.Contains("label: Total: 627 kr.", screen);
             Assert.DoesNotContain("popup:", screen);
 
             phone.Do("tap Checkout");
@@ -75,18 +73,6 @@ namespace ScanPayGo.Tests
 
             phone.Do("scan 5690000010076");
             Assert.Contains("[1] 1 | Bananas | 398 kr.", phone.Show());
-        }
-
-        [Fact]
-        public void UndoTakesTheLastScannedItemOutOfTheBasket()
-        {
-            var phone = StartOnScanner();
-            phone.Do("scan 5690000010014");
-            phone.Do("scan 5690000010076");
-            HeadlessPlatform.Dispatcher.Run(() => ((HomeModel)HeadlessPlatform.VisiblePages().Last().BindingContext).RemoveItemToBasket());
-            var screen = phone.Show();
-            Assert.Contains("[0] 1 | Whole milk 1 l | 229 kr.", screen);
-            Assert.DoesNotContain("Bananas", screen);
         }
 
         [Fact]

@@ -186,7 +186,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Total:.
+        ///   Looks up a localized string similar to Total: {0}.
         /// </summary>
         public static string App_TotalN {
             get {
@@ -1118,7 +1118,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Total Lines:.
+        ///   Looks up a localized string similar to Total Lines: {0}.
         /// </summary>
         public static string HistoryPage_Lines {
             get {
@@ -1492,7 +1492,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Account Points.
+        ///   Looks up a localized string similar to {0} Account Points.
         /// </summary>
         public static string MorePage_AccountPoints {
             get {
@@ -1879,7 +1879,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You need at least  to pay with loyalty points for this purchase.
+        ///   Looks up a localized string similar to You need at least {1} to pay with loyalty points for this purchase.
         ///.
         /// </summary>
         public static string PaymentPage_NotEnoughLoyaltyPointsMessage {
@@ -2006,7 +2006,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to End with.
+        ///   Looks up a localized string similar to End with {0}.
         /// </summary>
         public static string Profile_CardsEndWith {
             get {
@@ -2696,7 +2696,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Distance:.
+        ///   Looks up a localized string similar to Distance: {0}.
         /// </summary>
         public static string StoreMapPage_Distance {
             get {
@@ -2714,7 +2714,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Km.
+        ///   Looks up a localized string similar to {0} Km.
         /// </summary>
         public static string StoreMapPage_KiloMeters {
             get {
@@ -2723,7 +2723,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Telephone:.
+        ///   Looks up a localized string similar to Telephone: {0}.
         /// </summary>
         public static string StoreMapPage_Telephone {
             get {
@@ -2777,7 +2777,7 @@ namespace ScanPayGo.Strings {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Item Weight:.
+        ///   Looks up a localized string similar to Item Weight: {0}.
         /// </summary>
         public static string WeightItemView_ItemWeight {
             get {

@@ -454,18 +454,25 @@ namespace Xamarin.Forms.Platform.Android
             return pages;
         }
 
+        /// <summary>
+        /// Sends Disappearing and Appearing to the pages that left or came on screen, again while
+        /// a page that appears changes the screen (one that closes itself at once).
+        /// </summary>
         public static void Sync()
         {
-            var now = VisiblePages();
-            foreach (var page in now)
-                page.IsPlatformEnabled = true;
-            var gone = visible.Where(p => !now.Contains(p)).Reverse().ToList();
-            var come = now.Where(p => !visible.Contains(p)).ToList();
-            visible = now;
-            foreach (var page in gone)
-                page.SendDisappearing();
-            foreach (var page in come)
-                page.SendAppearing();
+            List<Page> now;
+            for (var i = 0; i < 10 && !(now = VisiblePages()).SequenceEqual(visible); i++)
+            {
+                foreach (var page in now)
+                    page.IsPlatformEnabled = true;
+                var gone = visible.Where(p => !now.Contains(p)).Reverse().ToList();
+                var come = now.Where(p => !visible.Contains(p)).ToList();
+                visible = now;
+                foreach (var page in gone)
+                    page.SendDisappearing();
+                foreach (var page in come)
+                    page.SendAppearing();
+            }
         }
     }
 }

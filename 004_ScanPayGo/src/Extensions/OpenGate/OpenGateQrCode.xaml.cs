@@ -84,6 +84,7 @@ namespace ScanPayGo.Extensions.OpenGate
                     {
                         await Application.Current.MainPage.Navigation.PopToRootAsync(true);
                     }
+                    await new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext().DeleteBasket();
                         
                 }
                 else
@@ -106,6 +107,7 @@ namespace ScanPayGo.Extensions.OpenGate
                             try
                             {
                                 await new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext().DeleteBasket();
+                        
                             }
                             catch (Exception) { }
                         }

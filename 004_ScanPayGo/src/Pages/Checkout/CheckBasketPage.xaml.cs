@@ -62,6 +62,7 @@ namespace ScanPayGo.Pages.Checkout
                 // Replacing MainPage discards the checkout navigation stack.
                 Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));    
             }      
+            await new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext().DeleteBasket();
         }
     }
 }

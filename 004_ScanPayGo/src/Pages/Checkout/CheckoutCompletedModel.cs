@@ -118,6 +118,7 @@ namespace ScanPayGo.Pages.Checkout
                 // so Back cannot return to the checkout pages.
                 Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.HomePage));
             }
+            await new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext().DeleteBasket();
         }
 
         public void CreateTimer()

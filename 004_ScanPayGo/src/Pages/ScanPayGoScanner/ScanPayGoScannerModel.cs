@@ -665,7 +665,8 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
 
         /// <summary>
         /// Handler for pull-to-refresh: saves the basket to the server and adopts its lines,
-        /// without the separate calculate call, and ends the refresh spinner in finally.
+        /// without the separate calculate call, keeps them on the device, and ends the refresh
+        /// spinner in finally.
         /// </summary>
         public async void CalculateBasketCommand()
         {
@@ -683,6 +684,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 var basket1 = await this.oneListService.OneListSaveAsync(AppData.Basket, true);
                 AppData.Basket.Items = basket1.Items;
                 AppData.Basket.CalculateBasket();
+                SaveBasket();
             }
             catch (Exception ex)
             {

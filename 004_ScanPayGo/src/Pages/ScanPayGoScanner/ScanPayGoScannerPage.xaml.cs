@@ -390,9 +390,9 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         }
 
         /// <summary>
-        /// Leaving discards the basket and replaces the whole navigation stack with a fresh scan
-        /// page. A prompt appears only when the basket has items, and a null basket counts as
-        /// empty.
+        /// Leaving discards the basket, also the one kept on the device, and replaces the whole
+        /// navigation stack with the home page. A prompt appears only when the basket has items,
+        /// and a null basket counts as empty.
         /// </summary>
         private async void DeletBasket()
         {
@@ -406,6 +406,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 
             if (answer)
             {
+                await new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext().DeleteBasket();
                 // Both branches currently do the same thing.
                 if (MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils.ScanPayGoAppData.AppSetup.OpenGateEnabled)
                 {
@@ -474,13 +475,12 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         }
         
         /// <summary>
-        /// Add handler for shopping-list item overlays. It closes the overlay and then refreshes
-        /// counts, basket counter and lists, because the model updates the basket from the detail
-        /// view.
+        /// Add handler for shopping-list item overlays. It adds the item with the chosen quantity,
+        /// closes the overlay and then refreshes counts, basket counter and lists.
         /// </summary>
         private void ItemDetailWishListOnOnAddItemToBasketPressed(object sender, decimal e)
         {
-            // This add path never calls the model's AddItemToBasket itself.
+            ((ScanPayGoScannerModel) BindingContext).AddItemToBasket(((ScanPayGoScannerModel) BindingContext).Item, false, e);
             var scannerItemLast = BasketGrid.Children.Last() as ScanPayGoScannerItemDetailView;
             
             ((ScanPayGoScannerModel) BindingContext).IsItemDetailShowing = false;
@@ -548,6 +548,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         {
             var scannerItemLast = BasketGrid.Children.Last() as ScanPayGoScannerItemDetailView;
 
+            ((ScanPayGoScannerModel) BindingContext).IsItemDetailShowing = false;
             CustomNavigationBar.IsVisible = true;
             
             if (scannerItemLast != null)

@@ -27,7 +27,7 @@ namespace ScanPayGo.Pages.ShoppingList
 
         private async void AddPersonToList(object sender, EventArgs e)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddingPersonToShoppingListPage, new OneList[] { list }));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.AddingPersonToShoppingListPage, new OneList[] { ((ShoppingListItemModel)BindingContext).OneList }));
         }
 
         private async void ScanItemToList(object sender, EventArgs e)
@@ -221,8 +221,10 @@ namespace ScanPayGo.Pages.ShoppingList
             // A cancelled prompt or an empty entry leaves the name unchanged.
             if (!string.IsNullOrEmpty(result))
             {
-                // The description is set on the shared list object before the save call, so it
-                // keeps the new name even when the save fails; only the title waits for success.
+                // The list as last loaded, with the lines added since the page opened, is saved
+                // under the new name. The description is set before the save call, so it keeps the
+                // new name even when the save fails; only the title waits for success.
+                list = ((ShoppingListItemModel)BindingContext).OneList;
                 list.Description = result;
                 var success = await ((ShoppingListItemModel)BindingContext).ChangeNameOnShoppingList(list);
 
