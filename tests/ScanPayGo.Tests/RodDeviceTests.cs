@@ -13,27 +13,10 @@ namespace ScanPayGo.Tests
         {
         }
 
-        /// <summary>
-        /// Starts the app on a TC70x scanner with the walkthrough and the terms done.
-        /// </summary>
-        private Phone StartOnScanner()
-        {
-            var phone = Phone.Start(service.Url, NewDataFolder(), "64.13,-21.90", "TC70x");
-            phone.Do("tap Next");
-            phone.Do("tap Next");
-            phone.Do("tap Next");
-            for (var i = 0; i < 2; i++)
-            {
-                phone.Do("tap CheckBoxChecked");
-                phone.Do("tap continue");
-            }
-            return phone;
-        }
-
         [Fact]
         public void ScannedBarcodesFillTheBasketAndCheckoutPaysByCard()
         {
-            var phone = StartOnScanner();
+            var phone = StartAtHome(device: "TC70x");
             Assert.StartsWith("== Basket", phone.Show());
             phone.Do("scan 5690000010014");
             phone.Do("scan 1234567890128");
@@ -64,7 +47,7 @@ namespace ScanPayGo.Tests
         [Fact]
         public void ScansReachTheBasketOnlyWhileItIsOnScreen()
         {
-            var phone = StartOnScanner();
+            var phone = StartAtHome(device: "TC70x");
             phone.Do("scan 5690000010014");
             phone.Do("tap Checkout");
             phone.Do("scan 5690000010076");

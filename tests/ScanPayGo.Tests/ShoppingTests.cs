@@ -27,23 +27,6 @@ namespace ScanPayGo.Tests
         }
 
         /// <summary>
-        /// Starts the app at a place other than beside Kringlan, through the first run to home.
-        /// </summary>
-        private Phone StartAt(string location)
-        {
-            var phone = Phone.Start(service.Url, NewDataFolder(), location);
-            phone.Do("tap Next");
-            phone.Do("tap Next");
-            phone.Do("tap Next");
-            for (var i = 0; i < 2; i++)
-            {
-                phone.Do("tap CheckBoxChecked");
-                phone.Do("tap continue");
-            }
-            return phone;
-        }
-
-        /// <summary>
         /// Enters the nearest store (Kringlan, beside the phone) with an empty basket.
         /// </summary>
         private Phone InStore(Phone phone = null)
@@ -95,7 +78,7 @@ namespace ScanPayGo.Tests
         [Fact]
         public void GateStoreGivesAnExitCodeAndAnEntryCodeThatStartsShopping()
         {
-            var phone = StartAt("64.0671,-21.958");
+            var phone = StartAtHome(location: "64.0671,-21.958");
             // The start profile has no gate; the gate store's own setup, loaded when the shopper
             // first picks it, turns the shop tab into the gate page.
             InStore(phone);
@@ -303,7 +286,7 @@ namespace ScanPayGo.Tests
         [Fact]
         public void FarFromEveryStoreTheShopOffersARefreshThatFindsOneOnceNear()
         {
-            var phone = StartAt("64.2,-21.7");
+            var phone = StartAtHome(location: "64.2,-21.7");
             var screen = phone.Show();
             Assert.Contains("label: Can't find a store?", screen);
             Assert.DoesNotContain("Yes, Add card", screen);

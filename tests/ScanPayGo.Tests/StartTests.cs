@@ -26,11 +26,12 @@ namespace ScanPayGo.Tests
         }
 
         /// <summary>
-        /// Starts the app with the walkthrough and the terms already done, on its home page.
+        /// Starts the app (beside Kringlan unless told otherwise) with the walkthrough and the
+        /// terms already done, on its home page.
         /// </summary>
-        protected Phone StartAtHome(string data = null)
+        protected Phone StartAtHome(string data = null, string location = "64.13,-21.90", string device = null)
         {
-            var phone = Phone.Start(service.Url, data ?? NewDataFolder(), "64.13,-21.90");
+            var phone = Phone.Start(service.Url, data ?? NewDataFolder(), location, device);
             phone.Do("tap Next");
             phone.Do("tap Next");
             phone.Do("tap Next");
