@@ -63,18 +63,6 @@ namespace ScanPayGo.Tests
             return phone;
         }
 
-        private static Phone PayWithNewCard(Phone phone, string number, bool remember = false)
-        {
-            phone.Do("tap \"Add Card\"");
-            phone.Do("type MyCardNumber " + number);
-            phone.Do("type MyCardNumberExpirationDate 1230");
-            phone.Do("type MyCardNumberCvv 123");
-            if (remember)
-                phone.Do("tap SaveCardCheckBox");
-            phone.Do("tap Ok");
-            return phone;
-        }
-
         /// <summary>
         /// Lets the app run until its screen is the page with the title (the simulated card
         /// payment takes three seconds, the till is asked every second), at most ten seconds.

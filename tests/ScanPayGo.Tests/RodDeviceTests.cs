@@ -32,11 +32,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap Checkout");
             Assert.Contains("label: 627 kr.", phone.Show());
             phone.Do("tap \"Pay With Card\"");
-            phone.Do("tap \"Add Card\"");
-            phone.Do("type MyCardNumber 4111111111111111");
-            phone.Do("type MyCardNumberExpirationDate 1230");
-            phone.Do("type MyCardNumberCvv 123");
-            phone.Do("tap Ok");
+            PayWithNewCard(phone, "4111111111111111");
             phone.Do("wait 3500");
             screen = phone.Show();
             Assert.StartsWith("== Confirmation", screen);

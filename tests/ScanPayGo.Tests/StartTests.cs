@@ -43,6 +43,21 @@ namespace ScanPayGo.Tests
             return phone;
         }
 
+        /// <summary>
+        /// On the payment page's card choice: adds a new card and pays with it.
+        /// </summary>
+        protected static Phone PayWithNewCard(Phone phone, string number, bool remember = false)
+        {
+            phone.Do("tap \"Add Card\"");
+            phone.Do("type MyCardNumber " + number);
+            phone.Do("type MyCardNumberExpirationDate 1230");
+            phone.Do("type MyCardNumberCvv 123");
+            if (remember)
+                phone.Do("tap SaveCardCheckBox");
+            phone.Do("tap Ok");
+            return phone;
+        }
+
         protected static Phone LogIn(Phone phone, string user, string password)
         {
             phone.Do("tap \"More Info On Item\"");

@@ -107,7 +107,6 @@ namespace ScanPayGo.Extensions.OpenGate
                             try
                             {
                                 await new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext().DeleteBasket();
-                        
                             }
                             catch (Exception) { }
                         }
