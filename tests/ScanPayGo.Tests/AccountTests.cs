@@ -126,7 +126,7 @@ namespace ScanPayGo.Tests
         }
 
         [Fact]
-        public void SettingsPingTheServiceAndTheLogListsItsErrors()
+        public void SettingsPingTheServiceTheLogListsItsErrorsAndSaveStartsAgain()
         {
             var phone = StartAtHome();
             phone.Do("tap \"More Info On Item\"");
@@ -143,6 +143,15 @@ namespace ScanPayGo.Tests
             phone.Do("answer Ok");
             phone.Do("tap Logs");
             Assert.Contains("could not be reached", phone.Show());
+
+            phone.Do("back");
+            phone.Do("type \"Server Url:\" " + service.Url);
+            phone.Do("tap Save");
+            Assert.StartsWith("== WelcomePage", phone.Show());
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            phone.Do("tap Next");
+            Assert.Contains("tabs: [Shop] | Items | More Info On Item", phone.Show());
         }
     }
 }

@@ -9,6 +9,7 @@ using Infrastructure.Data.Omniservice.ScanPayGo.Setup;
 using LSPay.Client;
 using MelriVik.Omni.Domain.DataModel.Base.SalesEntries;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Orders;
+using MelriVik.Omni.Domain.DataModel.ScanPayGo.Payment;
 using MelriVik.Omni.Domain.Services.Loyalty.Baskets;
 using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
 using MelriVik.Omni.Domain.Services.Loyalty.Transactions;
@@ -323,33 +324,35 @@ namespace ScanPayGo.Tests
             }
 
             var simulated = ModelFor("S0001");
-            Assert.True(simulated.AllowPayingWithCard && simulated.AllowPayingWithLoyaltyPoints && simulated.AllowPayingAtPos);
-            Assert.False(simulated.AllowPlatformPayment);
+            Assert.True(simulated.AllowPayingWithCard && simulated.AllowPayingWithLoyaltyPoints && simulated.AllowPayingAtPos && simulated.AllowPlatformPayment);
+            Assert.Equal("Google Pay", simulated.PlatformPaymentName);
 
             var lsPay = ModelFor("S0002");
             Assert.True(lsPay.AllowPayingWithCard && lsPay.AllowPayingAtPos);
-            Assert.False(lsPay.AllowPayingWithLoyaltyPoints);
+            Assert.False(lsPay.AllowPayingWithLoyaltyPoints || lsPay.AllowPlatformPayment);
 
             var gate = ModelFor("S0003");
             Assert.True(gate.AllowPayingWithCard && gate.AllowPayingWithLoyaltyPoints);
             Assert.False(gate.AllowPayingAtPos);
 
-            var setup = Utils.AppData.ScanPayGoAppSetup;
-            setup.EnablePlatformPayment = true;
-            setup.GooglePayAllowedAuthMethodsJson = "[\"PAN_ONLY\"]";
-            setup.GooglePayAllowedCardNetworksJson = "[\"VISA\"]";
-            setup.GooglePayGatewayJson = "{\"type\":\"PAYMENT_GATEWAY\",\"parameters\":{\"gateway\":\"example\"}}";
-            var platform = new PaymentModel();
-            Assert.True(platform.AllowPlatformPayment);
-            Assert.Equal("Google Pay", platform.PlatformPaymentName);
-            platform.Order = new Order { TotalAmount = 229 };
-            platform.Subscribe();
-            platform.PayWithPlatformPayment();
-            phone.Do("wait 100");
-            Assert.Empty(phone.Errors);
-
             Utils.AppData.UserLoggedOn = null;
             Assert.False(ModelFor("S0001").AllowPayingWithLoyaltyPoints);
+        }
+
+        [Fact]
+        public void GooglePayAtKringlanClosedWithoutPayingLeavesTheBasketUnpaid()
+        {
+            var phone = CheckOut(StartAtHome(), null, Milk);
+            var cancelled = 0;
+            DependencyService.Get<IPlatformPayment>().OnTokenizationCancelled += (sender, e) => cancelled++;
+            phone.Do("tap \"Google Pay\"");
+            Assert.Equal(1, cancelled);
+            var screen = phone.Show();
+            Assert.StartsWith("== Payment", screen);
+            Assert.Contains("button: Pay With Card", screen);
+            phone.Do("back");
+            Assert.Contains("Whole milk 1 l | PCS | 229 kr.", phone.Show());
+            Assert.Empty(phone.Errors);
         }
 
         [Fact]

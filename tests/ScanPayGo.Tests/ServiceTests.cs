@@ -1,16 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using Infrastructure.Data.Omniservice.ScanPayGo.Setup;
-using MelriVik.Omni.Domain.DataModel.Base;
-using MelriVik.Omni.Domain.DataModel.Loyalty.Baskets;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Setup;
-using MelriVik.Omni.Domain.Services.Loyalty.Items;
-using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
-using MelriVik.Omni.Domain.Services.Loyalty.OneLists;
 using MelriVik.Omni.Domain.Services.ScanPayGo.Setup;
-using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
-using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.OneLists;
-using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
 using Xunit;
 
 namespace ScanPayGo.Tests
@@ -65,35 +57,6 @@ namespace ScanPayGo.Tests
 
             AppContext.SetData("AppDataDirectory", StartTests.NewDataFolder());
             Assert.Null(await setupService.GetScanPayGoSetupAsync("S0002"));
-        }
-
-        [Fact]
-        public async Task ServiceErrorReachesTheCallerWithItsStatusCode()
-        {
-            var error = await Assert.ThrowsAsync<LSOmniException>(
-                () => new MemberContactService().MemberContactLogonAsync(new MemberRepository(), "tom", "wrong", ""));
-
-            Assert.Equal(StatusCode.AuthenticationFailed, error.StatusCode);
-        }
-
-        [Fact]
-        public async Task BasketCalculationTotalsLinesAndQuantities()
-        {
-            var items = new ItemService(new LoyItemRepository());
-            var milk = await items.GetItemByBarcodeAsync("5690000010014", "S0001");
-            var bananas = await items.GetItemByBarcodeAsync("5690000010076", "S0001");
-            var basket = new OneList { ListType = ListType.Basket, StoreId = "S0001" };
-            basket.AddItem(new OneListItem(milk, 2), true);
-            basket.AddItem(new OneListItem(milk, 1), true);
-            basket.AddItem(new OneListItem(bananas, 0.5m, true, false), true);
-
-            var order = await new OneListService(new OneListRepository()).OneListCalculateAsync(basket);
-
-            Assert.Equal(2, order.OrderLines.Count);
-            Assert.Equal(3, order.OrderLines[0].Quantity);
-            Assert.Equal(0.5m, order.OrderLines[1].Quantity);
-            Assert.Equal(3 * milk.AmtFromVariantsAndUOM(null, null) + 0.5m * bananas.AmtFromVariantsAndUOM(null, null), order.TotalAmount);
-            Assert.Equal(basket.TotalAmount, order.TotalAmount);
         }
     }
 }

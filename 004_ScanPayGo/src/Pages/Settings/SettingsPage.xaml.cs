@@ -39,7 +39,7 @@ namespace ScanPayGo.Pages.Settings
 
             App.InitCommerceService();
 
-            Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.LoginPage));
+            Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.SplashScreen));
         }
 
         void LogItem_OnClicked(object sender, EventArgs e)
