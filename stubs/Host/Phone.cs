@@ -114,6 +114,9 @@ namespace ScanPayGo.Host
                 case "scan":
                     HeadlessPlatform.Dispatcher.Run(() => output = Scan(rest));
                     break;
+                case "enter":
+                    HeadlessPlatform.Dispatcher.Run(() => output = Enter(rest.Trim('"')));
+                    break;
                 default:
                     return "unknown command: " + parts[0];
             }
@@ -289,8 +292,16 @@ namespace ScanPayGo.Host
                     line = new Line { Key = LabelText(label), Text = (IsTappable(label) || InTappable(label) ? "tap: " : "label: ") + LabelText(label) };
                     break;
                 case Button button:
-                    line = new Line { Key = string.IsNullOrEmpty(button.Text) ? name : Flat(button.Text) };
+                    line = new Line { Key = string.IsNullOrEmpty(button.Text) ? name ?? button.GetType().Name : Flat(button.Text) };
                     line.Text = "button: " + line.Key;
+                    break;
+                case Layout layout when Registrar.Registered.GetHandlerTypeForObject(layout) != null:
+                    // A layout that the app renders itself as a button, e.g. GoogleLoginButton.
+                    line = new Line { Key = name ?? layout.GetType().Name };
+                    line.Text = "button: " + line.Key;
+                    break;
+                case WebView web:
+                    line = new Line { Key = name ?? "web", Text = "web: " + (web.Source as UrlWebViewSource)?.Url };
                     break;
                 case InputView input:
                     var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder ?? (input as SearchBar)?.Placeholder;
@@ -325,6 +336,11 @@ namespace ScanPayGo.Host
                     var key = (item as SwipeItem)?.Text ?? NameOf(item) ?? ImageName(item);
                     yield return new Line { Key = key, Text = indent + "swipe: " + key, Element = item };
                 }
+            }
+            if (element is Xamarin.Forms.Maps.Map map)
+            {
+                foreach (var pin in map.Pins)
+                    yield return new Line { Key = pin.Label, Text = indent + "pin: " + pin.Label, Element = pin };
             }
             if (element is ListView || element is ItemsView)
             {
@@ -429,11 +445,18 @@ namespace ScanPayGo.Host
             return Lines(front).Where(l => l.Key == key || (l.Element != null && NameOf(l.Element) == key) || (l.Element is Entry e && e.Placeholder == key)).Skip(nth).FirstOrDefault();
         }
 
-        private string Type(string key, string value)
+        /// <summary>
+        /// The field that a command names, or the first field inside the element it names.
+        /// </summary>
+        private static InputView FindInput(string key)
         {
             var line = Find(key);
-            var input = line?.Element as InputView ?? (line == null ? null : Lines(line.Element).Select(l => l.Element).OfType<InputView>().FirstOrDefault());
-            switch (input)
+            return line?.Element as InputView ?? (line == null ? null : Lines(line.Element).Select(l => l.Element).OfType<InputView>().FirstOrDefault());
+        }
+
+        private string Type(string key, string value)
+        {
+            switch (FindInput(key))
             {
                 case Entry entry:
                     entry.Text = value;
@@ -443,6 +466,23 @@ namespace ScanPayGo.Host
                     return string.Empty;
                 case SearchBar searchBar:
                     searchBar.Text = value;
+                    return string.Empty;
+            }
+            return "no field: " + key;
+        }
+
+        /// <summary>
+        /// The keyboard's return or search key, pressed in the field.
+        /// </summary>
+        private string Enter(string key)
+        {
+            switch (FindInput(key))
+            {
+                case Entry entry:
+                    entry.SendCompleted();
+                    return string.Empty;
+                case SearchBar searchBar:
+                    ((ISearchBarController)searchBar).OnSearchButtonPressed();
                     return string.Empty;
             }
             return "no field: " + key;
@@ -483,6 +523,10 @@ namespace ScanPayGo.Host
                     return string.Empty;
                 case ISwipeItem swipeItem:
                     swipeItem.OnInvoked();
+                    return string.Empty;
+                case Xamarin.Forms.Maps.Pin pin:
+                    // As the map renderer does: a tap on the marker.
+                    pin.SendMarkerClick();
                     return string.Empty;
             }
             for (var target = element; target is View view; target = target.Parent)

@@ -14,7 +14,7 @@ namespace ScanPayGo.Tests
         }
 
         [Fact]
-        public void LogInWithAWrongThenTheRightPasswordThenLogOut()
+        public void LogInWithAWrongThenTheRightPasswordByTheGoKeyThenLogOut()
         {
             var phone = LogIn(StartAtHome(), "tom", "wrong");
             Assert.Contains("label: Username or password is incorrect", phone.Show());
@@ -22,7 +22,7 @@ namespace ScanPayGo.Tests
             Assert.DoesNotContain("popup:", phone.Show());
 
             phone.Do("type PasswordField secret");
-            phone.Do("tap Log-In");
+            phone.Do("enter PasswordField");
             phone.Do("tap \"More Info On Item\"");
             var screen = phone.Show();
             Assert.Contains("tabs: Shop | Lists | Items | [More Info On Item]", screen);

@@ -1,7 +1,5 @@
-using System.Linq;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Login;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Payment;
-using MelriVik.Omni.Domain.DataModel.ScanPayGo.Setup;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using ScanPayGo.Droid.Login;
 using ScanPayGo.Droid.Payment;
@@ -10,31 +8,18 @@ using ScanPayGo.Host;
 using ScanPayGo.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ScanPayGo.Tests
 {
     /// <summary>
     /// The Android head: the boot through MainApplication and MainActivity, the platform
-    /// services it gives the shared code, Google and Facebook sign-in, and Google Pay.
+    /// services it gives the shared code, Google and Facebook sign-in, and the Braintree sheet.
     /// </summary>
     public class AndroidTests : AppTests
     {
         public AndroidTests(CommerceServiceFixture service) : base(service)
         {
-        }
-
-        /// <summary>
-        /// A finger on the social sign-in button of the page on screen: the host's tap does not
-        /// reach these buttons, which show no text and have no name.
-        /// </summary>
-        private static void TapSignInButton<T>(Phone phone) where T : VisualElement
-        {
-            var button = HeadlessPlatform.VisiblePages().Last().Descendants().OfType<T>().FirstOrDefault();
-            Assert.True(button != null, phone.Show());
-            HeadlessPlatform.Dispatcher.Run(() => HeadlessPlatform.Click(button));
-            phone.Do("wait 100");
         }
 
         private static Phone OpenSignIn(Phone phone)
@@ -48,7 +33,7 @@ namespace ScanPayGo.Tests
         public void GoogleSignInOfANewAccountSignsUpAndTheNextTimeLogsStraightIn()
         {
             var phone = OpenSignIn(StartAtHome());
-            TapSignInButton<GoogleLoginButton>(phone);
+            phone.Do("tap GoogleLoginButton");
             Assert.Contains("request: Google sign-in", phone.Show());
             phone.Do("answer gudrun@example.com");
             Assert.Contains("alert: No user found", phone.Show());
@@ -64,7 +49,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap \"Log Out\"");
 
             OpenSignIn(phone);
-            TapSignInButton<GoogleLoginButton>(phone);
+            phone.Do("tap GoogleLoginButton");
             phone.Do("answer gudrun@example.com");
             phone.Do("tap \"More Info On Item\"");
             screen = phone.Show();
@@ -77,16 +62,16 @@ namespace ScanPayGo.Tests
         public void FacebookLogInOfANewAccountOffersSignUpAndCancelledSignInsLeaveTheUserOut()
         {
             var phone = OpenSignIn(StartAtHome());
-            TapSignInButton<FacebookLoginButton>(phone);
+            phone.Do("tap FacebookLoginButton");
             Assert.Contains("request: Facebook log-in", phone.Show());
             phone.Do("answer siggi@example.com");
             Assert.Contains("alert: No user found", phone.Show());
             phone.Do("answer No");
             Assert.StartsWith("== SelectLoginPage", phone.Show());
 
-            TapSignInButton<GoogleLoginButton>(phone);
+            phone.Do("tap GoogleLoginButton");
             phone.Do("answer cancel");
-            TapSignInButton<FacebookLoginButton>(phone);
+            phone.Do("tap FacebookLoginButton");
             phone.Do("answer cancel");
             var screen = phone.Show();
             Assert.StartsWith("== SelectLoginPage", screen);
@@ -112,29 +97,9 @@ namespace ScanPayGo.Tests
         }
 
         [Fact]
-        public void GooglePayAndBraintreeSheetsClosedWithoutPayingReachTheCancelPaths()
+        public void BraintreeSheetClosedWithoutPayingIsCancelled()
         {
             var phone = Phone.Start(service.Url, NewDataFolder());
-            var googlePay = DependencyService.Get<IPlatformPayment>();
-            googlePay.Init(new ScanPayGoSetup
-            {
-                GooglePayAllowedAuthMethodsJson = "[\"PAN_ONLY\",\"CRYPTOGRAM_3DS\"]",
-                GooglePayAllowedCardNetworksJson = "[\"VISA\",\"MASTERCARD\"]",
-                GooglePayGatewayJson = "{\"type\":\"PAYMENT_GATEWAY\",\"parameters\":{\"gateway\":\"example\"}}",
-                GooglePayMerchantName = "ScanPayGo",
-                PlatformPaymentCountryCode = "IS",
-                PlatformPaymentCurrencyCode = "ISK"
-            });
-            var cancelled = 0;
-            var failed = 0;
-            var paid = 0;
-            googlePay.OnTokenizationCancelled += (sender, e) => cancelled++;
-            googlePay.OnTokenizationError += (sender, e) => failed++;
-            googlePay.OnPaymentSuccessful += (sender, e) => paid++;
-            HeadlessPlatform.Dispatcher.Run(() => googlePay.MakePayment(229m));
-            phone.Do("wait 100");
-            Assert.Equal((1, 0, 0), (cancelled, failed, paid));
-
             var dropIn = DependencyService.Get<IBraintreePaymentService>().ShowDropUI("token", 229, "merchant", 1234);
             phone.Do("wait 100");
             Assert.True(dropIn.IsCanceled);

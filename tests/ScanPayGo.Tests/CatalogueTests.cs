@@ -191,12 +191,10 @@ namespace ScanPayGo.Tests
             AppContext.SetData("Location", Hafnarfjordur);
             phone.Do("tap \"More Info On Item\"");
             phone.Do("tap Stores");
-            var map = MapOnScreen();
-            Assert.Equal(new[] { "ScanPayGo Kringlan", "ScanPayGo Smaralind", "ScanPayGo Fjordur (gate)" }, map.Pins.Select(p => p.Label));
-            Assert.Equal(64.0671, map.VisibleRegion.Center.Latitude, 4);
+            Assert.Contains("pin: ScanPayGo Kringlan\npin: ScanPayGo Smaralind\npin: ScanPayGo Fjordur (gate)", phone.Show());
+            Assert.Equal(64.0671, MapOnScreen().VisibleRegion.Center.Latitude, 4);
 
-            // The user taps Smaralind's pin.
-            HeadlessPlatform.Dispatcher.Run(() => map.Pins[1].SendMarkerClick());
+            phone.Do("tap \"ScanPayGo Smaralind\"");
             var screen = phone.Show();
             Assert.Contains("label: ScanPayGo Smaralind", screen);
             Assert.Contains("label: Telephone:", screen);
@@ -223,7 +221,7 @@ namespace ScanPayGo.Tests
             Assert.Contains("ScanPayGo Kringlan", rows[2]);
 
             phone.Do("select list 2");
-            map = MapOnScreen();
+            var map = MapOnScreen();
             Assert.Equal(64.13, map.VisibleRegion.Center.Latitude, 4);
             Assert.Equal(3, map.Pins.Count);
             Assert.Empty(phone.Errors);

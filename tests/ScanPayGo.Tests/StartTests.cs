@@ -1,5 +1,8 @@
 using System.IO;
+using System.Linq;
 using ScanPayGo.Host;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -96,7 +99,10 @@ namespace ScanPayGo.Tests
             phone.Do("tap Next");
             phone.Do("tap Next");
             phone.Do("tap Next");
-            Assert.Contains("label: Terms and Conditions", phone.Show());
+            var screen = phone.Show();
+            Assert.Contains("label: Terms and Conditions", screen);
+            Assert.Contains("web: " + service.Address + "/terms.html", screen);
+            Assert.False(HeadlessPlatform.VisiblePages().Last().FindByName<VisualElement>("LoadingView").IsVisible);
             phone.Do("tap continue");
             Assert.Contains("label: Terms and Conditions", phone.Show());
             phone.Do("tap CheckBoxChecked");

@@ -343,6 +343,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         private static List<Page> visible = new List<Page>();
         private static ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
+        private static ConditionalWeakTable<WebView, string> loaded = new ConditionalWeakTable<WebView, string>();
 
         public static HeadlessDispatcher Dispatcher { get; private set; }
 
@@ -472,6 +473,29 @@ namespace Xamarin.Forms.Platform.Android
                     page.SendDisappearing();
                 foreach (var page in come)
                     page.SendAppearing();
+            }
+            Load();
+        }
+
+        /// <summary>
+        /// Loads the address that a web view on the front page is given, as a phone does: it sends
+        /// Navigating, then, unless that is cancelled, Navigated once the page has loaded.
+        /// </summary>
+        private static void Load()
+        {
+            foreach (var web in visible.LastOrDefault()?.Descendants().OfType<WebView>() ?? Enumerable.Empty<WebView>())
+            {
+                var url = (web.Source as UrlWebViewSource)?.Url;
+                if (url == null || (loaded.TryGetValue(web, out var last) && last == url))
+                    continue;
+                loaded.AddOrUpdate(web, url);
+                Dispatcher.Post(_ =>
+                {
+                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url);
+                    web.SendNavigating(navigating);
+                    if (!navigating.Cancel)
+                        web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
+                }, null);
             }
         }
     }
