@@ -472,31 +472,41 @@ namespace Xamarin.Forms.Platform.Android
                 foreach (var page in gone)
                     page.SendDisappearing();
                 foreach (var page in come)
+                {
+                    foreach (var web in page.Descendants().OfType<WebView>())
+                    {
+                        web.PropertyChanged -= OnWebViewChanged;
+                        web.PropertyChanged += OnWebViewChanged;
+                        Load(web);
+                    }
                     page.SendAppearing();
+                }
             }
-            Load();
+        }
+
+        private static void OnWebViewChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                Load((WebView)sender);
         }
 
         /// <summary>
-        /// Loads the address that a web view on the front page is given, as a phone does: it sends
+        /// Loads the address that a web view on screen is given, as a phone does: it sends
         /// Navigating, then, unless that is cancelled, Navigated once the page has loaded.
         /// </summary>
-        private static void Load()
+        private static void Load(WebView web)
         {
-            foreach (var web in visible.LastOrDefault()?.Descendants().OfType<WebView>() ?? Enumerable.Empty<WebView>())
+            var url = (web.Source as UrlWebViewSource)?.Url;
+            if (url == null || (loaded.TryGetValue(web, out var last) && last == url))
+                return;
+            loaded.AddOrUpdate(web, url);
+            Dispatcher.Post(_ =>
             {
-                var url = (web.Source as UrlWebViewSource)?.Url;
-                if (url == null || (loaded.TryGetValue(web, out var last) && last == url))
-                    continue;
-                loaded.AddOrUpdate(web, url);
-                Dispatcher.Post(_ =>
-                {
-                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url);
-                    web.SendNavigating(navigating);
-                    if (!navigating.Cancel)
-                        web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
-                }, null);
-            }
+                var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, url);
+                web.SendNavigating(navigating);
+                if (!navigating.Cancel)
+                    web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Success));
+            }, null);
         }
     }
 }
