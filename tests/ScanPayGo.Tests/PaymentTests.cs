@@ -65,17 +65,6 @@ namespace ScanPayGo.Tests
         }
 
         /// <summary>
-        /// Lets the app run until its screen is the page with the title (the simulated card
-        /// payment takes three seconds, the till is asked every second), at most ten seconds.
-        /// </summary>
-        private static string WaitFor(Phone phone, string title)
-        {
-            for (var i = 0; i < 40 && !phone.Show().StartsWith("== " + title); i++)
-                phone.Do("wait 250");
-            return phone.Show();
-        }
-
-        /// <summary>
         /// The values of the QR codes on screen.
         /// </summary>
         private static string[] QrCodes(Phone phone)

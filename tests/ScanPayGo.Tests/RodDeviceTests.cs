@@ -32,9 +32,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap Checkout");
             Assert.Contains("label: 627 kr.", phone.Show());
             phone.Do("tap \"Pay With Card\"");
-            PayWithNewCard(phone, "4111111111111111");
-            phone.Do("wait 3500");
-            screen = phone.Show();
+            screen = WaitFor(PayWithNewCard(phone, "4111111111111111"), "Confirmation");
             Assert.StartsWith("== Confirmation", screen);
             Assert.Contains("label: confirmed", screen);
             Assert.Empty(phone.Errors);

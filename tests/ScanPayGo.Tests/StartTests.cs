@@ -61,6 +61,17 @@ namespace ScanPayGo.Tests
             return phone;
         }
 
+        /// <summary>
+        /// Lets the app run until its screen is the page with the title (the simulated card
+        /// payment takes three seconds, the till is asked every second), at most ten seconds.
+        /// </summary>
+        protected static string WaitFor(Phone phone, string title)
+        {
+            for (var i = 0; i < 40 && !phone.Show().StartsWith("== " + title); i++)
+                phone.Do("wait 250");
+            return phone.Show();
+        }
+
         protected static Phone LogIn(Phone phone, string user, string password)
         {
             phone.Do("tap \"More Info On Item\"");
