@@ -1,8 +1,12 @@
+using System.Linq;
 using CommerceService;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Members;
 using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
+using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using ScanPayGo.Host;
+using ScanPayGo.Pages.Login;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ScanPayGo.Tests
@@ -109,6 +113,40 @@ namespace ScanPayGo.Tests
             phone.Do("back");
             phone.Do("tap \"More Info On Item\"");
             Assert.Contains("tap: Anna Sigurdardottir", phone.Show());
+        }
+
+        [Fact]
+        public void ElectronicIdLogInThatTheServiceRefusesEnds()
+        {
+            var phone = StartAtHome();
+            phone.Do("tap \"More Info On Item\"");
+            phone.Do("tap \"Log In\"");
+            phone.Do("tap \"User Phone Number\"");
+            var model = (RafreanSkilrikiLoginModel)HeadlessPlatform.VisiblePages().Last().BindingContext;
+            // Too short a number: the e-ID service refuses to ask the phone.
+            phone.Do("type PhoneNumber 12");
+            phone.Do("tap Log-In");
+            Assert.False(model.IsLoading);
+
+            // The e-ID service does not answer at all.
+            ScanPayGoAppData.AppSetup.AudkenniBaseUrl = CommerceServiceFixture.DeadUrl();
+            phone.Do("type PhoneNumber 6601234");
+            phone.Do("tap Log-In");
+            Assert.False(model.IsLoading);
+            Assert.Empty(phone.Errors);
+        }
+
+        [Fact]
+        public void WithTheServiceGoneTheMorePageShowsTheLastPointsAndTheError()
+        {
+            var phone = LogIn(StartAtHome(), "tom", "secret");
+            ServiceDown();
+            phone.Do("tap Shop");
+            phone.Do("tap \"More Info On Item\"");
+            var screen = phone.Show();
+            Assert.Contains("Account Points", screen);
+            Assert.Contains("popup:", screen);
+            Assert.Empty(phone.Errors);
         }
 
         [Fact]

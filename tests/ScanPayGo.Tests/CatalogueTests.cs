@@ -75,6 +75,17 @@ namespace ScanPayGo.Tests
         }
 
         [Fact]
+        public void ACategoryWhoseItemsCannotBeFetchedShowsTheError()
+        {
+            var phone = StartAtHome();
+            phone.Do("tap Items");
+            ServiceDown();
+            phone.Do("select list 0");
+            Assert.Contains("popup:", phone.Show());
+            Assert.Empty(phone.Errors);
+        }
+
+        [Fact]
         public void AStoreWithTheHierarchyCatalogueBrowsesAndSearchesItsHierarchy()
         {
             var phone = StartAtHome();
@@ -310,6 +321,11 @@ namespace ScanPayGo.Tests
             var found = Assert.Single(model.SearchResults);
             Assert.Equal("1001", found.Id);
             Assert.Equal("Whole milk 1 l", found.Description);
+
+            // Neither a name nor a barcode: the milk found before goes.
+            model.SearchQuery = "xyzzy";
+            Assert.False(Search(model, "S0002"));
+            Assert.Empty(model.SearchResults);
         }
 
         [Fact]

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Baskets;
-using MelriVik.Omni.Domain.DataModel.Loyalty.Members;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Orders;
 using MelriVik.Omni.Domain.Services.Loyalty.Baskets;
-using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
 using MelriVik.Omni.Domain.Services.Loyalty.OneLists;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Baskets;
-using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.OneLists;
 using ScanPayGo.Host;
 using ScanPayGo.Strings;
@@ -39,17 +36,6 @@ namespace ScanPayGo.Tests
         private static void Swipe(Phone phone, int row, string action)
         {
             phone.Do("tap " + action + " #" + row);
-        }
-
-        /// <summary>
-        /// A member made on the service, with the password "pw"; gives its card number.
-        /// </summary>
-        private string NewMember(string name)
-        {
-            service.UseService();
-            var contact = new MemberContactService().CreateMemberContactAsync(new MemberRepository(),
-                new MemberContact { UserName = name, Email = name + "@example.com", Password = "pw", Name = name }).Result;
-            return contact.Cards[0].Id;
         }
 
         private List<OneListLink> LinksOf(string card)
@@ -231,6 +217,12 @@ namespace ScanPayGo.Tests
             var link = LinksOf(owner).Single(x => !x.Owner);
             Assert.Equal(guest, link.CardId);
             Assert.Equal(LinkStatus.Invited, link.Status);
+
+            ServiceDown();
+            phone.Do(addContact);
+            phone.Do("answer " + guest);
+            Assert.Contains("popup:", phone.Show());
+            Assert.Empty(phone.Errors);
         }
 
         [Fact]

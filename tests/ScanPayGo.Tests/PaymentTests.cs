@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -164,9 +165,12 @@ namespace ScanPayGo.Tests
         public void RememberedCardsAreOfferedNewestFirstAndTheLsPayStoreDeclinesTheChosenOne()
         {
             NextOrderChecked("S0001", 3, false);
-            var phone = CheckOut(StartAtHome(), null, Milk);
+            var data = NewDataFolder();
+            var phone = CheckOut(StartAtHome(data), null, Milk);
             phone.Do("tap \"Pay With Card\"");
             WaitFor(PayWithNewCard(phone, "4111111111111111", remember: true), "Confirmation");
+            // The card is kept by its brand and last digits, not by its number.
+            Assert.DoesNotContain("4111111111111111", File.ReadAllText(Path.Combine(data, "securestorage.json")));
             phone.Do("tap Done");
 
             CheckOut(phone, null, Milk);
@@ -218,9 +222,12 @@ namespace ScanPayGo.Tests
             Assert.StartsWith("== Pay Qr", phone.Show());
 
             Deliver(orderNo);
+            // The app is not looked at for a few of its checks: it shows the result once.
+            System.Threading.Thread.Sleep(3500);
             var screen = WaitFor(phone, "Confirmation");
             Assert.StartsWith("== Confirmation", screen);
             Assert.Contains("Please proceed to the POS", screen);
+            Assert.Single(Application.Current.MainPage.Navigation.NavigationStack.OfType<CheckoutCompletedPage>());
         }
 
         [Fact]
@@ -237,6 +244,13 @@ namespace ScanPayGo.Tests
 
             phone.Do("tap Leaving");
             Assert.StartsWith("== Why Random Check?", phone.Show());
+
+            // The exit code that the payment page asks for while the gate can't be asked.
+            ServiceDown();
+            HeadlessPlatform.Dispatcher.Run(() => Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, true })));
+            phone.Do("wait 300");
+            Assert.Contains("popup:", phone.Show());
+            Assert.Empty(QrCodes(phone));
         }
 
         [Fact]
@@ -291,7 +305,8 @@ namespace ScanPayGo.Tests
         public void PayCardDemoPageReachedByItsRoutePaysTheOrder()
         {
             NextOrderChecked("S0001", 3, false);
-            var phone = CheckOut(StartAtHome(), null, Milk);
+            var data = NewDataFolder();
+            var phone = CheckOut(StartAtHome(data), null, Milk);
             var order = ((PaymentModel)HeadlessPlatform.VisiblePages().Last().BindingContext).Order;
             HeadlessPlatform.Dispatcher.Run(() => Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.PayCardPage, new object[] { order })));
             phone.Do("type \"entry #0\" 4111-1111-1111-1111");
@@ -299,6 +314,7 @@ namespace ScanPayGo.Tests
             phone.Do("type \"entry #2\" 123");
             phone.Do("tap \"Pay With Card\"");
             Assert.StartsWith("== Confirmation", phone.Show());
+            Assert.DoesNotContain("4111-1111-1111-1111", File.ReadAllText(Path.Combine(data, "securestorage.json")));
         }
 
         [Fact]

@@ -4,10 +4,14 @@ using Infrastructure.Data.Sqlite.ScanPayGo.OneLists;
 using LSPay.Client;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Baskets;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
+using MelriVik.Omni.Domain.Services.Loyalty.Items;
 using MelriVik.Omni.Domain.Services.Loyalty.OneLists;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.OneLists;
+using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
 using ScanPayGo.Host;
+using ScanPayGo.Pages.ScanPayGoScanner;
 using ScanPayGo.Utils;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ScanPayGo.Tests
@@ -85,6 +89,16 @@ namespace ScanPayGo.Tests
             phone.Do("tap Leave");
             var screen = phone.Show();
             Assert.Contains("label: ScanPayGo Fjordur (gate)", screen);
+
+            // The gate can't be asked: no exit code is shown.
+            ServiceDown();
+            phone.Do("tap Leave");
+            var refused = phone.Show();
+            Assert.Contains("popup:", refused);
+            Assert.DoesNotMatch("qr: \\S", refused);
+            phone.Do("answer Ok");
+            phone.Do("back");
+            service.UseService();
 
             phone.Do("tap Leave");
             Assert.Contains("button: Leaving", phone.Show());
@@ -258,6 +272,37 @@ namespace ScanPayGo.Tests
             Assert.Contains("[0] 1 | Rye bread", screen);
             Assert.DoesNotContain("] 2 | Whole milk 1 l", screen);
             Assert.Contains("[0] delete.svg | 2 | Whole milk 1 l | PCS | 458 kr.", screen);
+        }
+
+        [Fact]
+        public void LeavingTheStoreWithTheServiceGoneShowsTheErrorOnTheHomePage()
+        {
+            NewMember("siggi");
+            var phone = LogIn(StartAtHome(), "siggi", "pw");
+            phone.Do("tap Shop");
+            InStore(phone);
+            ServiceDown();
+            phone.Do("tap Leave");
+            var screen = phone.Show();
+            Assert.Contains("tabs: [Shop]", screen);
+            Assert.Contains("popup:", screen);
+            Assert.Empty(phone.Errors);
+        }
+
+        [Fact]
+        public void ALineScannedWhileTheBasketIsSavedStays()
+        {
+            var phone = InStore();
+            var model = (ScanPayGoScannerModel)HeadlessPlatform.VisiblePages().Last().BindingContext;
+            var item = new ItemService(new LoyItemRepository()).GetItemByBarcodeAsync(Milk, "S0001").Result;
+            // The shopper adds the milk while the basket is on its way to the service.
+            HeadlessPlatform.Dispatcher.Run(() =>
+            {
+                model.CalculateBasketCommand();
+                model.AddItemToBasket(item, false);
+            });
+            phone.Do("wait 500");
+            Assert.Contains("] delete.svg | 1 | Whole milk 1 l", phone.Show());
         }
 
         [Fact]

@@ -1,4 +1,7 @@
 using System.IO;
+using MelriVik.Omni.Domain.DataModel.Loyalty.Members;
+using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
+using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
 using System.Linq;
 using ScanPayGo.Host;
 using Xamarin.Forms;
@@ -83,6 +86,24 @@ namespace ScanPayGo.Tests
             return phone;
         }
 
+        /// <summary>
+        /// A member made on the service, with the password "pw"; gives its card number.
+        /// </summary>
+        protected string NewMember(string name)
+        {
+            service.UseService();
+            var contact = new MemberContactService().CreateMemberContactAsync(new MemberRepository(),
+                new MemberContact { UserName = name, Email = name + "@example.com", Password = "pw", Name = name }).Result;
+            return contact.Cards[0].Id;
+        }
+
+        /// <summary>
+        /// From now on the app's calls reach no service, as when the network is gone.
+        /// </summary>
+        protected void ServiceDown()
+        {
+            service.UseService(CommerceServiceFixture.DeadUrl());
+        }
     }
 
     public class StartTests : AppTests

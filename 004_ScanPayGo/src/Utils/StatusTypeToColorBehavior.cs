@@ -17,7 +17,7 @@ namespace ScanPayGo.Utils
             return (string)view.GetValue(HexColorProperty);
         }
 
-        public static void SetHexColor(BindableObject view, bool value)
+        public static void SetHexColor(BindableObject view, string value)
         {
             view.SetValue(HexColorProperty, value);
         }

@@ -176,6 +176,8 @@ namespace ScanPayGo.Extensions.OpenGate
                 catch (Exception ex)
                 {
                     HandleUiException(ex);
+                    IsLoading = false;
+                    return;
                 }
 
 
@@ -233,8 +235,11 @@ namespace ScanPayGo.Extensions.OpenGate
                         OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", false, false);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    HandleUiException(ex);
+                    IsLoading = false;
+                    return;
                 }
 
                 if (string.IsNullOrEmpty(OpenGate))
@@ -286,8 +291,11 @@ namespace ScanPayGo.Extensions.OpenGate
                         OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", true, false);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    HandleUiException(ex);
+                    IsLoading = false;
+                    return;
                 }
 
                 if (string.IsNullOrEmpty(OpenGate))

@@ -35,14 +35,15 @@ namespace ScanPayGo.Pages.Checkout
         }
 
         /// <summary>
-        /// The timer keeps ticking after DELIVERED. It stops only once the pushed page makes this
-        /// one disappear.
+        /// The timer stops at DELIVERED, so only one result page is pushed; it starts again if
+        /// this page appears again.
         /// </summary>
         private async void CheckStatusTimerOnElapsed(object sender, ElapsedEventArgs e)
         {
             var orderHasBeenScannedToPos = await ((PayAtPosModel)BindingContext).OrderHasBeenScannedToPos();
             if (orderHasBeenScannedToPos.OrderStatus == "DELIVERED")
             {
+                ((Timer)sender).Stop();
                 CheckOrder();
             }
         }

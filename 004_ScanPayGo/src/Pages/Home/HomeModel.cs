@@ -690,37 +690,46 @@ namespace ScanPayGo.Pages.Home
         }
 
         /// <summary>
-        /// async void, so callers cannot await it, and an exception thrown by a service call here
-        /// is not caught. It returns at once when no user is logged on.
+        /// async void, so callers cannot await it; a failing service call is shown to the user and
+        /// ends it. It returns at once when no user is logged on.
         /// </summary>
         public async void UpdateShoppingList()
         {
             if (AppData.UserLoggedOn == null)
                 return;
 
-            // Fetches the lists when none are cached or none of them is a wish list. Cards[0]
-            // assumes the user has at least one card.
-            if (AppData.UserLoggedOn.OneLists == null ||
-                AppData.UserLoggedOn.OneLists.Any(x => x.ListType == ListType.Wish) == false)
+            try
             {
-                var oneLists = await oneListService.OneListGetByCardIdAsync(AppData.UserLoggedOn.Cards[0].Id,
-                    ListType.Wish, true);
-                AppData.UserLoggedOn.OneLists = oneLists;
-            }
-
-            //Load the item categories async
-            if (AppData.ItemCategories == null)
-                await LoadItemCategories();
-
-            foreach (var oneList in AppData.UserLoggedOn.OneLists.Where(x => x.ListType == ListType.Wish))
-            {
-                // Lists that came without lines are loaded one at a time by id before they are
-                // compared or grouped.
-                if (oneList.Items == null || oneList.Items.Any() == false)
+                // Fetches the lists when none are cached or none of them is a wish list. Cards[0]
+                // assumes the user has at least one card.
+                if (AppData.UserLoggedOn.OneLists == null ||
+                    AppData.UserLoggedOn.OneLists.Any(x => x.ListType == ListType.Wish) == false)
                 {
-                    var items = await oneListService.OneListGetByIdAsync(oneList.Id, true);
-                    oneList.Items = items.Items;
+                    var oneLists = await oneListService.OneListGetByCardIdAsync(AppData.UserLoggedOn.Cards[0].Id,
+                        ListType.Wish, true);
+                    AppData.UserLoggedOn.OneLists = oneLists;
                 }
+
+                //Load the item categories async
+                if (AppData.ItemCategories == null)
+                    await LoadItemCategories();
+
+                foreach (var oneList in AppData.UserLoggedOn.OneLists.Where(x => x.ListType == ListType.Wish))
+                {
+                    // Lists that came without lines are loaded one at a time by id before they are
+                    // compared or grouped.
+                    if (oneList.Items == null || oneList.Items.Any() == false)
+                    {
+                        var items = await oneListService.OneListGetByIdAsync(oneList.Id, true);
+                        oneList.Items = items.Items;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                HandleUiException(ex, AppResources.ResourceManager.GetString("Error_Title"),
+                    AppResources.ResourceManager.GetString("Error_ShoppingListModelLoadingMessage"));
+                return;
             }
 
             // The first call fills OneLists from the user's wish lists. Later calls keep the

@@ -164,17 +164,24 @@ namespace ScanPayGo.Pages.ItemCategories
             // Headers are collected into a new list and assigned once, so the view gets a single
             // change notification rather than one per group.
             List<ProductGroupHeader> headers = new List<ProductGroupHeader>();
-            foreach (var group in selectedCategory.ProductGroups)
+            try
             {
-                // Items fetched here are stored on the cached group, so revisiting a category
-                // skips the back office call for groups that already have items.
-                if (group.Items == null || group.Items.Count == 0)
+                foreach (var group in selectedCategory.ProductGroups)
                 {
-                    // int.MaxValue as page size with offset 0 asks for every item of the group in
-                    // one page.
-                    group.Items = await itemService.GetItemsByPageAsync(int.MaxValue, 0, group.ItemCategoryId, group.Id, string.Empty, false);
+                    // Items fetched here are stored on the cached group, so revisiting a category
+                    // skips the back office call for groups that already have items.
+                    if (group.Items == null || group.Items.Count == 0)
+                    {
+                        // int.MaxValue as page size with offset 0 asks for every item of the group in
+                        // one page.
+                        group.Items = await itemService.GetItemsByPageAsync(int.MaxValue, 0, group.ItemCategoryId, group.Id, string.Empty, false);
+                    }
+                    headers.Add(new ProductGroupHeader(group.Items) { Title = group.Description });
                 }
-                headers.Add(new ProductGroupHeader(group.Items) { Title = group.Description });
+            }
+            catch (Exception ex)
+            {
+                HandleUiException(ex, AppResources.ResourceManager.GetString("Error_Title"), AppResources.ResourceManager.GetString("Error_ProductGroupLoadingItemCategoryMessage"), "", null);
             }
             ProductGroupHeaders = headers;
 

@@ -369,8 +369,6 @@ namespace ScanPayGo.Pages.ItemHierarchy
                 try
                 {
                     var item = await itemService.GetItemByBarcodeAsync(searchQuery, storeId);
-                    // If no item matches the barcode, SearchResults is not replaced, so the
-                    // previous results stay visible.
                     if(item != null)
                     {
                         var newResults = new ObservableCollection<HierarchyPoint>();
@@ -394,11 +392,12 @@ namespace ScanPayGo.Pages.ItemHierarchy
                 {
                     HandleUiException(ex, Strings.AppResources.Error_Title, Strings.AppResources.Error_Barcode, Strings.AppResources.App_Ok);
                 }
+                // Neither a name nor the barcode matched: the previous results go.
+                SearchResults = new ObservableCollection<HierarchyPoint>();
             }
             else
             {
-                // Name matches are sorted by Description. This branch is skipped when storeId is
-                // empty and nothing matched, so SearchResults is not replaced in that case.
+                // Name matches are sorted by Description.
                 SearchResults = new ObservableCollection<HierarchyPoint>(results.OrderBy(x => x.Description));
             }
 

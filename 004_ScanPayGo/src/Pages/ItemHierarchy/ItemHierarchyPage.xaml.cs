@@ -142,6 +142,8 @@ namespace ScanPayGo.Pages.ItemHierarchy
         private async void SearchResultsView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var selection = ((ItemHierarchyModel)BindingContext).SelectedSearchResult;
+            if (selection == null)
+                return;
             if (!string.IsNullOrEmpty(storeNumber))
             {
                 LoadItemDetailScreen(selection.Id, true);

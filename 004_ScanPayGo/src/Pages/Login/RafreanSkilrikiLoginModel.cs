@@ -71,20 +71,20 @@ namespace ScanPayGo.Pages.Login
 
 
 
-            MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step1CallBack.Root step1rootcontent = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step1CallBack.Root>(response.Content);
-            step1content.authId = step1rootcontent.authId;
-            step1content.callbacks = step1rootcontent.callbacks;
-            step1content.callbacks[0].input[0].value = ScanPayGoAppData.AppSetup.AudkenniClientID;
-            step1content.callbacks[1].input[0].value = "";
-            step1content.callbacks[2].input[0].value = PhoneNumber;
-            step1content.callbacks[3].input[0].value = ScanPayGoAppData.AppSetup.AudkenniMessageToUser;
-            step1content.callbacks[4].input[0].value = "false";
-            step1content.callbacks[5].input[0].value = "";
-            step1content.callbacks[6].input[0].value = 0;
-
-            string authIDStep1 = JsonConvert.SerializeObject(step1content);
             if (response.IsSuccessful)
             {
+                MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step1CallBack.Root step1rootcontent = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step1CallBack.Root>(response.Content);
+                step1content.authId = step1rootcontent.authId;
+                step1content.callbacks = step1rootcontent.callbacks;
+                step1content.callbacks[0].input[0].value = ScanPayGoAppData.AppSetup.AudkenniClientID;
+                step1content.callbacks[1].input[0].value = "";
+                step1content.callbacks[2].input[0].value = PhoneNumber;
+                step1content.callbacks[3].input[0].value = ScanPayGoAppData.AppSetup.AudkenniMessageToUser;
+                step1content.callbacks[4].input[0].value = "false";
+                step1content.callbacks[5].input[0].value = "";
+                step1content.callbacks[6].input[0].value = 0;
+
+                string authIDStep1 = JsonConvert.SerializeObject(step1content);
                 AudkenniStep2(authIDStep1);
             }
             else
@@ -104,7 +104,14 @@ namespace ScanPayGo.Pages.Login
             request.AddParameter("application/json", authIDStep1, ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
 
-            AudkenniStep3(response);
+            if (response.IsSuccessful)
+            {
+                AudkenniStep3(response);
+            }
+            else
+            {
+                IsLoading = false;
+            }
 
 
 
@@ -124,6 +131,12 @@ namespace ScanPayGo.Pages.Login
                 request.AddHeader("Cookie", "audssossolb=03; audsso=AUDSSO_SESSION_COOKIE");
                 request.AddParameter("application/json", responseStep2.Content, ParameterType.RequestBody);
                 IRestResponse response = client.Execute(request);
+                // Declined on the phone, or no longer waited for: the log-in ends.
+                if (!response.IsSuccessful)
+                {
+                    IsLoading = false;
+                    return;
+                }
 
                 MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step3CallBack.Root step3contenttemp = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step3CallBack.Root>(response.Content);
                 step3content = step3contenttemp;

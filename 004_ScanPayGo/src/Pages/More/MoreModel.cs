@@ -1,3 +1,4 @@
+using System;
 using ScanPayGo.Pages.Base;
 using ScanPayGo.Routing;
 using ScanPayGo.Strings;
@@ -70,8 +71,7 @@ namespace ScanPayGo.Pages.More
             // Settings is always shown. Nothing in this model hides it.
             ShowSettings = true;
 
-            // This is checked only once, when the model is built. Signing in or out later does not
-            // change it until a new model is made.
+            // Checked when the model is built; signing out later hides it again (CheckIfUserLoggedIn).
             if (AppData.UserLoggedOn != null && ScanPayGoAppData.AppSetup.ShowCustomerQrCode)
                 CustomerQrCodeIsVisible = true;
             else
@@ -130,9 +130,21 @@ namespace ScanPayGo.Pages.More
                 var service = new MemberContactService();
                 // The balance is fetched for the first card and stored on the account before
                 // FormatPoints runs, so the points label shows the fresh value rather than the
-                // cached one.
-                var balance = await service.MemberContactGetPointBalanceAsync(new MemberRepository(), AppData.UserLoggedOn.Cards[0].Id);
-                AppData.UserLoggedOn.Account.PointBalance = balance;
+                // cached one; when it can't be fetched, the cached one is shown.
+                try
+                {
+                    var balance = await service.MemberContactGetPointBalanceAsync(new MemberRepository(), AppData.UserLoggedOn.Cards[0].Id);
+                    AppData.UserLoggedOn.Account.PointBalance = balance;
+                }
+                catch (Exception ex)
+                {
+                    if (AppData.UserLoggedOn != null)
+                        HandleUiException(ex);
+                }
+
+                // Signed out while the balance was on its way: the labels already say so.
+                if (AppData.UserLoggedOn == null)
+                    return;
 
                 // When someone is signed in, the button text offers the opposite action, logging
                 // out.
@@ -152,6 +164,7 @@ namespace ScanPayGo.Pages.More
                 AccountPoints = string.Empty;
                 AccountName = string.Empty;
                 AccountScannerCode = string.Empty;
+                CustomerQrCodeIsVisible = false;
             }
         }
     }

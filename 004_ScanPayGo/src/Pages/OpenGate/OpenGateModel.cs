@@ -174,8 +174,8 @@ namespace ScanPayGo.Pages.OpenGate
                         AppData.Stores = (await storeService.GetStoresAsync()).FindAll(x => x.IsClickAndCollect);
 
                         // Medium accuracy with a one-second timeout keeps the wait short; if no
-                        // location comes back, Stores and SelectedStore stay unset even though
-                        // AppData.Stores is filled.
+                        // location comes back, Stores and SelectedStore stay unset and the shared
+                        // list is fetched again next time, when the distances can be computed.
                         var request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(1));
 
                         cts = new CancellationTokenSource();
@@ -211,10 +211,15 @@ namespace ScanPayGo.Pages.OpenGate
                             Stores = AppData.Stores.OrderBy(x => x.Distance).ToList();
                             SelectedStore = Stores.FirstOrDefault();
                         }
+                        else
+                        {
+                            AppData.Stores = null;
+                        }
                     }
                     catch (Exception)
                     {
-                        // ignored
+                        // ignored; the shared list is fetched again next time
+                        AppData.Stores = null;
                     }
                     finally
                     {

@@ -71,7 +71,9 @@ namespace ScanPayGo.Pages.Payment
             {
                 HandleUiException(exp);
             }
-            await Application.Current.MainPage.Navigation.PopAsync();
+            // The card page may have closed itself at the redirect address already.
+            if (Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault()?.BindingContext == this)
+                await Application.Current.MainPage.Navigation.PopAsync();
         }
         
              

@@ -1,3 +1,4 @@
+using System.Linq;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo;
 using ScanPayGo.Utils;
 using Xamarin.CommunityToolkit.ObjectModel;
@@ -23,7 +24,8 @@ namespace ScanPayGo.Pages.Payment
         
         private async void WebView_OnNavigated(object sender, WebNavigatedEventArgs e)
         {
-            if (e.Url == ((LsPayAddCardModel)BindingContext).RedirectUrl)
+            // The add-card call may have closed this page already.
+            if (e.Url == ((LsPayAddCardModel)BindingContext).RedirectUrl && Navigation.NavigationStack.LastOrDefault() == this)
             {
                 await Navigation.PopAsync(true);
             }

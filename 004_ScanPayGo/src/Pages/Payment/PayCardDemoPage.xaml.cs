@@ -45,7 +45,7 @@ namespace ScanPayGo.Pages.Payment
             string maskedCardNumber = CheckValidationOnCard(cardNumber) + " - " + cardNumber.Substring(Max(0, cardNumber.Length - 4));
             CardInformation cardInformation = new CardInformation
             {
-                CardToken = cardNumber,
+                CardToken = Guid.NewGuid().ToString("N"),
                 MaskedCardNumber = maskedCardNumber
             };
 

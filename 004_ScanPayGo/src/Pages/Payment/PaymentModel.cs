@@ -408,8 +408,6 @@ namespace ScanPayGo.Pages.Payment
             securityService = new SecurityService(new Infrastructure.Data.Omniservice.ScanPayGo.Security.SecurityRepository());
 
             brainTreePaymentService = DependencyService.Get<IBraintreePaymentService>();
-            brainTreePaymentService.OnDropUISuccessful += OnDropUISuccessful;
-            brainTreePaymentService.OnTokenizationError += OnDropUIError;
             if (AppData.ScanPayGoAppSetup.EnablePlatformPayment)
             {
                 InitiatePlatformPayment();
@@ -440,6 +438,8 @@ namespace ScanPayGo.Pages.Payment
         {
             if (!isMakingPayment)
             {
+                brainTreePaymentService.OnDropUISuccessful += OnDropUISuccessful;
+                brainTreePaymentService.OnTokenizationError += OnDropUIError;
                 if (platformPayment != null)
                 {
                     platformPayment.OnPaymentSuccessful += PlatformPaymentOnOnPaymentSuccessful;
@@ -457,6 +457,8 @@ namespace ScanPayGo.Pages.Payment
         {
             if (!isMakingPayment)
             {
+                brainTreePaymentService.OnDropUISuccessful -= OnDropUISuccessful;
+                brainTreePaymentService.OnTokenizationError -= OnDropUIError;
                 if (platformPayment != null)
                 {
                     platformPayment.OnTokenizationError -= PlatformPaymentOnOnTokenizationError;

@@ -156,7 +156,7 @@ namespace ScanPayGo.Pages.Payment
         {
             var maskedCardNumberWithBrand = CheckValidationOnCard((BindingContext as PaymentModel).CardNumberNumbers) + " - " + (BindingContext as PaymentModel).CardNumberNumbers.Substring(Math.Max(0, (BindingContext as PaymentModel).CardNumberNumbers.Length - 4));
             CardInformation cardInformation = new CardInformation();
-            cardInformation.CardToken = (BindingContext as PaymentModel).CardNumberNumbers;
+            cardInformation.CardToken = Guid.NewGuid().ToString("N");
             cardInformation.MaskedCardNumber = maskedCardNumberWithBrand;
             await CardPreferenceUtils.AddCardInfo(AppData.ScanPayGoAppSetup, cardInformation, string.Empty);
         }

@@ -664,9 +664,9 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         }
 
         /// <summary>
-        /// Handler for pull-to-refresh: saves the basket to the server and adopts its lines,
-        /// without the separate calculate call, keeps them on the device, and ends the refresh
-        /// spinner in finally.
+        /// Handler for pull-to-refresh: saves the basket to the server and adopts its lines (unless
+        /// a line was scanned or changed meanwhile; the next save sends it), without the separate
+        /// calculate call, keeps them on the device, and ends the refresh spinner in finally.
         /// </summary>
         public async void CalculateBasketCommand()
         {
@@ -681,8 +681,10 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                     AppData.Basket.CardId = AppData.UserLoggedOn.Cards[0].Id;
                 }
 
+                var sent = AppData.Basket.Items.Select(x => (x, x.Quantity)).ToList();
                 var basket1 = await this.oneListService.OneListSaveAsync(AppData.Basket, true);
-                AppData.Basket.Items = basket1.Items;
+                if (sent.SequenceEqual(AppData.Basket.Items.Select(x => (x, x.Quantity))))
+                    AppData.Basket.Items = basket1.Items;
                 AppData.Basket.CalculateBasket();
                 SaveBasket();
             }

@@ -202,7 +202,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
                     {
                         // Only click-and-collect stores are kept. A failed load is ignored and
                         // leaves the cache as it was.
-                        AppData.Stores = (await storeService.GetStoresAsync()).FindAll(x => x.IsClickAndCollect);
+                        Stores = (await storeService.GetStoresAsync()).FindAll(x => x.IsClickAndCollect);
                     }
                     catch (Exception)
                     {

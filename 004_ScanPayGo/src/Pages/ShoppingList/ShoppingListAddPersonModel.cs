@@ -136,7 +136,16 @@ namespace ScanPayGo.Pages.ShoppingList
         public async void ReloadListOfContacts()
         {
             // Replaces both the list and its card links from the server copy.
-            LoadListOfContacts(await oneListService.OneListGetByIdAsync(OneList.Id, false));
+            try
+            {
+                LoadListOfContacts(await oneListService.OneListGetByIdAsync(OneList.Id, false));
+            }
+            catch (Exception ex)
+            {
+                HandleUiException(ex,
+                    AppResources.ResourceManager.GetString("Error_Title"),
+                    AppResources.ResourceManager.GetString("Error_ShoppingListModelLoadingMessage"));
+            }
         }
     }
 }

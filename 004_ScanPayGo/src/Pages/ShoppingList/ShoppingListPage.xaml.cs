@@ -94,7 +94,9 @@ namespace ScanPayGo.Pages.ShoppingList
         {
             var selectionId = (e.CurrentSelection.FirstOrDefault() as OneList)?.Id;
             // Looks the list up again by Id rather than using the selected object, so navigation
-            // works on the stored instance; a cleared selection gives a null Id and finds nothing.
+            // works on the stored instance; a cleared selection does nothing.
+            if (selectionId == null)
+                return;
             await (BindingContext as ShoppingListModel).CheckInviteStatus(AppData.UserLoggedOn.OneLists.Find(x => x.Id == selectionId));
             await Application.Current.MainPage.Navigation.PushAsync(Routing.PageGenerator.GetPage(Routing.PageType.ShoppingListItemPage, new object[] { AppData.UserLoggedOn.OneLists.Find(x => x.Id == selectionId) }));
         }

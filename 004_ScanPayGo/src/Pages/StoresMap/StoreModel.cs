@@ -58,7 +58,7 @@ namespace ScanPayGo.Pages.StoresMap
                 // cached list and only recompute distances.
                 if(AppData.Stores == null || !AppData.Stores.Any())
                 {
-                    AppData.Stores = (await storeService.GetStoresAsync()).FindAll(x => x.IsClickAndCollect == true);
+                    Stores = (await storeService.GetStoresAsync()).FindAll(x => x.IsClickAndCollect == true);
                 }
 
                 // One-second timeout keeps the page responsive; if no fix arrives, location is
