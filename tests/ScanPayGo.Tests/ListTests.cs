@@ -100,6 +100,9 @@ namespace ScanPayGo.Tests
             phone.Do("scan 5690000010014");
             phone.Do("tap " + ScanIcon);
             phone.Do("scan 5690000010021");
+            phone.Do("tap " + ScanIcon);
+            phone.Do("back");
+            Assert.False(CameraOpen());
             Swipe(phone, 1, Delete);
             phone.Do("back");
             Swipe(phone, 0, Share);

@@ -144,6 +144,9 @@ namespace ScanPayGo.Tests
             Assert.Contains("label: 229 kr.", screen);
 
             phone.Do("tap \"Pay With Card\"");
+            phone.Do("tap \"Add Card\"");
+            phone.Do("type MyCardNumberExpirationDate 12");
+            Assert.Contains("]: 12/", phone.Show());
             screen = WaitFor(PayWithNewCard(phone, "4111111111111111"), "Confirmation");
             Assert.StartsWith("== Confirmation", screen);
             Assert.Contains("label: confirmed", screen);
@@ -220,6 +223,10 @@ namespace ScanPayGo.Tests
             var orderNo = Regex.Match(code, "<ScanPayGo><DocID>(CO\\d+)</DocID></ScanPayGo>").Groups[1].Value;
             phone.Do("wait 1500");
             Assert.StartsWith("== Pay Qr", phone.Show());
+            // For a while the till can't be asked; the app asks again.
+            ServiceDown();
+            System.Threading.Thread.Sleep(1500);
+            service.UseService();
 
             Deliver(orderNo);
             // The app is not looked at for a few of its checks: it shows the result once.

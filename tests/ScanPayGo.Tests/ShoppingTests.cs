@@ -8,8 +8,10 @@ using MelriVik.Omni.Domain.Services.Loyalty.Items;
 using MelriVik.Omni.Domain.Services.Loyalty.OneLists;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.OneLists;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Setup;
+using ScanPayGo.Extensions.OpenGate;
 using ScanPayGo.Host;
 using ScanPayGo.Pages.ScanPayGoScanner;
+using ScanPayGo.Pages.ScanPayGoSelectStore;
 using ScanPayGo.Utils;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -90,19 +92,14 @@ namespace ScanPayGo.Tests
             var screen = phone.Show();
             Assert.Contains("label: ScanPayGo Fjordur (gate)", screen);
 
-            // The gate can't be asked: no exit code is shown.
-            ServiceDown();
-            phone.Do("tap Leave");
-            var refused = phone.Show();
-            Assert.Contains("popup:", refused);
-            Assert.DoesNotMatch("qr: \\S", refused);
-            phone.Do("answer Ok");
-            phone.Do("back");
-            service.UseService();
-
             phone.Do("tap Leave");
             Assert.Contains("button: Leaving", phone.Show());
+            var leaving = (OpenGateQrCodeModel)HeadlessPlatform.VisiblePages().Last().BindingContext;
             phone.Do("tap Leaving");
+            // The exit code's countdown ends with its page.
+            var left = leaving.TotalSeconds;
+            phone.Do("wait 1100");
+            Assert.Equal(left, leaving.TotalSeconds);
 
             phone.Do("tap \"Yes, Add card\"");
             screen = phone.Show();
@@ -119,6 +116,37 @@ namespace ScanPayGo.Tests
         }
 
         [Fact]
+        public void AGateThatCannotBeAskedGivesNoCodeAndShoppingStillStarts()
+        {
+            var phone = StartAtHome(location: "64.0671,-21.958");
+            InStore(phone);
+            phone.Do("tap Leave");
+            ServiceDown();
+            phone.Do("tap Leave");
+            var refused = phone.Show();
+            Assert.Contains("popup:", refused);
+            Assert.DoesNotMatch("qr: \\S", refused);
+            phone.Do("answer Ok");
+            phone.Do("back");
+
+            phone.Do("tap \"Yes, Add card\"");
+            refused = phone.Show();
+            Assert.Contains("popup:", refused);
+            Assert.DoesNotMatch("qr: \\S", refused);
+            phone.Do("answer Ok");
+            phone.Do("tap \"Start Shopping\"");
+            Assert.StartsWith("== ScanPayGoScannerPage", phone.Show());
+            Assert.Empty(phone.Errors);
+        }
+
+        [Fact]
+        public void WithoutALocationFixTheShopStopsLoading()
+        {
+            StartAtHome(location: null);
+            Assert.False(((ScanPayGoSelectStoreModel)HeadlessPlatform.VisiblePages().Last().BindingContext).IsLoading);
+        }
+
+        [Fact]
         public void ScanTwoItemsAndAWeighedOneIntoTheBasket()
         {
             var phone = InStore();
@@ -130,6 +158,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap AddToBasketButton");
             ScanAndAdd(phone, Skyr);
             ScanWeighed(phone, Bananas, "1.5");
+            Assert.False(CameraOpen());
 
             screen = phone.Show();
             Assert.Contains("[0] delete.svg | 1 | Whole milk 1 l | PCS | 229 kr.", screen);

@@ -1,8 +1,8 @@
 using System.IO;
+using System.Linq;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Members;
 using MelriVik.Omni.Domain.Services.Loyalty.MemberContacts;
 using MelriVik.Omni.Infrastructure.Data.Omniservice.Loyalty.Members;
-using System.Linq;
 using ScanPayGo.Host;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -103,6 +103,23 @@ namespace ScanPayGo.Tests
         protected void ServiceDown()
         {
             service.UseService(CommerceServiceFixture.DeadUrl());
+        }
+
+        /// <summary>
+        /// Whether a camera scanner on the page in front is open.
+        /// </summary>
+        protected static bool CameraOpen()
+        {
+            var front = HeadlessPlatform.VisiblePages().Last();
+            return ZXing.Net.Mobile.Forms.ZXingScannerView.ScanningViews.Any(view =>
+            {
+                for (Element element = view; element != null; element = element.Parent)
+                {
+                    if (element == front)
+                        return true;
+                }
+                return false;
+            });
         }
     }
 

@@ -43,15 +43,15 @@ namespace ScanPayGo.Utils
             // Cards saved under another payment method, or another LsPay plugin, cannot be reused,
             // so every saved value is wiped first.
             if (storedCardPaymentMethod != scanPayGoSetup.CardPaymentMethod ||
-                (storedCardPaymentMethod == ScanPayGoCardPaymentMethod.LsPay && pluginId != scanPayGoSetup.LsPayPluginId))
+                (storedCardPaymentMethod == ScanPayGoCardPaymentMethod.LsPay && pluginId != (scanPayGoSetup.LsPayPluginId ?? string.Empty)))
             {
                 ClearSavedInfo();
             }
 
             await SecureStorage.SetAsync(CardPaymentMethod, ((int)scanPayGoSetup.CardPaymentMethod).ToString());
 
-            // An empty string is stored for a null plugin id, so a later comparison sees "" rather
-            // than null.
+            // An empty string is stored for a null plugin id, and a null plugin id is compared as
+            // "" above.
             if (scanPayGoSetup.LsPayPluginId == null)
             {
                 await SecureStorage.SetAsync(LsPayPluginId, string.Empty);

@@ -1,16 +1,18 @@
 using System;
 using System.Reactive.Concurrency;
+using System.Threading;
 using System.Reactive.Linq;
 namespace ScanPayGo.Utils
 {
     public static class Extensions
     {
         /// <summary>
-        /// Despite the name, DefaultScheduler runs callbacks on pool threads, not the UI thread.
+        /// Callbacks run on the synchronization context of the caller, the UI thread's when it
+        /// subscribes from the UI thread.
         /// </summary>
         public static IDisposable SubOnMainThread<T>(this IObservable<T> obs, Action<T> onNext)
         {
-            return obs.ObserveOn(DefaultScheduler.Instance).Subscribe(onNext);
+            return obs.ObserveOn(SynchronizationContext.Current).Subscribe(onNext);
         }
 
         /// <summary>
@@ -18,7 +20,7 @@ namespace ScanPayGo.Utils
         /// </summary>
         public static IDisposable SubOnMainThread<T>(this IObservable<T> obs, Action<T> onNext, Action<Exception> onError)
         {
-            return obs.ObserveOn(DefaultScheduler.Instance).Subscribe(onNext, onError);
+            return obs.ObserveOn(SynchronizationContext.Current).Subscribe(onNext, onError);
         }
 
         /// <summary>
@@ -26,7 +28,7 @@ namespace ScanPayGo.Utils
         /// </summary>
         public static IDisposable SubOnMainThread<T>(this IObservable<T> obs, Action<T> onNext, Action<Exception> onError, Action onComplete)
         {
-            return obs.ObserveOn(DefaultScheduler.Instance).Subscribe(onNext, onError, onComplete);
+            return obs.ObserveOn(SynchronizationContext.Current).Subscribe(onNext, onError, onComplete);
         }
     }
 }

@@ -71,6 +71,8 @@ namespace ScanPayGo.Extensions.OpenGate
         {
             if (leavingStore)
             {
+                // The page is left for good, so its countdown must not pop another page later.
+                (this.BindingContext as OpenGateQrCodeModel).StopTimer();
                 if (finilizedTransaction)
                 {
                     // The paid basket is cleared before the survey or the root page opens.

@@ -101,22 +101,23 @@ namespace ScanPayGo.Extensions.OpenGate
         }
 
         /// <summary>
-        /// StartTimer must have run first, or aTimer is null and this throws.
+        /// Does nothing when no timer was started, e.g. when the gate did not take the code.
         /// </summary>
         public void StopTimer()
         {
-            aTimer.Stop();
+            aTimer?.Stop();
         }
 
         /// <summary>
-        /// Each tick takes one second off the display. Once the value is exactly zero, the current
-        /// page is popped instead.
+        /// Each tick takes one second off the display. Once the value is exactly zero, the timer
+        /// stops and the current page is popped instead.
         /// </summary>
         async void CountDown()
         {
             // substract time
             if (totalSeconds.TotalSeconds == 0)
             {
+                StopTimer();
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PopAsync();
 
             }
@@ -139,9 +140,9 @@ namespace ScanPayGo.Extensions.OpenGate
             securityService = new SecurityService(new SecurityRepository());
             string OpenGate = "";
 
-            // The permission is only checked here, never requested. When it is not granted, no
-            // gate request is made, no code is shown and IsLoading is not reset.
-            if (await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
+            // The permission is asked for when not yet granted. When it is refused, no gate
+            // request is made, no code is shown and IsLoading is not reset.
+            if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
                 try
                 {
@@ -206,7 +207,7 @@ namespace ScanPayGo.Extensions.OpenGate
 
             string OpenGate = "";
 
-            if (await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
+            if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
                 try
                 {
@@ -264,7 +265,7 @@ namespace ScanPayGo.Extensions.OpenGate
 
             string OpenGate = "";
 
-            if (await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
+            if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
                 try
                 {

@@ -12,10 +12,9 @@ namespace ScanPayGo.Extensions.OpenGate
         readonly TimeSpan timeSpan;
         readonly Action callback;
         /// <summary>
-        /// Static, so one source is shared by every Timer instance, and constructing any Timer
-        /// replaces it.
+        /// Each Timer has its own source, so stopping one leaves the others running.
         /// </summary>
-        static CancellationTokenSource cancellationTokenSource;
+        CancellationTokenSource cancellationTokenSource;
 
         public Timer(TimeSpan timeSpan, Action callback)
         {

@@ -40,11 +40,18 @@ namespace ScanPayGo.Pages.Checkout
         /// </summary>
         private async void CheckStatusTimerOnElapsed(object sender, ElapsedEventArgs e)
         {
-            var orderHasBeenScannedToPos = await ((PayAtPosModel)BindingContext).OrderHasBeenScannedToPos();
-            if (orderHasBeenScannedToPos.OrderStatus == "DELIVERED")
+            try
             {
-                ((Timer)sender).Stop();
-                CheckOrder();
+                var orderHasBeenScannedToPos = await ((PayAtPosModel)BindingContext).OrderHasBeenScannedToPos();
+                if (orderHasBeenScannedToPos.OrderStatus == "DELIVERED")
+                {
+                    ((Timer)sender).Stop();
+                    CheckOrder();
+                }
+            }
+            catch (Exception)
+            {
+                // The till could not be asked this time; the next tick asks again.
             }
         }
 

@@ -528,6 +528,7 @@ namespace ScanPayGo.Pages.Home
             var itemToRemove = Basket.Items.FirstOrDefault(x =>
                 x.HaveTheSameItemAndVariant(new OneListItem(Item, 1, false, false)));
             Basket.RemoveItem(itemToRemove);
+            SaveBasket();
 
             UpdateCount();
             UpdateShoppingList();

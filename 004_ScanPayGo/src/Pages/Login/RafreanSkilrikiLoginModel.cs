@@ -184,7 +184,16 @@ namespace ScanPayGo.Pages.Login
                     request.Content = new System.Net.Http.StringContent("");
                     request.Content.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
 
-                    var response = await httpClient.SendAsync(request);
+                    System.Net.Http.HttpResponseMessage response;
+                    try
+                    {
+                        response = await httpClient.SendAsync(request);
+                    }
+                    catch (Exception)
+                    {
+                        IsLoading = false;
+                        return;
+                    }
 
                     if (response.Headers != null)
                     {
@@ -221,6 +230,11 @@ namespace ScanPayGo.Pages.Login
             request.AddParameter("code", code5);
             request.AddParameter("client_secret", ScanPayGoAppData.AppSetup.AudkenniSecret);
             IRestResponse response = client.Execute(request);
+            if (!response.IsSuccessful)
+            {
+                IsLoading = false;
+                return;
+            }
             response.Cookies.Clear();
             MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step5CallBack.Root step5temp = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step5CallBack.Root>(response.Content);
             step5content = step5temp;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using MelriVik.Omni.Domain.DataModel.Loyalty.Orders;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Payment;
 using Newtonsoft.Json;
@@ -27,7 +28,7 @@ namespace ScanPayGo.Pages.Payment
         {
             if (await ((PayCardDemoModel)BindingContext).PostOrder())
             {
-                SaveCardInformation();
+                await SaveCardInformation();
                 if (await ((PayCardDemoModel)BindingContext).CheckOrder())
                 {
                     await Navigation.PushAsync(PageGenerator.GetPage(PageType.CheckBasketPage, new object[] { ((PayCardDemoModel)BindingContext).SalesEntry }));
@@ -39,30 +40,30 @@ namespace ScanPayGo.Pages.Payment
             }
         }
 
-        async void SaveCardInformation()
+        async Task SaveCardInformation()
         {
-            string cardNumber = ((PayCardDemoModel)BindingContext).CardNumber;
-            string maskedCardNumber = CheckValidationOnCard(cardNumber) + " - " + cardNumber.Substring(Max(0, cardNumber.Length - 4));
-            CardInformation cardInformation = new CardInformation
-            {
-                CardToken = Guid.NewGuid().ToString("N"),
-                MaskedCardNumber = maskedCardNumber
-            };
-
-            List<CardInformation> cards;
-            string storedCards = await SecureStorage.GetAsync("Card_token");
-            if (string.IsNullOrEmpty(storedCards))
-            {
-                cards = new List<CardInformation>();
-            }
-            else
-            {
-                cards = JsonConvert.DeserializeObject<List<CardInformation>>(storedCards);
-            }
-
-            cards.Add(cardInformation);
             try
             {
+                string cardNumber = ((PayCardDemoModel)BindingContext).CardNumber;
+                string maskedCardNumber = CheckValidationOnCard(cardNumber) + " - " + cardNumber.Substring(Max(0, cardNumber.Length - 4));
+                CardInformation cardInformation = new CardInformation
+                {
+                    CardToken = Guid.NewGuid().ToString("N"),
+                    MaskedCardNumber = maskedCardNumber
+                };
+
+                List<CardInformation> cards;
+                string storedCards = await SecureStorage.GetAsync("Card_token");
+                if (string.IsNullOrEmpty(storedCards))
+                {
+                    cards = new List<CardInformation>();
+                }
+                else
+                {
+                    cards = JsonConvert.DeserializeObject<List<CardInformation>>(storedCards);
+                }
+
+                cards.Add(cardInformation);
                 string serializedCards = JsonConvert.SerializeObject(cards);
                 await SecureStorage.SetAsync("Card_token", serializedCards);
             }

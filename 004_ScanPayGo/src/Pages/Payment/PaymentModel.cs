@@ -353,7 +353,7 @@ namespace ScanPayGo.Pages.Payment
         {
             get => cardExpirationDate; set
             {
-                string oldDate = cardExpirationDate;
+                string oldDate = cardExpirationDate ?? string.Empty;
                 cardExpirationDate = value;
                 if (cardExpirationDate == null)
                 {

@@ -158,13 +158,14 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             ((ScanPayGoScannerModel)BindingContext).AddItemToBasket(e.Item, true, e.Weight);
             ((ScanPayGoScannerModel)BindingContext).IsScannerVisible = false;
             // The weighed line is added even if the overlay is no longer the last child. Removal
-            // and the camera restart only happen when it is.
+            // only happens when it is; the camera stays stopped with the scanner hidden, as after a
+            // confirmed add.
             if(ScannerGrid.Children.Last() is WeightItemView weightItemViewLast)
             {
                 weightItemViewLast.OnOkPressed -= WeightViewOnOnOkPressed;
                 weightItemViewLast.OnCancelPressed -= WeightViewOnOnCancelPressed;
                 ScannerGrid.Children.Remove(weightItemViewLast);
-                StartScanning();
+                StopScanning();
             }
         }
 

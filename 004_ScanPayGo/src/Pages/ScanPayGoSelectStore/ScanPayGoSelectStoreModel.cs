@@ -222,14 +222,24 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
             PermissionStatus status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
             if (status == PermissionStatus.Granted)
             {
-                // A one-second timeout keeps the screen from waiting long for a fix; a null
-                // location ends with false while IsLoading is still true.
+                // A one-second timeout keeps the screen from waiting long for a fix; no location,
+                // also with location switched off, ends the loading with false.
                 GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(1));
                 cts = new CancellationTokenSource();
-                Location location = await Geolocation.GetLocationAsync(request, cts.Token);
+                Location location = null;
+                try
+                {
+                    location = await Geolocation.GetLocationAsync(request, cts.Token);
+                }
+                catch (Exception)
+                {
+                }
 
                 if (location == null)
+                {
+                    IsLoading = false;
                     return false;
+                }
 
                 // Fetch failures are shown but not returned; the code goes on and finds no stores,
                 // which ends with false.

@@ -95,6 +95,7 @@ namespace ScanPayGo.Pages.ShoppingList
             // the press so the page is not popped.
             if (((ShoppingListItemModel)BindingContext).IsScannerActive)
             {
+                StopScanning();
                 ((ShoppingListItemModel)BindingContext).IsScannerActive = false;
 
                 return true;

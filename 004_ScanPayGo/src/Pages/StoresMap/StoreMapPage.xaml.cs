@@ -15,6 +15,7 @@ namespace ScanPayGo.Pages.StoresMap
         public StoreMapPage()
         {
             InitializeComponent();
+            SizeChanged += (sender, e) => ResetStoreBanner();
         }
 
         protected async override void OnAppearing()
@@ -62,7 +63,8 @@ namespace ScanPayGo.Pages.StoresMap
             }
             
 
-            // Runs after the awaited loading, so Bounds holds the laid-out page size.
+            // Bounds may not be laid out yet when nothing was awaited; SizeChanged sets the banner
+            // again once they are.
             ResetStoreBanner();
         }
 
