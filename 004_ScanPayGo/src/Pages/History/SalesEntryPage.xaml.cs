@@ -94,7 +94,7 @@ namespace ScanPayGo.Pages.History
 
                 // Dragging the panel more than 60 points below its half-screen rest position
                 // dismisses it by clearing the shopping lists; a shorter drag only snaps it back.
-                if (SalesEntryView.Bounds.Y - (Application.Current.MainPage).Height / 2 > 60)
+                if (SalesEntryView.Bounds.Y - Bounds.Height / 2 > 60)
                 {
                     ((SalesEntryModel)BindingContext).ShoppingLists = null;
                 }

@@ -120,7 +120,7 @@ namespace ScanPayGo.Pages.ItemDetail
                 // The panel's top starts at half the page height, so this is how far it was
                 // dragged down; more than 60 units closes the list by clearing ShoppingLists,
                 // anything less springs back.
-                if (ItemView.Bounds.Y - Application.Current.MainPage.Height / 2 > 60)
+                if (ItemView.Bounds.Y - Bounds.Height / 2 > 60)
                 {
                     (BindingContext as ItemDetailModel).ShoppingLists = null;
                 }

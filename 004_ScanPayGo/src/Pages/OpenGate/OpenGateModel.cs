@@ -216,10 +216,11 @@ namespace ScanPayGo.Pages.OpenGate
                             AppData.Stores = null;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        // ignored; the shared list is fetched again next time
+                        // The shared list is fetched again next time.
                         AppData.Stores = null;
+                        HandleUiException(ex, AppResources.Error_Title, AppResources.Error_StoreModelLodingStoresMessage);
                     }
                     finally
                     {

@@ -345,7 +345,7 @@ namespace ScanPayGo.Pages.Payment
         {
             get
             {
-                return cardNumber.Trim(new char[] { '-', ' ' });
+                return cardNumber.Replace("-", string.Empty).Replace(" ", string.Empty);
             }
         }
 
@@ -679,6 +679,7 @@ namespace ScanPayGo.Pages.Payment
                 }
                 order.OrderType = OrderType.PickUp;
                 SalesEntry = await basketService.OrderCreateAsync(order);
+                IsLoading = false;
                 return true;
             }
             catch (Exception x)
@@ -774,6 +775,7 @@ namespace ScanPayGo.Pages.Payment
             }
             catch (Exception x)
             {
+                HandleUiException(x);
                 _ = x;
                 return;
             }

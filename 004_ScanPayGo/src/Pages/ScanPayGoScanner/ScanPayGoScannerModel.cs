@@ -686,6 +686,8 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 if (sent.SequenceEqual(AppData.Basket.Items.Select(x => (x, x.Quantity))))
                     AppData.Basket.Items = basket1.Items;
                 AppData.Basket.CalculateBasket();
+                this.UpdateCount();
+                this.UpdateBasketCounter();
                 SaveBasket();
             }
             catch (Exception ex)

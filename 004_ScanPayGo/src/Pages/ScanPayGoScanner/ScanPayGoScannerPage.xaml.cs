@@ -378,6 +378,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             if (CustomNavigationBar.IsVisible == false)
             {
                 CustomNavigationBar.IsVisible = true;
+                ((ScanPayGoScannerModel)BindingContext).IsItemDetailShowing = false;
                 if (BasketGrid.Children.Last() is ScanPayGoScannerItemDetailView scannerItemLast)
                 {
                     scannerItemLast.OnCancelItemPressed -= ItemDetailOnOnCancelItemPressed;

@@ -200,13 +200,13 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
                 {
                     try
                     {
-                        // Only click-and-collect stores are kept. A failed load is ignored and
+                        // Only click-and-collect stores are kept. A failed load is shown and
                         // leaves the cache as it was.
                         Stores = (await storeService.GetStoresAsync()).FindAll(x => x.IsClickAndCollect);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        HandleUiException(ex, AppResources.Error_Title, AppResources.Error_StoreModelLodingStoresMessage);
                     }
                     finally
                     {

@@ -86,10 +86,9 @@ namespace ScanPayGo.Pages.ShoppingList
         {
             showQuantityTimer.Stop();
 
-            // Runs on a thread-pool thread, not the UI thread, so this write happens off the UI
-            // thread. First() throws if the highlighted item was removed from OneList.Items during
-            // the three-second wait.
-            OneList.Items.First(x => x.ItemId == SelectedItemId).QtyIsVisible = false;
+            // Runs on a thread-pool thread, so the write is handed to the UI thread. First() throws
+            // if the highlighted item was removed from OneList.Items during the three-second wait.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => OneList.Items.First(x => x.ItemId == SelectedItemId).QtyIsVisible = false);
         }
 
         public string SelectedItemId

@@ -108,7 +108,7 @@ namespace ScanPayGo.Pages.StoresMap
 
                 // Dismisses the banner when the drop ends more than 60 units below its resting top
                 // at half the page height; shorter drags only snap back.
-                if (StoreView.Bounds.Y - Application.Current.MainPage.Height / 2 > 60)
+                if (StoreView.Bounds.Y - Bounds.Height / 2 > 60)
                 {
                     ((StoreMapModel) BindingContext).SelectedStore = null;
                 }
