@@ -109,7 +109,8 @@ namespace ScanPayGo.Tests
             phone.Do("tap \"User Phone Number\"");
             phone.Do("type PhoneNumber 6601234");
             phone.Do("tap Log-In");
-            phone.Do("wait 4000");
+            for (var i = 0; i < 40 && Utils.AppData.UserLoggedOn == null; i++)
+                phone.Do("wait 250");
             phone.Do("back");
             phone.Do("tap \"More Info On Item\"");
             Assert.Contains("tap: Anna Sigurdardottir", phone.Show());

@@ -255,7 +255,8 @@ namespace ScanPayGo.Tests
             // The exit code that the payment page asks for while the gate can't be asked.
             ServiceDown();
             HeadlessPlatform.Dispatcher.Run(() => Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, true })));
-            phone.Do("wait 300");
+            for (var i = 0; i < 40 && !phone.Show().Contains("popup:"); i++)
+                phone.Do("wait 250");
             Assert.Contains("popup:", phone.Show());
             Assert.Empty(QrCodes(phone));
         }

@@ -330,7 +330,7 @@ namespace ScanPayGo.Tests
                 model.CalculateBasketCommand();
                 model.AddItemToBasket(item, false);
             });
-            phone.Do("wait 500");
+            HeadlessPlatform.Dispatcher.Pump(200, 10000);
             Assert.Contains("] delete.svg | 1 | Whole milk 1 l", phone.Show());
         }
 
