@@ -109,8 +109,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap \"User Phone Number\"");
             phone.Do("type PhoneNumber 6601234");
             phone.Do("tap Log-In");
-            for (var i = 0; i < 40 && Utils.AppData.UserLoggedOn == null; i++)
-                phone.Do("wait 250");
+            WaitUntil(phone, () => Utils.AppData.UserLoggedOn != null);
             phone.Do("back");
             phone.Do("tap \"More Info On Item\"");
             Assert.Contains("tap: Anna Sigurdardottir", phone.Show());

@@ -255,8 +255,7 @@ namespace ScanPayGo.Tests
             // The exit code that the payment page asks for while the gate can't be asked.
             ServiceDown();
             HeadlessPlatform.Dispatcher.Run(() => Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.OpenGateQrCode, new object[] { true, true })));
-            for (var i = 0; i < 40 && !phone.Show().Contains("popup:"); i++)
-                phone.Do("wait 250");
+            WaitUntil(phone, () => phone.Show().Contains("popup:"));
             Assert.Contains("popup:", phone.Show());
             Assert.Empty(QrCodes(phone));
         }

@@ -70,9 +70,17 @@ namespace ScanPayGo.Tests
         /// </summary>
         protected static string WaitFor(Phone phone, string title)
         {
-            for (var i = 0; i < 40 && !phone.Show().StartsWith("== " + title); i++)
-                phone.Do("wait 250");
+            WaitUntil(phone, () => phone.Show().StartsWith("== " + title));
             return phone.Show();
+        }
+
+        /// <summary>
+        /// Lets the app run until the condition holds, at most ten seconds.
+        /// </summary>
+        protected static void WaitUntil(Phone phone, System.Func<bool> done)
+        {
+            for (var i = 0; i < 40 && !done(); i++)
+                phone.Do("wait 250");
         }
 
         protected static Phone LogIn(Phone phone, string user, string password)
