@@ -86,9 +86,14 @@ namespace ScanPayGo.Pages.ShoppingList
         {
             showQuantityTimer.Stop();
 
-            // Runs on a thread-pool thread, so the write is handed to the UI thread. First() throws
-            // if the highlighted item was removed from OneList.Items during the three-second wait.
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => OneList.Items.First(x => x.ItemId == SelectedItemId).QtyIsVisible = false);
+            // Runs on a thread-pool thread, so the write is handed to the UI thread. An item removed
+            // from OneList.Items during the three-second wait has nothing left to clear.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            {
+                var item = OneList.Items.FirstOrDefault(x => x.ItemId == SelectedItemId);
+                if (item != null)
+                    item.QtyIsVisible = false;
+            });
         }
 
         public string SelectedItemId
