@@ -48,8 +48,7 @@ namespace Infrastructure.Data.Sqlite.ScanPayGo.Base
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
-            var databasePath = DatabasePath;
-            optionsBuilder.UseSqlite($"Filename={databasePath}");
+            optionsBuilder.UseSqlite($"Filename={DatabasePath}");
         }
     }
 }
