@@ -1,7 +1,6 @@
 using MelriVik.Omni.Domain.DataModel.Base.Setup;
 using MelriVik.Omni.Domain.DataModel.ScanPayGo.Utils;
 using MelriVik.Omni.Domain.Services.Base.Setup;
-using MelriVik.Omni.Domain.Services.ScanPayGo.AppNavigation;
 using ScanPayGo.Routing;
 using ScanPayGo.Utils;
 using System;
