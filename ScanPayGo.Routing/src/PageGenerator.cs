@@ -94,8 +94,8 @@ namespace ScanPayGo.Routing
                     return Pages.OpenGateQrCode.ToPage(navigationParameter);
                 case PageType.ExperiencePage:
                     return Pages.ExperiencePage.ToPage(navigationParameter);
-				case PageType.MelveDexAddCardPage:
-					return Pages.MelveDexAddCardPage.ToPage(navigationParameter);
+				case PageType.LsPayAddCardPage:
+					return Pages.LsPayAddCardPage.ToPage(navigationParameter);
 
 				// An unmapped PageType yields an empty Page rather than an error, so a new enum
 				// value added without a case here shows a blank screen.

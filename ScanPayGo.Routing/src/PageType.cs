@@ -53,7 +53,7 @@ namespace ScanPayGo.Routing
         OpenGatePage,
         OpenGateQrCode,
         ExperiencePage,
-        MelveDexAddCardPage,
+        LsPayAddCardPage,
         /// <summary>
         /// The hierarchy page whatever the catalogue type, unlike ItemCategoryPage.
         /// </summary>

@@ -353,7 +353,7 @@ namespace ScanPayGo.Routing
             PageName = "ExperiencePage"
         };
 
-		public static readonly RoutingPage MelveDexAddCardPage = new RoutingPage
+		public static readonly RoutingPage LsPayAddCardPage = new RoutingPage
 		{
 			AssemblyName = "ScanPayGo",
 			NameSpace = "ScanPayGo.Pages.Payment",

@@ -135,7 +135,7 @@ namespace ScanPayGo.Pages.OpenGate
 
         async void AddCreditCard(object sender, EventArgs e)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.LsPayAddCardPage));
         }
     }
 }

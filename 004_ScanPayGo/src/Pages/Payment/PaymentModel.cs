@@ -491,7 +491,7 @@ namespace ScanPayGo.Pages.Payment
             }
             else
             {
-                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage));
+                await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.LsPayAddCardPage));
             }
         }
 

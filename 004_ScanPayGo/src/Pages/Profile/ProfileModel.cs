@@ -163,7 +163,7 @@ namespace ScanPayGo.Pages.Profile
 
         private async void AddCreditcardCommand(object obj)
         {
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.LsPayAddCardPage));
         }
 
         /// <summary>

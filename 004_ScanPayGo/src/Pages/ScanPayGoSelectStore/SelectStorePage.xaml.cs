@@ -114,7 +114,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
         {
             // Pushes onto the current navigation stack, so OnAppearing runs again when the user
             // returns.
-            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.MelveDexAddCardPage, new object[0]));
+            await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.LsPayAddCardPage, new object[0]));
         }
     }
 }
