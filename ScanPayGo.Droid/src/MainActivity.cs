@@ -85,7 +85,7 @@ namespace ScanPayGo.Droid
             base.OnStart();
             // Runtime permissions exist only from API 23; older versions grant them at install.
             // Only fine location is checked, but both coarse and fine are requested together.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M
                 &&
                 CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != Permission.Granted)
             {

@@ -91,7 +91,7 @@ namespace ScanPayGo.Droid.Login
         public void Login()
         {
             Android.Content.Intent signInIntent = googleSignInClient.SignInIntent;
-            Platform.CurrentActivity.StartActivityForResult(signInIntent, 753);
+            Platform.CurrentActivity.StartActivityForResult(signInIntent, MainActivity.GoogleLoginRequestCode);
         }
 
         public void HandleLoginResponse(Android.Content.Intent data)
@@ -122,7 +122,7 @@ namespace ScanPayGo.Droid.Login
             try
             {
                 Android.Gms.Auth.Api.Identity.BeginSignInResult signInResult = result as Android.Gms.Auth.Api.Identity.BeginSignInResult;
-                Platform.CurrentActivity.StartIntentSenderForResult(signInResult.PendingIntent.IntentSender, 753, null, 0, 0, 0);
+                Platform.CurrentActivity.StartIntentSenderForResult(signInResult.PendingIntent.IntentSender, MainActivity.GoogleLoginRequestCode, null, 0, 0, 0);
             }
             catch (Android.Content.IntentSender.SendIntentException se)
             {
