@@ -122,7 +122,7 @@ namespace ScanPayGo.Tests
             phone.Do("tap \"More Info On Item\"");
             phone.Do("tap \"Log In\"");
             phone.Do("tap \"User Phone Number\"");
-            var model = (RafreanSkilrikiLoginModel)HeadlessPlatform.VisiblePages().Last().BindingContext;
+            var model = (RafraenSkilrikiLoginModel)HeadlessPlatform.VisiblePages().Last().BindingContext;
             // Too short a number: the e-ID service refuses to ask the phone.
             phone.Do("type PhoneNumber 12");
             phone.Do("tap Log-In");

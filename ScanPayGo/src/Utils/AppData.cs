@@ -15,7 +15,7 @@ namespace ScanPayGo.Utils
 {
     public class AppData
     {
-        private static bool isLoadingEvironment;
+        private static bool isLoadingEnvironment;
         private static OneList basket;
         /// <summary>
         /// Created lazily on first read; when a member is logged on, the new basket takes the id of
@@ -74,10 +74,10 @@ namespace ScanPayGo.Utils
         {
             // Blocks a second concurrent fetch while one is still in flight; a failed fetch leaves
             // environment null so the next read retries.
-            if (isLoadingEvironment)
+            if (isLoadingEnvironment)
                 return;
 
-            isLoadingEvironment = true;
+            isLoadingEnvironment = true;
             try
             {
                 environment = await new SharedService(new SharedRepository()).GetOmniEnvironmentAsync();
@@ -87,7 +87,7 @@ namespace ScanPayGo.Utils
                 //Ignore
             }
 
-            isLoadingEvironment = false;
+            isLoadingEnvironment = false;
         }
 
         public static string FormatAmount(decimal amount)

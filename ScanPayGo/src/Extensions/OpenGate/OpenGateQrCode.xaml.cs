@@ -12,7 +12,7 @@ namespace ScanPayGo.Extensions.OpenGate
     {
         //Values
         private bool leavingStore;
-        private bool finilizedTransaction;
+        private bool finalizedTransaction;
 
         /// <summary>
         /// The page serves both gate directions: leavingStore picks leaving versus entering, and
@@ -24,7 +24,7 @@ namespace ScanPayGo.Extensions.OpenGate
             // the QR code methods below cast and call.
             InitializeComponent();
             this.leavingStore = leavingStore;
-            this.finilizedTransaction = finalizedTransaction;
+            this.finalizedTransaction = finalizedTransaction;
 
             if (leavingStore)
             {
@@ -42,7 +42,7 @@ namespace ScanPayGo.Extensions.OpenGate
 
         private void LeavingShopQrCode()
         {
-            if (finilizedTransaction)
+            if (finalizedTransaction)
             {
                 (this.BindingContext as OpenGateQrCodeModel).LeavingShopAfterTransactionQrCode();
                 // After payment the countdown label is hidden and its neighbour shows a thank-you
@@ -73,7 +73,7 @@ namespace ScanPayGo.Extensions.OpenGate
             {
                 // The page is left for good, so its countdown must not pop another page later.
                 (this.BindingContext as OpenGateQrCodeModel).StopTimer();
-                if (finilizedTransaction)
+                if (finalizedTransaction)
                 {
                     // The paid basket is cleared before the survey or the root page opens.
                     AppData.Basket.Clear();

@@ -1057,7 +1057,7 @@ namespace ScanPayGo.Pages.Home
         /// Removes the item from every checked list. Lists linked to more than one card are changed
         /// in place through item modify, while the rest go through remove.
         /// </summary>
-        public async Task DeleteItemFromList(OneListItem oneListitem)
+        public async Task DeleteItemFromList(OneListItem oneListItem)
         {
             foreach (var onelist in OneLists)
             {
@@ -1070,12 +1070,12 @@ namespace ScanPayGo.Pages.Home
                         if (IsListConnected(AppData.UserLoggedOn.OneLists.Find(x => x.Id == onelist.Id)))
                         {
                             await oneListService.OneListItemModifyAsync(
-                                AppData.UserLoggedOn.OneLists.Find(x => x.Id == onelist.Id).Id, oneListitem, true, false);
+                                AppData.UserLoggedOn.OneLists.Find(x => x.Id == onelist.Id).Id, oneListItem, true, false);
                         }
                         else
                         {
                             await oneListService.OneListRemoveItemAsync(AppData.UserLoggedOn, ListType.Wish,
-                                AppData.UserLoggedOn.Cards[0].Id, oneListitem,
+                                AppData.UserLoggedOn.Cards[0].Id, oneListItem,
                                 AppData.UserLoggedOn.OneLists.Find(x => x.Id == onelist.Id).Id);
                         }
                     }

@@ -80,21 +80,21 @@ namespace ScanPayGo.Pages.ItemDetail
 
         private void ResetUpdatingShoppingListBanner()
         {
-            ItemAddedToShoppingListPupUp.IsVisible = false;
+            ItemAddedToShoppingListPopUp.IsVisible = false;
             // Parks the banner just below the visible page so the next animation slides it up from
             // off-screen.
-            ItemAddedToShoppingListPupUp.TranslateTo(0, Bounds.Height);
+            ItemAddedToShoppingListPopUp.TranslateTo(0, Bounds.Height);
         }
 
         private async void AnimateUpdatingShoppingListBanner()
         {
-            ItemAddedToShoppingListPupUp.IsVisible = true;
+            ItemAddedToShoppingListPopUp.IsVisible = true;
             // Slides the banner up so its bottom sits at the page bottom, holds it 1.5 seconds,
             // then slides it back off-screen and hides it.
-            await ItemAddedToShoppingListPupUp.TranslateTo(0, Bounds.Height - ItemAddedToShoppingListPupUp.Bounds.Height, 200);
+            await ItemAddedToShoppingListPopUp.TranslateTo(0, Bounds.Height - ItemAddedToShoppingListPopUp.Bounds.Height, 200);
             await Task.Delay(1500);
-            await ItemAddedToShoppingListPupUp.TranslateTo(0, Bounds.Height, 200);
-            ItemAddedToShoppingListPupUp.IsVisible = false;
+            await ItemAddedToShoppingListPopUp.TranslateTo(0, Bounds.Height, 200);
+            ItemAddedToShoppingListPopUp.IsVisible = false;
         }
 
         private void PanGestureRecognizer_OnPanUpdated(object sender, PanUpdatedEventArgs e)

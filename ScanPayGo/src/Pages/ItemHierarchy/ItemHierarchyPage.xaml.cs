@@ -168,11 +168,11 @@ namespace ScanPayGo.Pages.ItemHierarchy
                 // Views are added on the main thread because this line follows an await.
                 Dispatcher.BeginInvokeOnMainThread(() =>
                 {
-                    var weighView = new WeightItemView(item);
-                    weighView.OnOkPressed += WeightViewOnOnOkPressed;
-                    weighView.OnCancelPressed += WeightViewOnOnCancelPressed;
-                    weighView.SetValue(Grid.RowSpanProperty, 3);
-                    ContentGrid.Children.Add(weighView);
+                    var weightView = new WeightItemView(item);
+                    weightView.OnOkPressed += WeightViewOnOnOkPressed;
+                    weightView.OnCancelPressed += WeightViewOnOnCancelPressed;
+                    weightView.SetValue(Grid.RowSpanProperty, 3);
+                    ContentGrid.Children.Add(weightView);
                 });
             }
             else

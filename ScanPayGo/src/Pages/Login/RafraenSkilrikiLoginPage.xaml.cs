@@ -14,17 +14,17 @@ namespace ScanPayGo.Pages.Login
     {
         public RafraenSkilrikiLoginPage()
         {
-            // Creates the RafreanSkilrikiLoginModel declared in the XAML as BindingContext.
+            // Creates the RafraenSkilrikiLoginModel declared in the XAML as BindingContext.
             InitializeComponent();
         }
 
         /// <summary>
-        /// Assumes the BindingContext is still the RafreanSkilrikiLoginModel created in the XAML;
+        /// Assumes the BindingContext is still the RafraenSkilrikiLoginModel created in the XAML;
         /// replacing it with another type makes this cast throw.
         /// </summary>
         private void LoginButton(object sender, EventArgs e)
         {
-            ((RafreanSkilrikiLoginModel)this.BindingContext).AudkenniStep1();
+            ((RafraenSkilrikiLoginModel)this.BindingContext).AudkenniStep1();
         }
     }
 }

@@ -502,7 +502,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
 
             this.ShoppingListItemsVisible = true;
 
-            this.UpdatedShoppingListItems();
+            this.UpdateShoppingListItems();
 
             this.ShoppingListSelectionMode = SelectionMode.Single;
         }
@@ -536,7 +536,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             // themselves must stay untouched.
             if (this.ShoppingListItems.Count > 0 && this.ShoppingListItems.First() is OneListItem)
             {
-                this.UpdatedShoppingListItems();
+                this.UpdateShoppingListItems();
             }
         }
 
@@ -544,7 +544,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         /// Builds the list of items still to collect: merges the selected lists, then subtracts
         /// what is in the basket.
         /// </summary>
-        void UpdatedShoppingListItems()
+        void UpdateShoppingListItems()
         {
             if (this.selectedShoppingLists == null || selectedShoppingLists.Count == 0)
             {
@@ -614,7 +614,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
 
             this.Basket.CalculateBasket();
 
-            this.UpdatedShoppingListItems();
+            this.UpdateShoppingListItems();
 
             this.UpdateCount();
             this.UpdateBasketCounter();

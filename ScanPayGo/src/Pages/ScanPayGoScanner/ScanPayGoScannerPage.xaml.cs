@@ -387,7 +387,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 }
                 return true;
             }
-            DeletBasket();
+            DeleteBasket();
             return true;
         }
 
@@ -396,7 +396,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         /// navigation stack with the home page. A prompt appears only when the basket has items,
         /// and a null basket counts as empty.
         /// </summary>
-        private async void DeletBasket()
+        private async void DeleteBasket()
         {
             PreferenceUtils.SetBool("StartScanning", false);
             bool answer = true;
@@ -592,7 +592,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 }
                 return;
             }
-           DeletBasket();
+           DeleteBasket();
         }
 
         /// <summary>

@@ -227,7 +227,7 @@ namespace ScanPayGo.Pages.ShoppingList
             LoadListOfItems(AppData.UserLoggedOn.OneLists.Find(x => x.Id == OneList.Id));
         }
 
-        public async void DeleteItem(OneListItem oneListitem)
+        public async void DeleteItem(OneListItem oneListItem)
         {
             try
             {
@@ -237,11 +237,11 @@ namespace ScanPayGo.Pages.ShoppingList
                 // delete flag set, instead of being removed by member and card.
                 if (IsListConnected(AppData.UserLoggedOn.OneLists.Find(x => x.Id == OneList.Id)))
                 {
-                    await oneListService.OneListItemModifyAsync(AppData.UserLoggedOn.OneLists.Find(x => x.Id == OneList.Id).Id, oneListitem, true, false);
+                    await oneListService.OneListItemModifyAsync(AppData.UserLoggedOn.OneLists.Find(x => x.Id == OneList.Id).Id, oneListItem, true, false);
                 }
                 else
                 {
-                    await oneListService.OneListRemoveItemAsync(AppData.UserLoggedOn, ListType.Shopping, AppData.UserLoggedOn.Cards[0].Id, oneListitem, AppData.UserLoggedOn.OneLists.Find(x => x.Id == OneList.Id).Id);
+                    await oneListService.OneListRemoveItemAsync(AppData.UserLoggedOn, ListType.Shopping, AppData.UserLoggedOn.Cards[0].Id, oneListItem, AppData.UserLoggedOn.OneLists.Find(x => x.Id == OneList.Id).Id);
                 }
             }
             catch (Exception e)

@@ -78,7 +78,7 @@ namespace ScanPayGo.Pages.ShoppingList
 
                     ShoppingLists = AppData.UserLoggedOn.OneLists;
 
-                    GroupShoppinglist();
+                    GroupShoppingList();
                 }
                 catch (Exception e)
                 {
@@ -87,7 +87,7 @@ namespace ScanPayGo.Pages.ShoppingList
             }
         }
 
-        public void GroupShoppinglist()
+        public void GroupShoppingList()
         {
             // Nothing to group until lists have been loaded; the grouped view keeps its previous
             // value.

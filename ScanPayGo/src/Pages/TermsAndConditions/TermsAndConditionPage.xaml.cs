@@ -57,7 +57,7 @@ namespace ScanPayGo.Pages.TermsAndConditions
             await Navigation.PopAsync(true);
         }
 
-        void AggreToTermsAndConditions(Object sender, EventArgs e)
+        void AgreeToTermsAndConditions(Object sender, EventArgs e)
         {
             // Tapping the label row flips the box here. Setting IsChecked raises CheckedChanged
             // too, so ConfirmButton.IsEnabled is set twice to the same value; both paths keep the

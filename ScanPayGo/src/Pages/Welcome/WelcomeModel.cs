@@ -31,7 +31,7 @@ namespace ScanPayGo.Pages.Welcome
         /// Only the index Count-1 counts as last; a negative or too-large position returns false.
         /// With three slides, position 2 returns true, and 0 or 1 return false.
         /// </summary>
-        public bool IsLastitem(int position)
+        public bool IsLastItem(int position)
         {
             if(position == WelcomeItems.Count-1)
             {

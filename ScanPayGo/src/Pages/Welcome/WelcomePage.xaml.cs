@@ -19,7 +19,7 @@ namespace ScanPayGo.Pages.Welcome
         /// </summary>
         async void NextButtonClicked(object sender, EventArgs e)
         {
-            if (((WelcomeModel)BindingContext).IsLastitem(WelcomeCarousel.Position))
+            if (((WelcomeModel)BindingContext).IsLastItem(WelcomeCarousel.Position))
             {
                 PreferenceUtils.SetBool("WelcomeScreenShown", true);
                 await Navigation.PopAsync();

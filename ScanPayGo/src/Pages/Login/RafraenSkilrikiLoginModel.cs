@@ -17,7 +17,7 @@ using Xamarin.Forms;
 
 namespace ScanPayGo.Pages.Login
 {
-    public class RafreanSkilrikiLoginModel : BaseModel
+    public class RafraenSkilrikiLoginModel : BaseModel
     {
         MemberContactService memberContactService;
         private bool isLoading;
@@ -52,7 +52,7 @@ namespace ScanPayGo.Pages.Login
                 NotifyPropertyChanged("IsLoading");
             }
         }
-        public RafreanSkilrikiLoginModel()
+        public RafraenSkilrikiLoginModel()
         {
             memberContactService = new MemberContactService();
         }
@@ -149,10 +149,10 @@ namespace ScanPayGo.Pages.Login
                 }
 
             }
-            CreateCodeVerifierAndCodeChallange();
+            CreateCodeVerifierAndCodeChallenge();
             AudkenniStep4();
         }
-        void CreateCodeVerifierAndCodeChallange()
+        void CreateCodeVerifierAndCodeChallenge()
         {
 
             var rng = System.Security.Cryptography.RandomNumberGenerator.Create();
