@@ -18,13 +18,13 @@ namespace ScanPayGo.Converters
         {
             Color color = (Color)parameter;
             //convert to byte from dec's
-            var a = (int)(color.R * 255);
+            var red = (int)(color.R * 255);
             // Components are doubles from 0 to 1, so scaling by 255 and truncating gives a byte.
             // For example, 0.5 gives 127.
-            var r = (int)(color.G* 255);
-            var g = (int)(color.B * 255);
-            var b = (int)(color.A * 255);
-            return string.Format("#{0:x2}{1:X2}{2:X2}{3:X2}", b, a, r, g);
+            var green = (int)(color.G* 255);
+            var blue = (int)(color.B * 255);
+            var alpha = (int)(color.A * 255);
+            return string.Format("#{0:x2}{1:X2}{2:X2}{3:X2}", alpha, red, green, blue);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

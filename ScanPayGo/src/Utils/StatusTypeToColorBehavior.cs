@@ -26,9 +26,9 @@ namespace ScanPayGo.Utils
         {
             // Requires the first transformation of the image to be a TintTransformation; views of
             // other types are ignored.
-            if (view is SvgCachedImage f)
+            if (view is SvgCachedImage image)
             {
-                ((TintTransformation)f.Transformations[0]).HexColor = (string)newValue;
+                ((TintTransformation)image.Transformations[0]).HexColor = (string)newValue;
             }
         }
     }

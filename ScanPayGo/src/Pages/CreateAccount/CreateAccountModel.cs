@@ -110,7 +110,7 @@ namespace ScanPayGo.Pages.CreateAccount
                 // shown by ValidateAsync.
                 IsLoading = true;
 
-                var s = new MemberContactService();
+                var memberContactService = new MemberContactService();
                 try
                 {
                     MemberContact membercontact = new MemberContact();
@@ -133,7 +133,7 @@ namespace ScanPayGo.Pages.CreateAccount
                     {
                         membercontact.SendReceiptByEMail = SendEmail.No;
                     }
-                    await s.CreateMemberContactAsync(new MemberRepository(), membercontact);
+                    await memberContactService.CreateMemberContactAsync(new MemberRepository(), membercontact);
                     return true;
                 }
                 catch (Exception ex)

@@ -37,16 +37,16 @@ namespace ScanPayGo.Pages.History
             // checked.
             if (AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.TrueForAll(x => x.IsChecked == true))
             {
-                foreach (var sel in AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines)
+                foreach (var line in AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines)
                 {
-                    sel.IsChecked = false;
+                    line.IsChecked = false;
                 }
                 TextInToolbar.Text = Strings.AppResources.SaleEntryPage_ToolbarTextSelectAll;
                 return;
             }
-            foreach (var sel in AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines)
+            foreach (var line in AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines)
             {
-                sel.IsChecked = true;
+                line.IsChecked = true;
             }
             TextInToolbar.Text = Strings.AppResources.SaleEntryPage_ToolbarTextDeSelectAll;
         }
@@ -66,8 +66,8 @@ namespace ScanPayGo.Pages.History
         }
         void ListView_OnItemTapped(System.Object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
-            var eve = e.Item as OneList;
-            ((SalesEntryModel)BindingContext).AddItemToShoppingList(eve.Id);
+            var shoppingList = e.Item as OneList;
+            ((SalesEntryModel)BindingContext).AddItemToShoppingList(shoppingList.Id);
         }
 
         void PanGestureRecognizer_OnPanUpdated(object sender, PanUpdatedEventArgs e)
@@ -135,8 +135,8 @@ namespace ScanPayGo.Pages.History
         {
             String listId = e is ItemTappedEventArgs itemTapped ? ((SalesEntryLine)itemTapped.Item).Id : ((TappedEventArgs)e).Parameter.ToString();
 
-            var sel = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId);
-            if (sel.IsChecked)
+            var line = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId);
+            if (line.IsChecked)
             {
                 AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId).IsChecked = false;
                 // After unchecking a single line, the toolbar offers "select all" again. Checking

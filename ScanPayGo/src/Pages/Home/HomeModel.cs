@@ -767,9 +767,9 @@ namespace ScanPayGo.Pages.Home
                                 }
                                 else
                                 {
-                                    foreach (var items in list.Items)
+                                    foreach (var listItem in list.Items)
                                     {
-                                        if (newOneList.Items.Any(x => x.ItemId == items.ItemId) == false)
+                                        if (newOneList.Items.Any(x => x.ItemId == listItem.ItemId) == false)
                                         {
                                             OneLists = AppData.UserLoggedOn.OneLists.Where(x =>
                                                     x.ListType == ListType.Wish)

@@ -160,7 +160,7 @@ namespace ScanPayGo.Pages.ItemDetail
             (BindingContext as ItemDetailModel).ItemQty++;
         }
 
-        private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
+        private void TapRemoveQtyFromItem(object sender, EventArgs e)
         {
             // Quantity never drops below 1.
             if ((BindingContext as ItemDetailModel).ItemQty == 1)

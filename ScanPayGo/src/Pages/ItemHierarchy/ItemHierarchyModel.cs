@@ -424,9 +424,9 @@ namespace ScanPayGo.Pages.ItemHierarchy
                     }
                 }
 
-                foreach (var nodes in node.Nodes)
+                foreach (var childNode in node.Nodes)
                 {
-                    hierarchyLeafs.AddRange(SearchHierarchyNode(nodes, query));
+                    hierarchyLeafs.AddRange(SearchHierarchyNode(childNode, query));
                 }
 
                 return hierarchyLeafs;

@@ -243,25 +243,25 @@ namespace ScanPayGo.Pages.ItemHierarchy
         private async void SearchBar_OnSearchButtonPressed(object sender, EventArgs e)
         {
             // With no store number, the app's default web store is searched.
-            string s = storeNumber;
-            if (string.IsNullOrEmpty(s))
+            string storeId = storeNumber;
+            if (string.IsNullOrEmpty(storeId))
             {
-                s = ScanPayGoAppData.AppSetup.DefaultWebStore;
+                storeId = ScanPayGoAppData.AppSetup.DefaultWebStore;
             }
 
-            if (await ((ItemHierarchyModel)BindingContext).Search(s))
+            if (await ((ItemHierarchyModel)BindingContext).Search(storeId))
             {
-                var selection = ((ItemHierarchyModel)BindingContext).SearchResults;
+                var results = ((ItemHierarchyModel)BindingContext).SearchResults;
                 if (!string.IsNullOrEmpty(storeNumber))
                 {
                     // Only the first result is opened. This needs Search to have returned true
                     // with a non-empty result list.
-                    LoadItemDetailScreen(selection[0].Id,true);
+                    LoadItemDetailScreen(results[0].Id,true);
                 }
                 else
                 {
                     await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
-                        new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, selection[0].Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
+                        new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, results[0].Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
                 }
             }
         }

@@ -216,7 +216,7 @@ namespace ScanPayGo.Pages.Login
             }
         }
 
-        void AudkenniStep5(string code5)
+        void AudkenniStep5(string code)
         {
             var client = new RestClient(ScanPayGoAppData.AppSetup.AudkenniBaseUrl + ":443/sso/oauth2/realms/root/realms/audkenni/access_token");
             client.Timeout = -1;
@@ -227,7 +227,7 @@ namespace ScanPayGo.Pages.Login
             request.AddParameter("client_id", ScanPayGoAppData.AppSetup.AudkenniClientID);
             request.AddParameter("redirect_uri", ScanPayGoAppData.AppSetup.AudkenniRedirectUrl);
             request.AddParameter("code_verifier", code_verifier);
-            request.AddParameter("code", code5);
+            request.AddParameter("code", code);
             request.AddParameter("client_secret", ScanPayGoAppData.AppSetup.AudkenniSecret);
             IRestResponse response = client.Execute(request);
             if (!response.IsSuccessful)

@@ -40,9 +40,9 @@ namespace ScanPayGo.Pages.Payment
             client.ECOM.UrlGenerated += ECOMOnUrlGenerated;
         }
 
-        void ECOMOnUrlGenerated(string s)
+        void ECOMOnUrlGenerated(string url)
         {
-            Url = s;
+            Url = url;
         }
 
         public async void LoadPaymentPage()

@@ -538,9 +538,8 @@ namespace ScanPayGo.Pages.Payment
                         var currencyService = new CurrencyService();
                         lsPayCurrency = currencyService.GetCurrencyCode(storeId);
                     }
-                    catch (Exception x)
+                    catch (Exception)
                     {
-                        _ = x;
                         HandleUiException(AppResources.ResourceManager.GetString("Error_NoCurrencyOnStore"));
                         return null;
                     }
@@ -580,14 +579,12 @@ namespace ScanPayGo.Pages.Payment
                     catch (Exception x)
                     {
                         HandleUiException(x);
-                        _ = x;
                     }
                 }
             }
             catch (Exception x)
             {
                 HandleUiException(x);
-                _ = x;
             }
             finally
             {
@@ -632,7 +629,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception x)
             {
                 HandleUiException(x, AppResources.ResourceManager.GetString("Error_Title"), AppResources.ResourceManager.GetString("Error_PayCardMessage"));
-                _ = x;
             }
             finally
             {
@@ -653,7 +649,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception ex)
             {
                 HandleUiException(ex);
-                _ = ex;
                 return false;
             }
             finally
@@ -685,7 +680,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception x)
             {
                 HandleUiException(x, AppResources.ResourceManager.GetString("Error_Title"), AppResources.ResourceManager.GetString("Error_PaymentPostingOrderMessage"));
-                _ = x;
             }
 
             IsLoading = false;
@@ -731,7 +725,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception x)
             {
                 HandleUiException(x, AppResources.ResourceManager.GetString("Error_Title"), AppResources.ResourceManager.GetString("Error_PaymentLoyaltyPointsMessage"));
-                _ = x;
             }
             finally
             {
@@ -754,7 +747,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception x)
             {
                 HandleUiException(x, AppResources.ResourceManager.GetString("Error_Title"), AppResources.ResourceManager.GetString("Error_PaymentLoyaltyPointsMessage"));
-                _ = x;
             }
         }
 
@@ -776,7 +768,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception x)
             {
                 HandleUiException(x);
-                _ = x;
                 return;
             }
             finally
@@ -788,14 +779,12 @@ namespace ScanPayGo.Pages.Payment
             {
                 await brainTreePaymentService.ShowDropUI(clientToken.Token, 200d, "YOUR_BRAINTREE_MERCHANT_ID", 1234);
             }
-            catch (TaskCanceledException x)
+            catch (TaskCanceledException)
             {
-                _ = x;
                 await Application.Current.MainPage.DisplayAlert("Error", "Processing was cancelled", "Ok");
             }
-            catch (Exception x)
+            catch (Exception)
             {
-                _ = x;
                 await Application.Current.MainPage.DisplayAlert("Error", "Unable to process payment", "Ok");
             }
         }
@@ -833,7 +822,6 @@ namespace ScanPayGo.Pages.Payment
             catch (Exception x)
             {
                 HandleUiException(x);
-                _ = x;
             }
             finally
             {
@@ -892,7 +880,6 @@ namespace ScanPayGo.Pages.Payment
             }
             catch (Exception x)
             {
-                _ = x;
                 HandleUiException(x);
             }
             finally

@@ -384,9 +384,9 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                     await context.DeleteBasket();
                 }
 
-                using (var context2 = new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext())
+                using (var context = new Infrastructure.Data.Sqlite.ScanPayGo.OneLists.OneListContext())
                 {
-                    await context2.SaveBasket(Basket);
+                    await context.SaveBasket(Basket);
                 }
             }
             catch (Exception)
@@ -644,8 +644,8 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
 
                 order = await this.oneListService.OneListCalculateAsync(AppData.Basket);
 
-                var basket1 = await this.oneListService.OneListSaveAsync(AppData.Basket, true);
-                AppData.Basket.Items = basket1.Items;
+                var savedBasket = await this.oneListService.OneListSaveAsync(AppData.Basket, true);
+                AppData.Basket.Items = savedBasket.Items;
                 AppData.Basket.CalculateBasket();
             }
             catch (Exception ex)
@@ -682,9 +682,9 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 }
 
                 var sent = AppData.Basket.Items.Select(x => (x, x.Quantity)).ToList();
-                var basket1 = await this.oneListService.OneListSaveAsync(AppData.Basket, true);
+                var savedBasket = await this.oneListService.OneListSaveAsync(AppData.Basket, true);
                 if (sent.SequenceEqual(AppData.Basket.Items.Select(x => (x, x.Quantity))))
-                    AppData.Basket.Items = basket1.Items;
+                    AppData.Basket.Items = savedBasket.Items;
                 AppData.Basket.CalculateBasket();
                 this.UpdateCount();
                 this.UpdateBasketCounter();

@@ -11,7 +11,6 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
 
         private View LoadScannedItemView()
         {
-            /* _rootLayout */
             var rootLayout = new Grid
             {
                 WidthRequest = 96,
@@ -24,7 +23,6 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
             rootLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1) });
             rootLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            /* _mediaImage */
             var mediaImage = new CachedImage
             {
                 HeightRequest = 48,
@@ -32,7 +30,6 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
             };
             mediaImage.SetBinding(CachedImage.SourceProperty, "Image.StreamURL");
 
-            /* _mediaLayout */
             var mediaLayout = new Xamarin.Forms.PancakeView.PancakeView
             {
                 HeightRequest = 48,
@@ -46,7 +43,6 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
             Grid.SetColumn(mediaLayout, 1);
             rootLayout.Children.Add(mediaLayout);
 
-            /* _countLabel */
             var countLabel = new Label
             {
                 Style = (Style)FindTemplateResource("CaptionStyle"),
@@ -55,7 +51,6 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
             };
             countLabel.SetBinding(Label.TextProperty, new Binding("Quantity", converter: (IValueConverter)FindTemplateResource("DecimalToStringConverter")));
 
-            /* _countFrame */
             var countFrame = new Frame
             {
                 HorizontalOptions = LayoutOptions.Start,
@@ -73,7 +68,6 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
             Grid.SetColumn(countFrame, 1);
             rootLayout.Children.Add(countFrame);
 
-            /* _quantityLabel */
             var quantityLabel = new Label
             {
                 WidthRequest = 60,

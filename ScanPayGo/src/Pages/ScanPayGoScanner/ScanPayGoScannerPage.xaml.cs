@@ -480,9 +480,9 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         /// Add handler for shopping-list item overlays. It adds the item with the chosen quantity,
         /// closes the overlay and then refreshes counts, basket counter and lists.
         /// </summary>
-        private void ItemDetailWishListOnOnAddItemToBasketPressed(object sender, decimal e)
+        private void ItemDetailWishListOnOnAddItemToBasketPressed(object sender, decimal qty)
         {
-            ((ScanPayGoScannerModel) BindingContext).AddItemToBasket(((ScanPayGoScannerModel) BindingContext).Item, false, e);
+            ((ScanPayGoScannerModel) BindingContext).AddItemToBasket(((ScanPayGoScannerModel) BindingContext).Item, false, qty);
             var scannerItemLast = BasketGrid.Children.Last() as ScanPayGoScannerItemDetailView;
             
             ((ScanPayGoScannerModel) BindingContext).IsItemDetailShowing = false;

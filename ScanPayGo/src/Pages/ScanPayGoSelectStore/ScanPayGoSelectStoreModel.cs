@@ -269,13 +269,13 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
                 {
                     foreach (var store in AppData.Stores)
                     {
-                        var location2 = new Store.Position
+                        var storePosition = new Store.Position
                         {
                             Longitude = store.Longitude,
                             Latitude = store.Latitude
                         };
 
-                        double distance = store.CalculateDistance(positionPhone, location2, Store.DistanceType.Kilometers);
+                        double distance = store.CalculateDistance(positionPhone, storePosition, Store.DistanceType.Kilometers);
                         store.Distance = distance;
                     }
 

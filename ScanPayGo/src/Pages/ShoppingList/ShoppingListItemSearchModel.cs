@@ -247,19 +247,19 @@ namespace ScanPayGo.Pages.ShoppingList
             {
                 var list = new List<HierarchyLeaf>();
 
-                foreach (var l in (point as HierarchyNode).Leafs)
+                foreach (var leaf in (point as HierarchyNode).Leafs)
                 {
-                    if (string.IsNullOrEmpty(query) || l.Description.IndexOf(query, 0, StringComparison.CurrentCultureIgnoreCase) != -1)
+                    if (string.IsNullOrEmpty(query) || leaf.Description.IndexOf(query, 0, StringComparison.CurrentCultureIgnoreCase) != -1)
                     {
-                        list.Add(l);
+                        list.Add(leaf);
                     }
                 }
 
-                foreach (var n in (point as HierarchyNode).Nodes)
+                foreach (var childNode in (point as HierarchyNode).Nodes)
                 {
                     // Child nodes never return null here, because every HierarchyNode branch
                     // returns a list, possibly empty.
-                    list.AddRange(SearchHierarchyNode(n, query));
+                    list.AddRange(SearchHierarchyNode(childNode, query));
                 }
 
                 return list;
