@@ -31,9 +31,9 @@ namespace ScanPayGo.Extensions
             // Only the first matching suffix applies, and any other path keeps the 100 base.
             if (Source.EndsWith("accept.svg"))
             {
-                decimal acceptimageMultiplier = 1.365275m;
+                decimal acceptImageMultiplier = 1.365275m;
                 // The cast truncates: 100 × 1.365275 = 136.5275, which becomes 136.
-                height = (int)((decimal)height * acceptimageMultiplier);
+                height = (int)((decimal)height * acceptImageMultiplier);
             }
             else if (Source.EndsWith("checkout.svg"))
             {
@@ -42,30 +42,30 @@ namespace ScanPayGo.Extensions
             }
             else if (Source.EndsWith("scan_barcode.svg"))
             {
-                decimal scanbarcodeImageMultiplier = 1.6071178438950999974060335659m;
-                height = (int)((decimal)height * scanbarcodeImageMultiplier);
+                decimal scanBarcodeImageMultiplier = 1.6071178438950999974060335659m;
+                height = (int)((decimal)height * scanBarcodeImageMultiplier);
             }
             else if (Source.EndsWith("more.svg"))
             {
-                decimal morebarcodeImageMultiplier = 7.0008401008120974516942033044m;
+                decimal moreImageMultiplier = 7.0008401008120974516942033044m;
                 // 100 × 7.0008… gives 700.
-                height = (int)((decimal)height * morebarcodeImageMultiplier);
+                height = (int)((decimal)height * moreImageMultiplier);
             }
             else if (Source.EndsWith("searchitems.svg"))
             {
-                decimal morebarcodeImageMultiplier = 7.0008401008120974516942033044m;
-                height = (int)((decimal)height * morebarcodeImageMultiplier);
+                decimal searchItemsImageMultiplier = 7.0008401008120974516942033044m;
+                height = (int)((decimal)height * searchItemsImageMultiplier);
             }
             else if (Source.EndsWith("payhand.svg"))
             {
-                decimal payhandbarcodeImageMultiplier = 1.333525m;
-                height = (int)((decimal)height * payhandbarcodeImageMultiplier);
+                decimal payHandImageMultiplier = 1.333525m;
+                height = (int)((decimal)height * payHandImageMultiplier);
             }
             else if (Source.EndsWith("select_shopping_lists.svg"))
             {
-                decimal select_shopping_lists = 0.8773333333333333333333333333m;
+                decimal selectShoppingListsImageMultiplier = 0.8773333333333333333333333333m;
                 // 100 × 0.87733… gives 87, the only ratio that shrinks an icon.
-                height = (int)((decimal)height * select_shopping_lists);
+                height = (int)((decimal)height * selectShoppingListsImageMultiplier);
             }
 
             // The resource is looked up in the assembly that defines ImageResourceExtension.

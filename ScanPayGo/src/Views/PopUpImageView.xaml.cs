@@ -10,10 +10,10 @@ namespace ScanPayGo.Views
         /// The BindingContext is created by the XAML, so this cast only works after
         /// InitializeComponent has run.
         /// </summary>
-        public PopUpImageView(string image)
+        public PopUpImageView(string accountScannerCode)
         {
             InitializeComponent();
-            ((PopUpImageViewModel)BindingContext).AccountScannerCode = image;
+            ((PopUpImageViewModel)BindingContext).AccountScannerCode = accountScannerCode;
         }
     }
 

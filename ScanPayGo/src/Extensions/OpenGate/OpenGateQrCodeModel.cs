@@ -22,7 +22,7 @@ namespace ScanPayGo.Extensions.OpenGate
         /// one-second ticks before CountDown reaches zero.
         /// </summary>
         private TimeSpan totalSeconds = new TimeSpan(0, 0, 15, 0);
-        private Timer dateTime;
+        private Timer time;
         private Timer aTimer;
 
         SecurityService securityService;
@@ -49,10 +49,10 @@ namespace ScanPayGo.Extensions.OpenGate
 
         public Timer Time
         {
-            get => dateTime;
+            get => time;
             set
             {
-                dateTime = value;
+                time = value;
                 NotifyPropertyChanged("Time");
             }
         }
@@ -138,7 +138,7 @@ namespace ScanPayGo.Extensions.OpenGate
             // A new Guid per request, so every call registers a different code.
             var qrCode = GenerateDoorCode();
             securityService = new SecurityService(new SecurityRepository());
-            string OpenGate = "";
+            string openGateError = "";
 
             // The permission is asked for when not yet granted. When it is refused, no gate
             // request is made, no code is shown and IsLoading is not reset.
@@ -156,22 +156,22 @@ namespace ScanPayGo.Extensions.OpenGate
                     if (location != null)
                         if (AppData.UserLoggedOn != null)
                         {
-                            OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", AppData.UserLoggedOn.Id, false, true);
+                            openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", AppData.UserLoggedOn.Id, false, true);
 
                         }
                         else
                         {
-                            OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", "", false, true);
+                            openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", "", false, true);
 
                         }
                     else
                     if (AppData.UserLoggedOn != null)
                     {
-                        OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", AppData.UserLoggedOn.Id, false, true);
+                        openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", AppData.UserLoggedOn.Id, false, true);
                     }
                     else
                     {
-                        OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", false, true);
+                        openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", false, true);
                     }
                 }
                 catch (Exception ex)
@@ -184,14 +184,14 @@ namespace ScanPayGo.Extensions.OpenGate
 
                 // An empty reply means the gate accepted the code. Any other reply is the error
                 // text shown to the shopper.
-                if (string.IsNullOrEmpty(OpenGate))
+                if (string.IsNullOrEmpty(openGateError))
                 {
                     OpenDoorCode = qrCode;
                     StartTimer();
                 }
                 else
                 {
-                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Strings.AppResources.ResourceManager.GetString("OpenGateQrCodePage_OpenDoorDidntWork"), OpenGate, Strings.AppResources.ResourceManager.GetString("App_Ok"), Strings.AppResources.ResourceManager.GetString("App_Cancel"), FlowDirection.LeftToRight);
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Strings.AppResources.ResourceManager.GetString("OpenGateQrCodePage_OpenDoorDidntWork"), openGateError, Strings.AppResources.ResourceManager.GetString("App_Ok"), Strings.AppResources.ResourceManager.GetString("App_Cancel"), FlowDirection.LeftToRight);
                 }
 
                 IsLoading = false;
@@ -205,7 +205,7 @@ namespace ScanPayGo.Extensions.OpenGate
             // flags (false, false).
             var qrCode = GenerateDoorCode();
 
-            string OpenGate = "";
+            string openGateError = "";
 
             if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
@@ -218,22 +218,22 @@ namespace ScanPayGo.Extensions.OpenGate
                     if (location != null)
                         if (AppData.UserLoggedOn != null)
                         {
-                            OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", AppData.UserLoggedOn.Id, false, false);
+                            openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", AppData.UserLoggedOn.Id, false, false);
 
                         }
                         else
                         {
-                            OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", "", false, false);
+                            openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", "", false, false);
 
                         }
                     else
                     if (AppData.UserLoggedOn != null)
                     {
-                        OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", AppData.UserLoggedOn.Id, false, false);
+                        openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", AppData.UserLoggedOn.Id, false, false);
                     }
                     else
                     {
-                        OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", false, false);
+                        openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", false, false);
                     }
                 }
                 catch (Exception ex)
@@ -243,14 +243,14 @@ namespace ScanPayGo.Extensions.OpenGate
                     return;
                 }
 
-                if (string.IsNullOrEmpty(OpenGate))
+                if (string.IsNullOrEmpty(openGateError))
                 {
                     OpenDoorCode = qrCode;
                     StartTimer();
                 }
                 else
                 {
-                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Strings.AppResources.ResourceManager.GetString("OpenGateQrCodePage_OpenDoorDidntWork"), OpenGate, Strings.AppResources.ResourceManager.GetString("App_Ok"), Strings.AppResources.ResourceManager.GetString("App_Cancel"), FlowDirection.LeftToRight);
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Strings.AppResources.ResourceManager.GetString("OpenGateQrCodePage_OpenDoorDidntWork"), openGateError, Strings.AppResources.ResourceManager.GetString("App_Ok"), Strings.AppResources.ResourceManager.GetString("App_Cancel"), FlowDirection.LeftToRight);
                 }
                 IsLoading = false;
             }
@@ -263,7 +263,7 @@ namespace ScanPayGo.Extensions.OpenGate
             // with flags (true, false).
             var qrCode = GenerateDoorCode();
 
-            string OpenGate = "";
+            string openGateError = "";
 
             if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
@@ -276,20 +276,20 @@ namespace ScanPayGo.Extensions.OpenGate
                     if (location != null)
                         if (AppData.UserLoggedOn != null)
                         {
-                            OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", AppData.UserLoggedOn.Id, true, false);
+                            openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", AppData.UserLoggedOn.Id, true, false);
                         }
                         else
                         {
-                            OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", "", true, false);
+                            openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, $"Latitude: {location.Latitude}, Longitude: {location.Longitude}", "", true, false);
                         }
                     else
                     if (AppData.UserLoggedOn != null)
                     {
-                        OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", AppData.UserLoggedOn.Id, true, false);
+                        openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", AppData.UserLoggedOn.Id, true, false);
                     }
                     else
                     {
-                        OpenGate = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", true, false);
+                        openGateError = await securityService.OpenGateAsync(qrCode, AppData.ScanPayGoStore.Id, "", "", true, false);
                     }
                 }
                 catch (Exception ex)
@@ -299,14 +299,14 @@ namespace ScanPayGo.Extensions.OpenGate
                     return;
                 }
 
-                if (string.IsNullOrEmpty(OpenGate))
+                if (string.IsNullOrEmpty(openGateError))
                 {
                     OpenDoorCode = qrCode;
                     StartTimer();
                 }
                 else
                 {
-                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Strings.AppResources.ResourceManager.GetString("OpenGateQrCodePage_OpenDoorDidntWork"), OpenGate, Strings.AppResources.ResourceManager.GetString("App_Ok"), Strings.AppResources.ResourceManager.GetString("App_Cancel"), FlowDirection.LeftToRight);
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Strings.AppResources.ResourceManager.GetString("OpenGateQrCodePage_OpenDoorDidntWork"), openGateError, Strings.AppResources.ResourceManager.GetString("App_Ok"), Strings.AppResources.ResourceManager.GetString("App_Cancel"), FlowDirection.LeftToRight);
                 }
                 IsLoading = false;
             }

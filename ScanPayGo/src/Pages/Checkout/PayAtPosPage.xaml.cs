@@ -42,8 +42,8 @@ namespace ScanPayGo.Pages.Checkout
         {
             try
             {
-                var orderHasBeenScannedToPos = await ((PayAtPosModel)BindingContext).OrderHasBeenScannedToPos();
-                if (orderHasBeenScannedToPos.OrderStatus == "DELIVERED")
+                var orderStatus = await ((PayAtPosModel)BindingContext).OrderHasBeenScannedToPos();
+                if (orderStatus.OrderStatus == "DELIVERED")
                 {
                     ((Timer)sender).Stop();
                     CheckOrder();

@@ -9,10 +9,10 @@ namespace ScanPayGo.Pages.History
     public partial class SalesEntryPage : ContentPage
     {
         /// <summary>
-        /// Builds the row template for the entry list; the factory runs once per row, so every row
+        /// Builds the row template for the shopping-list picker; the factory runs once per row, so every row
         /// gets its own grid, tap recognizer and label.
         /// </summary>
-        private DataTemplate CreateSalesEntryTemplate()
+        private DataTemplate CreateShoppingListTemplate()
         {
             return new DataTemplate(() =>
             {
@@ -21,8 +21,8 @@ namespace ScanPayGo.Pages.History
                 grid.SetValue(Xamarin.CommunityToolkit.Effects.TouchEffect.PressedBackgroundColorProperty, (Color)LookupResource("ClickEffectColor"));
 
                 var tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-                // Each row's tap carries that entry's Id as its command parameter, which
-                // ListTapped uses to open that entry.
+                // Each row's tap carries that list's Id as its command parameter, which
+                // ListTapped uses to add the checked lines to that list.
                 tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Id");
                 tap.Tapped += ListTapped;
                 grid.GestureRecognizers.Add(tap);

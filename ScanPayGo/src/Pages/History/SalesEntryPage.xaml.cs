@@ -21,7 +21,7 @@ namespace ScanPayGo.Pages.History
             Title = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == salesEntryID).DocumentRegTime.ToShortDateString();
             InitializeComponent();
             SalesEntryDetailView.ItemTemplate = new DataTemplate(CreateSalesEntryCell);
-            ShoppingListsView.ItemTemplate = CreateSalesEntryTemplate();
+            ShoppingListsView.ItemTemplate = CreateShoppingListTemplate();
 
             ((SalesEntryModel)BindingContext).LoadSalesEntry(salesEntryID);
         }
@@ -53,9 +53,9 @@ namespace ScanPayGo.Pages.History
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            ResetStoreBanner();
+            ResetShoppingListPanel();
         }
-        private void ResetStoreBanner()
+        private void ResetShoppingListPanel()
         {
             // The panel fills the lower half of the page, the close area covers the upper half,
             // and the drag handle is 48 high and spans the middle two thirds of the width. On a
@@ -133,18 +133,18 @@ namespace ScanPayGo.Pages.History
         }
         void ItemTapped(object sender, EventArgs e)
         {
-            String listId = e is ItemTappedEventArgs itemTapped ? ((SalesEntryLine)itemTapped.Item).Id : ((TappedEventArgs)e).Parameter.ToString();
+            String lineId = e is ItemTappedEventArgs itemTapped ? ((SalesEntryLine)itemTapped.Item).Id : ((TappedEventArgs)e).Parameter.ToString();
 
-            var line = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId);
+            var line = AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == lineId);
             if (line.IsChecked)
             {
-                AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId).IsChecked = false;
+                AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == lineId).IsChecked = false;
                 // After unchecking a single line, the toolbar offers "select all" again. Checking
                 // a line never changes the toolbar text.
                 TextInToolbar.Text = Strings.AppResources.SaleEntryPage_ToolbarTextSelectAll;
                 return;
             }
-            AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == listId).IsChecked = true;
+            AppData.UserLoggedOn.SalesEntries.Find(x => x.Id == saleEntryID).Lines.Find(x => x.Id == lineId).IsChecked = true;
         }
     }
 }

@@ -519,7 +519,7 @@ namespace ScanPayGo.Pages.Home
             }
         }
 
-        public void RemoveItemToBasket()
+        public void RemoveItemFromBasket()
         {
             SnackBarIsVisible = false;
 

@@ -38,21 +38,21 @@ namespace ScanPayGo.Pages.ItemCategories
 
 		private async void SearchResultsView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			var page = ((ProductGroupModel) BindingContext).SelectedSearchResult;
+			var item = ((ProductGroupModel) BindingContext).SelectedSearchResult;
 
 			// SelectedSearchResult is read from the model through the TwoWay binding, not from the
 			// event arguments.
 			await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
-				new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, page.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
+				new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, item.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
 		}
 
 		private async void
 			ProductGroupView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			var page = ((ProductGroupModel) BindingContext).SelectedItem;
+			var item = ((ProductGroupModel) BindingContext).SelectedItem;
 
 			await Navigation.PushAsync(PageGenerator.GetPage(PageType.ItemDetailPage,
-				new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, page.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
+				new object[] { ItemDetailPage.ItemDetailIdentifierType.ItemId, item.Id, ItemDetailPage.ItemDetailMode.AddToShoppingList }));
 		}
 	}
 }

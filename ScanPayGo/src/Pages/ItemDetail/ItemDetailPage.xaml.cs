@@ -41,7 +41,7 @@ namespace ScanPayGo.Pages.ItemDetail
             {
                 (BindingContext as ItemDetailModel).AddToShoppingListVisible = false;
             }
-            ResetStoreBanner();
+            ResetShoppingListPanel();
             ResetUpdatingShoppingListBanner();
         }
 
@@ -69,7 +69,7 @@ namespace ScanPayGo.Pages.ItemDetail
         }
 
 
-        private void ResetStoreBanner()
+        private void ResetShoppingListPanel()
         {
             // Lays out the list panel in the lower half and the tap-to-close area in the upper
             // half; the drag handle sits at the panel's top edge, starting one seventh across.

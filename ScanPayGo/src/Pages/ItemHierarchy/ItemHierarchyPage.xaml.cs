@@ -193,13 +193,13 @@ namespace ScanPayGo.Pages.ItemHierarchy
 
         private void WeightViewOnOnCancelPressed(object sender, EventArgs e)
         {
-            var itemDetailView = ContentGrid.Children.Last() as WeightItemView;
+            var weightView = ContentGrid.Children.Last() as WeightItemView;
 
-            if (itemDetailView != null)
+            if (weightView != null)
             {
-                itemDetailView.OnOkPressed -= WeightViewOnOnOkPressed;
-                itemDetailView.OnCancelPressed -= WeightViewOnOnCancelPressed;
-                ContentGrid.Children.Remove(itemDetailView);
+                weightView.OnOkPressed -= WeightViewOnOnOkPressed;
+                weightView.OnCancelPressed -= WeightViewOnOnCancelPressed;
+                ContentGrid.Children.Remove(weightView);
             }
 
             NavigationPage.SetHasNavigationBar(this, true);
@@ -211,13 +211,13 @@ namespace ScanPayGo.Pages.ItemHierarchy
 
             ((ItemHierarchyModel)BindingContext).AddItemToBasket(((ItemHierarchyModel)BindingContext).Item, e.Weight);
 
-            var itemDetailView = ContentGrid.Children.Last() as WeightItemView;
+            var weightView = ContentGrid.Children.Last() as WeightItemView;
 
-            if (itemDetailView != null)
+            if (weightView != null)
             {
-                itemDetailView.OnOkPressed -= WeightViewOnOnOkPressed;
-                itemDetailView.OnCancelPressed -= WeightViewOnOnCancelPressed;
-                ContentGrid.Children.Remove(itemDetailView);
+                weightView.OnOkPressed -= WeightViewOnOnOkPressed;
+                weightView.OnCancelPressed -= WeightViewOnOnCancelPressed;
+                ContentGrid.Children.Remove(weightView);
             }
 
             NavigationPage.SetHasNavigationBar(this, true);
@@ -266,7 +266,7 @@ namespace ScanPayGo.Pages.ItemHierarchy
             }
         }
 
-        private void ToggleOneListSelection(object sender, EventArgs e)
+        private void ToggleItemHierarchySelection(object sender, EventArgs e)
         {
             ((ItemHierarchyModel)BindingContext).ItemHierarchySelectionVisible =
                 !((ItemHierarchyModel) BindingContext).ItemHierarchySelectionVisible;
@@ -299,14 +299,14 @@ namespace ScanPayGo.Pages.ItemHierarchy
             ((ItemHierarchyModel)BindingContext).ItemHierarchySelectionVisible = false;
 
             var radio = sender as RadioButton;
-            var view = radio.BindingContext as ItemHierarchyModel.SelectableHierarchy;
+            var selectedHierarchy = radio.BindingContext as ItemHierarchyModel.SelectableHierarchy;
             // CheckedChanged also fires on uncheck. Only the newly checked radio clears the others
             // and reloads, so one tap causes one reload.
-            if (view != null && view.Selected)
+            if (selectedHierarchy != null && selectedHierarchy.Selected)
             {
                 foreach (var item in ((ItemHierarchyModel) BindingContext).Hierarchies)
                 {
-                    if (view.Id != item.Id)
+                    if (selectedHierarchy.Id != item.Id)
                     {
                         item.Selected = false;
                     }

@@ -133,16 +133,16 @@ namespace ScanPayGo.Pages.Login
 
                 // A null result means the account was not created; the user gets no alert in that
                 // case, only the false return.
-                MemberContact updateMemberAcc = await memberContactService.CreateMemberContactAsync(memberRepository, member);
+                MemberContact createdMember = await memberContactService.CreateMemberContactAsync(memberRepository, member);
 
-                if (updateMemberAcc != null)
+                if (createdMember != null)
                 {
-                    AppData.UserLoggedOn = updateMemberAcc;
+                    AppData.UserLoggedOn = createdMember;
                     // Indexing the first card throws if the new member has no cards, after
                     // UserLoggedOn has already been set.
                     AppData.Basket.CardId = AppData.UserLoggedOn.Cards[0].Id;
                     // The stored token is the same first card id that was put on the basket.
-                    await SecureStorage.SetAsync("user_Token", updateMemberAcc.Cards.FirstOrDefault()?.Id);
+                    await SecureStorage.SetAsync("user_Token", createdMember.Cards.FirstOrDefault()?.Id);
 
                     return true;
                 }

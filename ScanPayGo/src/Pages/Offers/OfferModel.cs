@@ -25,12 +25,12 @@ namespace ScanPayGo.Pages.Offers
 {
     class OfferModel : BaseModel
     {
-        SharedService offerLocalService;
+        SharedService sharedService;
 
         public ObservableCollection<GroupedOffers> groupedOffers;
         public OfferModel()
         {
-            offerLocalService = new MelriVik.Omni.Domain.Services.Base.Loyalty.SharedService(new MelriVik.Omni.Infrastructure.Data.Omniservice.Shared.SharedRepository());
+            sharedService = new MelriVik.Omni.Domain.Services.Base.Loyalty.SharedService(new MelriVik.Omni.Infrastructure.Data.Omniservice.Shared.SharedRepository());
 
             OfferPressed = new Command(DisplayOffer);
         }
@@ -131,7 +131,7 @@ namespace ScanPayGo.Pages.Offers
                 if (AppData.UserLoggedOn == null)
                 {
                     // Guests have no card, so an empty card id is sent for them.
-                    AppData.PublishedOffers = await offerLocalService.GetPublishedOffersByCardIdAsync("");
+                    AppData.PublishedOffers = await sharedService.GetPublishedOffersByCardIdAsync("");
                     // The setter writes back to AppData.PublishedOffers as well, and it raises the
                     // change notification that the plain assignment above does not.
                     this.Offers = AppData.PublishedOffers;
@@ -141,7 +141,7 @@ namespace ScanPayGo.Pages.Offers
                 {
                     // Only the first card of the signed-in member is used; a member with no cards
                     // makes this throw, which the catch below handles.
-                    AppData.PublishedOffers = await offerLocalService.GetPublishedOffersByCardIdAsync(AppData.UserLoggedOn.Cards[0].Id);
+                    AppData.PublishedOffers = await sharedService.GetPublishedOffersByCardIdAsync(AppData.UserLoggedOn.Cards[0].Id);
                     this.Offers = AppData.PublishedOffers;
                     GroupOffers();
                 }

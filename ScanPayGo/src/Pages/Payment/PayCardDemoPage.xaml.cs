@@ -45,7 +45,7 @@ namespace ScanPayGo.Pages.Payment
             try
             {
                 string cardNumber = ((PayCardDemoModel)BindingContext).CardNumber;
-                string maskedCardNumber = CheckValidationOnCard(cardNumber) + " - " + cardNumber.Substring(Max(0, cardNumber.Length - 4));
+                string maskedCardNumber = GetCardBrand(cardNumber) + " - " + cardNumber.Substring(Max(0, cardNumber.Length - 4));
                 CardInformation cardInformation = new CardInformation
                 {
                     CardToken = Guid.NewGuid().ToString("N"),
@@ -72,7 +72,7 @@ namespace ScanPayGo.Pages.Payment
             }
         }
 
-        string CheckValidationOnCard(string number)
+        string GetCardBrand(string number)
         {
             if (string.IsNullOrEmpty(number))
             {

@@ -341,7 +341,7 @@ namespace ScanPayGo.Pages.Payment
             }
         }
 
-        public string CardNumberNumbers
+        public string CardNumberDigits
         {
             get
             {
@@ -534,9 +534,9 @@ namespace ScanPayGo.Pages.Payment
 
                     try
                     {
-                        var storeId = AppData.ScanPayGoStore.Currency.Id;
+                        var currencyCode = AppData.ScanPayGoStore.Currency.Id;
                         var currencyService = new CurrencyService();
-                        lsPayCurrency = currencyService.GetCurrencyCode(storeId);
+                        lsPayCurrency = currencyService.GetCurrencyCode(currencyCode);
                     }
                     catch (Exception)
                     {

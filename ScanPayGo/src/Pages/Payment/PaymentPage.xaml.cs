@@ -83,7 +83,7 @@ namespace ScanPayGo.Pages.Payment
         {
         }
 
-        private void Button_OnClicked(object sender, EventArgs e)
+        private void AddCard_OnClicked(object sender, EventArgs e)
         {
             (BindingContext as PaymentModel).AddCard();
         }
@@ -135,7 +135,7 @@ namespace ScanPayGo.Pages.Payment
 
         private async Task<bool> AllFieldsAreFilledOut()
         {
-            if (!string.IsNullOrEmpty((BindingContext as PaymentModel).CardNumberNumbers) && !string.IsNullOrEmpty((BindingContext as PaymentModel).CardCvv) && !string.IsNullOrEmpty((BindingContext as PaymentModel).CardExpirationDate))
+            if (!string.IsNullOrEmpty((BindingContext as PaymentModel).CardNumberDigits) && !string.IsNullOrEmpty((BindingContext as PaymentModel).CardCvv) && !string.IsNullOrEmpty((BindingContext as PaymentModel).CardExpirationDate))
                 return true;
 
             return false;
@@ -143,10 +143,10 @@ namespace ScanPayGo.Pages.Payment
 
         private CardInformation GetNewCardInformation()
         {
-            var maskedCardNumberWithBrand = CheckValidationOnCard((BindingContext as PaymentModel).CardNumberNumbers) + "-" + (BindingContext as PaymentModel).CardNumberNumbers.Substring(Math.Max(0, (BindingContext as PaymentModel).CardNumberNumbers.Length - 4));
+            var maskedCardNumberWithBrand = GetCardBrand((BindingContext as PaymentModel).CardNumberDigits) + "-" + (BindingContext as PaymentModel).CardNumberDigits.Substring(Math.Max(0, (BindingContext as PaymentModel).CardNumberDigits.Length - 4));
             var cardInformation = new CardInformation
             {
-                CardToken = (BindingContext as PaymentModel).CardNumberNumbers,
+                CardToken = (BindingContext as PaymentModel).CardNumberDigits,
                 MaskedCardNumber = maskedCardNumberWithBrand
             };
             return cardInformation;
@@ -154,14 +154,14 @@ namespace ScanPayGo.Pages.Payment
 
         private async void SaveCardInformation()
         {
-            var maskedCardNumberWithBrand = CheckValidationOnCard((BindingContext as PaymentModel).CardNumberNumbers) + " - " + (BindingContext as PaymentModel).CardNumberNumbers.Substring(Math.Max(0, (BindingContext as PaymentModel).CardNumberNumbers.Length - 4));
+            var maskedCardNumberWithBrand = GetCardBrand((BindingContext as PaymentModel).CardNumberDigits) + " - " + (BindingContext as PaymentModel).CardNumberDigits.Substring(Math.Max(0, (BindingContext as PaymentModel).CardNumberDigits.Length - 4));
             CardInformation cardInformation = new CardInformation();
             cardInformation.CardToken = Guid.NewGuid().ToString("N");
             cardInformation.MaskedCardNumber = maskedCardNumberWithBrand;
             await CardPreferenceUtils.AddCardInfo(AppData.ScanPayGoAppSetup, cardInformation, string.Empty);
         }
 
-        private string CheckValidationOnCard(string number)
+        private string GetCardBrand(string number)
         {
             if (string.IsNullOrEmpty(number)) return "";
             string cardNumber = number.Replace("-", string.Empty);
@@ -257,7 +257,7 @@ namespace ScanPayGo.Pages.Payment
             }
         }
 
-        private void MaterialTextField_Focused(object sender, FocusEventArgs e)
+        private void MyCardNumber_Focused(object sender, FocusEventArgs e)
         {
             if (Device.RuntimePlatform == "iOS")
             {

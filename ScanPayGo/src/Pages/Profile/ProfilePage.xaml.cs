@@ -34,8 +34,8 @@ namespace ScanPayGo.Pages.Profile
         {
             // SwipeItemView is the only sender wired to this handler; its CommandParameter is
             // CardOne or CardTwo.
-            var button = sender as SwipeItemView;
-            ((ProfileModel) BindingContext).DeleteCard(button.CommandParameter as MelriVik.Omni.Domain.DataModel.ScanPayGo.Payment.CardInformation);
+            var swipeItem = sender as SwipeItemView;
+            ((ProfileModel) BindingContext).DeleteCard(swipeItem.CommandParameter as MelriVik.Omni.Domain.DataModel.ScanPayGo.Payment.CardInformation);
         }
 
         private void CheckBox_OnCheckedChanged(object sender, CheckedChangedEventArgs e)

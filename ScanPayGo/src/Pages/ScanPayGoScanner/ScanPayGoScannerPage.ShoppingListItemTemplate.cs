@@ -68,7 +68,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
             Grid.SetColumn(countFrame, 1);
             rootLayout.Children.Add(countFrame);
 
-            var quantityLabel = new Label
+            var descriptionLabel = new Label
             {
                 WidthRequest = 60,
                 Margin = new Thickness(6, 0, 6, 6),
@@ -77,10 +77,10 @@ namespace ScanPayGo.Pages.ScanPayGoScanner {
                 HorizontalTextAlignment = TextAlignment.Center,
                 MaxLines = 2
             };
-            quantityLabel.SetBinding(Label.TextProperty, "ItemDescription");
-            Grid.SetRow(quantityLabel, 1);
-            Grid.SetColumn(quantityLabel, 1);
-            rootLayout.Children.Add(quantityLabel);
+            descriptionLabel.SetBinding(Label.TextProperty, "ItemDescription");
+            Grid.SetRow(descriptionLabel, 1);
+            Grid.SetColumn(descriptionLabel, 1);
+            rootLayout.Children.Add(descriptionLabel);
 
             return rootLayout;
         }

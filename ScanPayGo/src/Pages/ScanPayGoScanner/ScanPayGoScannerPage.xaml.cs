@@ -347,8 +347,8 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             {
                 // The basket is recalculated before checkout, and the checkout page receives that
                 // result rather than AppData.Basket.
-                var basket = await ((ScanPayGoScannerModel) BindingContext).CalculateBasket();
-                await Navigation.PushAsync(PageGenerator.GetPage(PageType.PaymentPage, new object[] { basket }));
+                var order = await ((ScanPayGoScannerModel) BindingContext).CalculateBasket();
+                await Navigation.PushAsync(PageGenerator.GetPage(PageType.PaymentPage, new object[] { order }));
             }
         }
 

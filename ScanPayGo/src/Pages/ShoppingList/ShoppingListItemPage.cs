@@ -105,8 +105,8 @@ namespace ScanPayGo.Pages.ShoppingList
 
         private void DeleteItem(object sender, EventArgs e)
         {
-            var cardCell = sender as SwipeItemView;
-            ((ShoppingListItemModel)BindingContext).DeleteItem(cardCell.BindingContext as OneListItem);
+            var swipeItem = sender as SwipeItemView;
+            ((ShoppingListItemModel)BindingContext).DeleteItem(swipeItem.BindingContext as OneListItem);
         }
 
         private async void AddItemToList(object sender, EventArgs e)

@@ -194,14 +194,14 @@ namespace ScanPayGo.Pages.ShoppingList
 
             // Search must not run before hierarchies is filled; LoadHierarchies only calls it once
             // the list exists, and the add and update methods assume the page was loaded first.
-            foreach (var homepage in hierarchies)
+            foreach (var hierarchy in hierarchies)
             {
-                foreach (var node in homepage.Nodes)
+                foreach (var node in hierarchy.Nodes)
                 {
-                    var search = SearchHierarchyNode(node, searchQuery);
-                    if (search != null)
+                    var matchingLeaves = SearchHierarchyNode(node, searchQuery);
+                    if (matchingLeaves != null)
                     {
-                        foreach (var leaf in search)
+                        foreach (var leaf in matchingLeaves)
                         {
                             // A product can sit under several categories or hierarchies, so leaves
                             // are deduplicated by Id before sorting. For example, a leaf found
@@ -221,11 +221,11 @@ namespace ScanPayGo.Pages.ShoppingList
                 // already on the list, so the view can offer update and delete for it. Assumes a
                 // list with this ListId is in the user's lists; FirstOrDefault would otherwise
                 // yield null here.
-                var one = AppData.UserLoggedOn.OneLists.FirstOrDefault(x => x.Id == listId).Items.FirstOrDefault(x => x.ItemId == item.Id);
+                var existingListItem = AppData.UserLoggedOn.OneLists.FirstOrDefault(x => x.Id == listId).Items.FirstOrDefault(x => x.ItemId == item.Id);
 
-                if (one != null)
+                if (existingListItem != null)
                 {
-                    SearchResults.Add(one);
+                    SearchResults.Add(existingListItem);
                 }
                 else
                 {

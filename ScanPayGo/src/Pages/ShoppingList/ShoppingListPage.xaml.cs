@@ -58,8 +58,8 @@ namespace ScanPayGo.Pages.ShoppingList
 
         private void DeleteItem(object sender, EventArgs e)
         {
-            var element = sender as SwipeItemView;
-            (BindingContext as ShoppingListModel).DeleteShoppingList(element.BindingContext as OneList);
+            var swipeItem = sender as SwipeItemView;
+            (BindingContext as ShoppingListModel).DeleteShoppingList(swipeItem.BindingContext as OneList);
         }
 
         private async void ShareList(object sender, EventArgs e)

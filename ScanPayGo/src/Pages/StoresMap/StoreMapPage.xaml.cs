@@ -44,8 +44,8 @@ namespace ScanPayGo.Pages.StoresMap
                 {
                     // The last known location can be null, so the Latitude read below may throw
                     // and be swallowed by the general catch.
-                    var getLocation = await Geolocation.GetLastKnownLocationAsync();
-                    Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(getLocation.Latitude, getLocation.Longitude), Distance.FromKilometers(1)));
+                    var lastKnownLocation = await Geolocation.GetLastKnownLocationAsync();
+                    Map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(lastKnownLocation.Latitude, lastKnownLocation.Longitude), Distance.FromKilometers(1)));
                 }
                 catch (FeatureNotSupportedException)
                 {
@@ -115,7 +115,7 @@ namespace ScanPayGo.Pages.StoresMap
                 AbsoluteLayout.SetLayoutBounds(StoreView, new Rectangle(0, (Bounds.Height / 2), Bounds.Width, Bounds.Height / 2));
             }
         }
-        private void ClickGestureRecognizer_OnClicked(object sender, EventArgs e)
+        private void StoreCloseView_OnTapped(object sender, EventArgs e)
         {
             ((StoreMapModel)BindingContext).SelectedStore = null;
         }
