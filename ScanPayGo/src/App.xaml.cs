@@ -38,11 +38,10 @@ namespace ScanPayGo
 
         public static void InitCommerceService()
         {
-            var serverUrl = PreferenceUtils.GetString("ServerUrl", "http://demo.example/commerceservice/ucjson.svc");
-            var commerceServiceUrl = serverUrl;
+            var serverUrl = PreferenceUtils.GetString(PreferenceUtils.ServerUrl, "http://demo.example/commerceservice/ucjson.svc");
             // With no stored key, an empty key is passed.
-            var lsKey = PreferenceUtils.GetString("LsKey", string.Empty);
-            MelriVik.Omni.Infrastructure.Data.Omniservice.Utils.Utils.InitWebService("", MelriVik.Omni.Infrastructure.Data.Omniservice.Utils.Utils.AppType.ScanPayGo, commerceServiceUrl, lsKey, 0, "en");
+            var lsKey = PreferenceUtils.GetString(PreferenceUtils.LsKey, string.Empty);
+            MelriVik.Omni.Infrastructure.Data.Omniservice.Utils.Utils.InitWebService("", MelriVik.Omni.Infrastructure.Data.Omniservice.Utils.Utils.AppType.ScanPayGo, serverUrl, lsKey, 0, "en");
         }
     }
 }

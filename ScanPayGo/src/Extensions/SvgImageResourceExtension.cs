@@ -33,39 +33,39 @@ namespace ScanPayGo.Extensions
             {
                 decimal acceptImageMultiplier = 1.365275m;
                 // The cast truncates: 100 × 1.365275 = 136.5275, which becomes 136.
-                height = (int)((decimal)height * acceptImageMultiplier);
+                height = (int)(height * acceptImageMultiplier);
             }
             else if (Source.EndsWith("checkout.svg"))
             {
                 decimal checkoutImageMultiplier = 1.16004m;
-                height = (int)((decimal)height * checkoutImageMultiplier);
+                height = (int)(height * checkoutImageMultiplier);
             }
             else if (Source.EndsWith("scan_barcode.svg"))
             {
                 decimal scanBarcodeImageMultiplier = 1.6071178438950999974060335659m;
-                height = (int)((decimal)height * scanBarcodeImageMultiplier);
+                height = (int)(height * scanBarcodeImageMultiplier);
             }
             else if (Source.EndsWith("more.svg"))
             {
                 decimal moreImageMultiplier = 7.0008401008120974516942033044m;
                 // 100 × 7.0008… gives 700.
-                height = (int)((decimal)height * moreImageMultiplier);
+                height = (int)(height * moreImageMultiplier);
             }
             else if (Source.EndsWith("searchitems.svg"))
             {
                 decimal searchItemsImageMultiplier = 7.0008401008120974516942033044m;
-                height = (int)((decimal)height * searchItemsImageMultiplier);
+                height = (int)(height * searchItemsImageMultiplier);
             }
             else if (Source.EndsWith("payhand.svg"))
             {
                 decimal payHandImageMultiplier = 1.333525m;
-                height = (int)((decimal)height * payHandImageMultiplier);
+                height = (int)(height * payHandImageMultiplier);
             }
             else if (Source.EndsWith("select_shopping_lists.svg"))
             {
                 decimal selectShoppingListsImageMultiplier = 0.8773333333333333333333333333m;
                 // 100 × 0.87733… gives 87, the only ratio that shrinks an icon.
-                height = (int)((decimal)height * selectShoppingListsImageMultiplier);
+                height = (int)(height * selectShoppingListsImageMultiplier);
             }
 
             // The resource is looked up in the assembly that defines ImageResourceExtension.

@@ -114,7 +114,7 @@ namespace ScanPayGo.Extensions.OpenGate
                         }
                     }
                 }
-                PreferenceUtils.SetBool("StartScanning", false);
+                PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
                 // Replaces the whole navigation stack, so the gate page cannot be returned to with
                 // Back.
                 Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoScanner));

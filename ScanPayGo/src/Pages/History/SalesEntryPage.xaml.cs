@@ -126,8 +126,7 @@ namespace ScanPayGo.Pages.History
 
         void ListTapped(object sender, EventArgs e)
         {
-            var myEvent = ((TappedEventArgs)e);
-            String listId = (myEvent.Parameter).ToString();
+            String listId = ((TappedEventArgs)e).Parameter.ToString();
 
             ((SalesEntryModel)BindingContext).AddItemToShoppingList(listId);
         }

@@ -97,7 +97,7 @@ namespace ScanPayGo.Pages.Home
             // Needs AppData.Basket to be set already, because it walks Basket.Items.
             ClearQuantityView();
 
-            ScanDirectlyToBasket = PreferenceUtils.GetBool("ScanDirectlyToBasket", false);
+            ScanDirectlyToBasket = PreferenceUtils.GetBool(PreferenceUtils.ScanDirectlyToBasket, false);
             SelectedOneLists = new ObservableCollection<object>();
 
             OneListHeaders = new List<OneListHeader>();
@@ -360,7 +360,7 @@ namespace ScanPayGo.Pages.Home
             set
             {
                 scanDirectlyToBasket = value;
-                PreferenceUtils.SetBool("ScanDirectlyToBasket", value);
+                PreferenceUtils.SetBool(PreferenceUtils.ScanDirectlyToBasket, value);
                 NotifyPropertyChanged("ScanDirectlyToBasket");
             }
         }
@@ -558,7 +558,7 @@ namespace ScanPayGo.Pages.Home
             UpdateShoppingList();
         }
 
-        public void AddItemToBasket(LoyItem item, decimal qty = (decimal) 1)
+        public void AddItemToBasket(LoyItem item, decimal qty = 1)
         {
             Item = item;
             // The flag passed to AddItem decides how an existing line is combined; quantity

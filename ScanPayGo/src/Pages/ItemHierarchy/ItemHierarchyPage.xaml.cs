@@ -114,7 +114,7 @@ namespace ScanPayGo.Pages.ItemHierarchy
 
         private async void ItemDetailOnOnAddItemToBasketPressed(object sender, decimal qty)
         {
-            PreferenceUtils.SetBool("StartScanning", false);
+            PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
             ((ItemHierarchyModel) BindingContext).AddItemToBasket(((ItemHierarchyModel) BindingContext).Item, qty);
 
             var itemDetailView = ContentGrid.Children.Last() as ScanPayGoScannerItemDetailView;
@@ -207,7 +207,7 @@ namespace ScanPayGo.Pages.ItemHierarchy
 
         private void WeightViewOnOnOkPressed(object sender, WeightEventArgs e)
         {
-            PreferenceUtils.SetBool("StartScanning", false);
+            PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
 
             ((ItemHierarchyModel)BindingContext).AddItemToBasket(((ItemHierarchyModel)BindingContext).Item, e.Weight);
 

@@ -63,11 +63,10 @@ namespace ScanPayGo.Pages.Log
         {
 			// This shares the whole local database file, not just the log entries listed on the
 			// page.
-			string path = BaseDataContext.DatabasePath;
 			await Share.RequestAsync(new ShareFileRequest
 			{
 				Title = "Scan Pay Go Database",
-				File = new ShareFile(path)
+				File = new ShareFile(BaseDataContext.DatabasePath)
 			});
 		}
     }

@@ -138,8 +138,7 @@ namespace ScanPayGo.Pages.Login
                     return;
                 }
 
-                MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step3CallBack.Root step3contenttemp = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step3CallBack.Root>(response.Content);
-                step3content = step3contenttemp;
+                step3content = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step3CallBack.Root>(response.Content);
 
                 await Task.Delay(3000);
 
@@ -236,8 +235,7 @@ namespace ScanPayGo.Pages.Login
                 return;
             }
             response.Cookies.Clear();
-            MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step5CallBack.Root step5temp = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step5CallBack.Root>(response.Content);
-            step5content = step5temp;
+            step5content = JsonConvert.DeserializeObject<MelriVik.Omni.Domain.DataModel.ScanPayGo.Login.Audkenni.Step5CallBack.Root>(response.Content);
 
 
             AudkenniStep6();
@@ -276,8 +274,7 @@ namespace ScanPayGo.Pages.Login
                     AppData.UserLoggedOn = account;
                     AppData.Basket.CardId = AppData.UserLoggedOn.Cards.First().Id;
                     await Xamarin.Forms.Application.Current.MainPage.Navigation.PopAsync();
-                    var data = account.Cards?.FirstOrDefault()?.Id;
-                    await SecureStorage.SetAsync("user_Token", data);
+                    await SecureStorage.SetAsync("user_Token", account.Cards?.FirstOrDefault()?.Id);
                     return true;
                 }
 

@@ -116,8 +116,7 @@ namespace ScanPayGo.Pages.Login
                     AppData.UserLoggedOn = account;
                     AppData.Basket.CardId = AppData.UserLoggedOn.Cards.First().Id;
 
-                    var data = account.Cards?.FirstOrDefault()?.Id;
-                    await SecureStorage.SetAsync("user_Token", data);
+                    await SecureStorage.SetAsync("user_Token", account.Cards?.FirstOrDefault()?.Id);
 
                     await Xamarin.Forms.Application.Current.MainPage.Navigation.PopToRootAsync(true);
                 }

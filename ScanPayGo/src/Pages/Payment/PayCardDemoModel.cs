@@ -120,8 +120,7 @@ namespace ScanPayGo.Pages.Payment
 
             try
             {
-                var ret = await securityService.SecurityCheckProfileAsync(salesEntry.Id, salesEntry.StoreId);
-                return ret;
+                return await securityService.SecurityCheckProfileAsync(salesEntry.Id, salesEntry.StoreId);
 
             }
             catch (Exception exc)

@@ -759,11 +759,11 @@ namespace ScanPayGo.Pages.Payment
                 var tranService = new TransactionService(new TransactionRepository());
 
                 //If we already have a saved ID, we just reuse it (needed for the Saved Cards workflow)
-                string savedCustomerId = PreferenceUtils.GetString("BrainTreeCustomerId", "");
+                string savedCustomerId = PreferenceUtils.GetString(PreferenceUtils.BrainTreeCustomerId, "");
 
                 clientToken = await tranService.PaymentClientTokenGetAsync(savedCustomerId);
 
-                PreferenceUtils.SetString("BrainTreeCustomerId", clientToken.CustomerId);
+                PreferenceUtils.SetString(PreferenceUtils.BrainTreeCustomerId, clientToken.CustomerId);
             }
             catch (Exception x)
             {

@@ -144,12 +144,11 @@ namespace ScanPayGo.Pages.Payment
         private CardInformation GetNewCardInformation()
         {
             var maskedCardNumberWithBrand = GetCardBrand((BindingContext as PaymentModel).CardNumberDigits) + "-" + (BindingContext as PaymentModel).CardNumberDigits.Substring(Math.Max(0, (BindingContext as PaymentModel).CardNumberDigits.Length - 4));
-            var cardInformation = new CardInformation
+            return new CardInformation
             {
                 CardToken = (BindingContext as PaymentModel).CardNumberDigits,
                 MaskedCardNumber = maskedCardNumberWithBrand
             };
-            return cardInformation;
         }
 
         private async void SaveCardInformation()

@@ -86,10 +86,9 @@ namespace ScanPayGo.Pages.ResetPassword
 
                 if (await ValidateAsync(Username, ResetCode, NewPassword, ConfirmPassword))
                 {
-                    var memberRepository = new MemberRepository();
                     // The service result is discarded; reaching the next line without an exception
                     // is what counts as success.
-                    _ = await memberContactService.SPGPasswordAsync(memberRepository, Username, ResetCode, NewPassword);
+                    _ = await memberContactService.SPGPasswordAsync(new MemberRepository(), Username, ResetCode, NewPassword);
                     return true;
 
                 }

@@ -193,7 +193,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             {
                 scanDirectlyToBasket = value;
 
-                PreferenceUtils.SetBool("ScanDirectlyToBasket", value);
+                PreferenceUtils.SetBool(PreferenceUtils.ScanDirectlyToBasket, value);
 
                 NotifyPropertyChanged(nameof(ScanDirectlyToBasket));
             }
@@ -305,7 +305,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             this.SelectShoppingListsCommand = new Command(this.SelectShoppingLists);
             this.DeleteBasketItemCommand = new Command<OneListItem>(this.DeleteBasketItem);
 
-            ScanDirectlyToBasket = PreferenceUtils.GetBool("ScanDirectlyToBasket", false);            
+            ScanDirectlyToBasket = PreferenceUtils.GetBool(PreferenceUtils.ScanDirectlyToBasket, false);            
 
             if (AppData.UserLoggedOn != null)
             {

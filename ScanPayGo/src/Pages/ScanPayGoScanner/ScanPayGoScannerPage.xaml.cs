@@ -59,7 +59,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             // The "StartScanning" preference carries the camera state across navigation. Tapping
             // scan sets it, while closing the camera, backing out of the camera or leaving the
             // basket clears it.
-            if (PreferenceUtils.GetBool("StartScanning"))
+            if (PreferenceUtils.GetBool(PreferenceUtils.StartScanning))
             {
                 ((ScanPayGoScannerModel)BindingContext).IsScannerVisible = true;
                 StartScanning();
@@ -77,7 +77,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         
         private void CloseCamera(object sender, EventArgs e)
         {
-            PreferenceUtils.SetBool("StartScanning", false);
+            PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
             ((ScanPayGoScannerModel)BindingContext).IsScannerVisible = false;
             StopScanning();
         }
@@ -354,7 +354,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
 
         private void ScanTapGestureRecognizer_OnTapped(object sender, EventArgs e)
         {
-            PreferenceUtils.SetBool("StartScanning", true);
+            PreferenceUtils.SetBool(PreferenceUtils.StartScanning, true);
             ((ScanPayGoScannerModel)BindingContext).IsScannerVisible = true;
             StartScanning();
         }
@@ -368,7 +368,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         {
             if (((ScanPayGoScannerModel)BindingContext).IsScannerVisible)
             {
-                PreferenceUtils.SetBool("StartScanning", false);
+                PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
                 ((ScanPayGoScannerModel)BindingContext).IsScannerVisible = false;
                 StopScanning();
                 return true;
@@ -398,7 +398,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         /// </summary>
         private async void DeleteBasket()
         {
-            PreferenceUtils.SetBool("StartScanning", false);
+            PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
             bool answer = true;
             if (AppData.Basket?.Items?.Count > 0)
                 answer = await DisplayAlert(AppResources.ResourceManager.GetString("ScanPayGoScannerPage_AreYouSureYouWantToGoBackHeader"),
@@ -451,9 +451,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                 }
                 else
                 {
-                    var itemSelected = e.CurrentSelection[0];
-                    
-                    if (itemSelected is MelriVik.Omni.Domain.DataModel.Loyalty.Baskets.OneListItem wishListItem)
+                    if (e.CurrentSelection[0] is MelriVik.Omni.Domain.DataModel.Loyalty.Baskets.OneListItem wishListItem)
                     {                    
                         // Awaited before the overlay is built. If the lookup returns null, the
                         // detail view receives null.
@@ -469,7 +467,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                             BasketGrid.Children.Add(itemDetailItemView);
                         });
                         
-                        ((SelectableItemsView)ShoppingListCollectionView).SelectedItem = null;
+                        ShoppingListCollectionView.SelectedItem = null;
                     }
                 }
             }
@@ -523,9 +521,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
             if (e.CurrentSelection.Count == 0)
                 return;
 
-            var objectSelected = e.CurrentSelection[0] as MelriVik.Omni.Domain.DataModel.Loyalty.Baskets.OneListItem;
-            
-            if (objectSelected is MelriVik.Omni.Domain.DataModel.Loyalty.Baskets.OneListItem basketItem)
+            if (e.CurrentSelection[0] is MelriVik.Omni.Domain.DataModel.Loyalty.Baskets.OneListItem basketItem)
             {
                 var item = await ((ScanPayGoScannerModel) BindingContext).LoadItemByItemId(basketItem.ItemId);
                 ((ScanPayGoScannerModel) BindingContext).IsItemDetailShowing = true;
@@ -539,7 +535,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
                     BasketGrid.Children.Add(itemDetailItemView);
                 });
             }
-            ((SelectableItemsView)BasketCollectionView).SelectedItem = null;
+            BasketCollectionView.SelectedItem = null;
         }
 
         /// <summary>
@@ -576,7 +572,7 @@ namespace ScanPayGo.Pages.ScanPayGoScanner
         {
             if (((ScanPayGoScannerModel)BindingContext).IsScannerVisible)
             {
-                PreferenceUtils.SetBool("StartScanning", false);
+                PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
                 ((ScanPayGoScannerModel)BindingContext).IsScannerVisible = false;
                 StopScanning();
                 return;

@@ -73,7 +73,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
             // failure the page stays as it is.
             if (await (BindingContext as ScanPayGoSelectStoreModel).LoadScanPayGoAppData())
             {
-                PreferenceUtils.SetBool("StartScanning", false);
+                PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
                 // Replaces the main page instead of pushing, so back navigation cannot return to
                 // store selection.
                 Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoScanner, null));
@@ -84,7 +84,7 @@ namespace ScanPayGo.Pages.ScanPayGoSelectStore
         {
             if (await (BindingContext as ScanPayGoSelectStoreModel).LoadScanPayGoAppData())
             {
-                PreferenceUtils.SetBool("StartScanning", false);
+                PreferenceUtils.SetBool(PreferenceUtils.StartScanning, false);
                 Application.Current.MainPage = new NavigationPage(PageGenerator.GetPage(PageType.ScanPayGoScanner, null));
             }
         }

@@ -72,8 +72,8 @@ namespace ScanPayGo.Pages.Settings
             await System.Threading.Tasks.Task.Delay(1000);
             // Falls back to the built-in service address when nothing has been saved yet; the
             // access key falls back to an empty string.
-            ServerUrl = Utils.PreferenceUtils.GetString("ServerUrl", "http://mobiledemo.example/commerceservice/ucjson.svc");
-            LsKey = Utils.PreferenceUtils.GetString("LsKey", string.Empty);
+            ServerUrl = Utils.PreferenceUtils.GetString(Utils.PreferenceUtils.ServerUrl, "http://mobiledemo.example/commerceservice/ucjson.svc");
+            LsKey = Utils.PreferenceUtils.GetString(Utils.PreferenceUtils.LsKey, string.Empty);
             IsLoading = false;
         }
 
@@ -83,8 +83,8 @@ namespace ScanPayGo.Pages.Settings
             // null key is still written when the address is set.
             if (serverUrl != null)
             {
-                Utils.PreferenceUtils.SetString("ServerUrl", serverUrl);
-                Utils.PreferenceUtils.SetString("LsKey", lsKey);
+                Utils.PreferenceUtils.SetString(Utils.PreferenceUtils.ServerUrl, serverUrl);
+                Utils.PreferenceUtils.SetString(Utils.PreferenceUtils.LsKey, lsKey);
             }
         }
 
@@ -130,7 +130,7 @@ namespace ScanPayGo.Pages.Settings
         {
             // Resetting this flag along with AppData makes the welcome screen show again on the
             // next start.
-            Utils.PreferenceUtils.SetBool("WelcomeScreenShown", false);
+            Utils.PreferenceUtils.SetBool(Utils.PreferenceUtils.WelcomeScreenShown, false);
             Utils.AppData.Clear();
         }
     }

@@ -63,7 +63,7 @@ namespace ScanPayGo.Pages.SplashScreen
 
                 // Until the walkthrough has been shown, it is pushed instead of restoring the
                 // member; the terms checks and scan screen are not reached on this run.
-                if (!PreferenceUtils.GetBool("WelcomeScreenShown", false))
+                if (!PreferenceUtils.GetBool(PreferenceUtils.WelcomeScreenShown, false))
                 {
                     await Application.Current.MainPage.Navigation.PushAsync(PageGenerator.GetPage(PageType.WelcomePage));
                     isLoadingSetup = false;
@@ -178,7 +178,7 @@ namespace ScanPayGo.Pages.SplashScreen
                     return false;
                 }
 
-                if (PreferenceUtils.GetString("TermsAndConditionVersion", "") == ScanPayGoAppData.AppSetup.TermsAndConditionVersion)
+                if (PreferenceUtils.GetString(PreferenceUtils.TermsAndConditionVersion, "") == ScanPayGoAppData.AppSetup.TermsAndConditionVersion)
                 {
                     return false;
                 }
@@ -196,7 +196,7 @@ namespace ScanPayGo.Pages.SplashScreen
                     return false;
                 }
 
-                if (PreferenceUtils.GetString("PrivacyPolicyVersion", "") == ScanPayGoAppData.AppSetup.PrivacyPolicyVersion)
+                if (PreferenceUtils.GetString(PreferenceUtils.PrivacyPolicyVersion, "") == ScanPayGoAppData.AppSetup.PrivacyPolicyVersion)
                 {
                     return false;
                 }

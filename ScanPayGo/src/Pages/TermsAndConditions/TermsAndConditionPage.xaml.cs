@@ -47,10 +47,10 @@ namespace ScanPayGo.Pages.TermsAndConditions
         {
             if (mode == UserConditionPageMode.TermsAndConditions)
             {
-                PreferenceUtils.SetString("TermsAndConditionVersion", ScanPayGoAppData.AppSetup.TermsAndConditionVersion);
+                PreferenceUtils.SetString(PreferenceUtils.TermsAndConditionVersion, ScanPayGoAppData.AppSetup.TermsAndConditionVersion);
             } else if (mode == UserConditionPageMode.PrivacyPolicy)
             {
-                PreferenceUtils.SetString("PrivacyPolicyVersion", ScanPayGoAppData.AppSetup.PrivacyPolicyVersion);
+                PreferenceUtils.SetString(PreferenceUtils.PrivacyPolicyVersion, ScanPayGoAppData.AppSetup.PrivacyPolicyVersion);
             }
             // Saving comes before the pop so the accepted version is stored even if navigation
             // throws; the key depends on mode, so each document version is tracked separately.

@@ -21,7 +21,7 @@ namespace ScanPayGo.Pages.Welcome
         {
             if (((WelcomeModel)BindingContext).IsLastItem(WelcomeCarousel.Position))
             {
-                PreferenceUtils.SetBool("WelcomeScreenShown", true);
+                PreferenceUtils.SetBool(PreferenceUtils.WelcomeScreenShown, true);
                 await Navigation.PopAsync();
             }
             else
