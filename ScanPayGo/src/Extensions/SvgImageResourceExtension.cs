@@ -69,7 +69,7 @@ namespace ScanPayGo.Extensions
             }
 
             // The resource is looked up in the assembly that defines ImageResourceExtension.
-            return SvgImageSource.FromResource(Source, System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(ImageResourceExtension)).Assembly, height, width, true, null);
+            return SvgImageSource.FromResource(Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly, height, width, true, null);
         }
     }
 }

@@ -37,7 +37,6 @@ namespace ScanPayGo.Pages.ShoppingList
             Resources.Add("ShoppingListDataTemplateSelector", shoppingListDataTemplateSelector);
 
             BackgroundColor = (Color)Application.Current.Resources["BackgroundColor"];
-            Resources = Resources;
             
             ToolbarItem tbi = new ToolbarItem();
             tbi.SetValue(MenuItem.IconImageSourceProperty, new ImageSourceConverter().ConvertFromInvariantString("edit"));
@@ -105,15 +104,15 @@ namespace ScanPayGo.Pages.ShoppingList
             grid.Children.Add(oneListItemCollectionView);
 
             //save item
-            var createNewItemStackLayout = new StackLayout
+            var savingItemStackLayout = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 BackgroundColor = (Color)Application.Current.Resources["SecondaryColor"]
             };
-            Grid.SetRow(createNewItemStackLayout, 1);
-            createNewItemStackLayout.SetBinding(IsVisibleProperty, new Binding("ShowSavingList"));
+            Grid.SetRow(savingItemStackLayout, 1);
+            savingItemStackLayout.SetBinding(IsVisibleProperty, new Binding("ShowSavingList"));
 
-            var createNewItemLabel = new Label
+            var savingItemLabel = new Label
             {
                 Style = Application.Current.Resources["Body1Style"] as Style,
                 Margin = new Thickness(12),
@@ -121,23 +120,23 @@ namespace ScanPayGo.Pages.ShoppingList
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center
             };
-            createNewItemStackLayout.Children.Add(createNewItemLabel);
-            grid.Children.Add(createNewItemStackLayout);
+            savingItemStackLayout.Children.Add(savingItemLabel);
+            grid.Children.Add(savingItemStackLayout);
 
-            var showCreatedItemStackLayout = new StackLayout
+            var addItemStackLayout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HeightRequest = 30,
                 Padding = new Thickness(8)
             };
-            Grid.SetRow(showCreatedItemStackLayout, 2);
+            Grid.SetRow(addItemStackLayout, 2);
 
-            var showCreatedItemMargin = new OnPlatform<Thickness>();
-            showCreatedItemMargin.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = new Thickness(6, 6, 6, 24) });
-            showCreatedItemMargin.Platforms.Add(new On { Platform = new List<string> { "Android", "WinPhone", "Windows" }, Value = new Thickness(6) });
-            showCreatedItemStackLayout.Margin = showCreatedItemMargin;
+            var addItemMargin = new OnPlatform<Thickness>();
+            addItemMargin.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = new Thickness(6, 6, 6, 24) });
+            addItemMargin.Platforms.Add(new On { Platform = new List<string> { "Android", "WinPhone", "Windows" }, Value = new Thickness(6) });
+            addItemStackLayout.Margin = addItemMargin;
 
-            var createdNewItemLabel = new Label
+            var addItemLabel = new Label
             {
                 Text = AppResources.ShoppingListItemPage_AddITemToLits,
                 VerticalOptions = LayoutOptions.Center,
@@ -174,11 +173,11 @@ namespace ScanPayGo.Pages.ShoppingList
                 Transformations = { new FFImageLoading.Transformations.TintTransformation { HexColor = "#919799", EnableSolidColor = true } }
             };
 
-            showCreatedItemStackLayout.Children.Add(createdNewItemLabel);
-            showCreatedItemStackLayout.Children.Add(scanItemImage);
-            showCreatedItemStackLayout.Children.Add(addItemImage);
+            addItemStackLayout.Children.Add(addItemLabel);
+            addItemStackLayout.Children.Add(scanItemImage);
+            addItemStackLayout.Children.Add(addItemImage);
 
-            grid.Children.Add(showCreatedItemStackLayout);
+            grid.Children.Add(addItemStackLayout);
 
             //transparent overflow
             var exitScannerTapGestureRecognizer = new TapGestureRecognizer
